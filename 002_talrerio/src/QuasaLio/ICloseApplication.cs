@@ -1,0 +1,10 @@
+namespace QuasaLio
+{
+    /// <summary>
+    /// Platform hook that closes the running application.
+    /// </summary>
+    public interface ICloseApplication
+    {
+        void CloseApplication();
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using QuasaLio.BusinessLayer.Entity.DeltaEntities;
+using Xamarin.Forms;
+
+namespace QuasaLio.Sync.DAL
+{
+    public class CompanyRepository : QuasaLio.DAL.Repository<Company>
+    {
+        /// <summary>
+        /// Bulk-inserts when the local table is empty; otherwise each record is looked up by ID and
+        /// inserted or updated.
+        /// </summary>
+        public async Task Save(List<Company> enity){
+
+			// If Get returns null, the lifted comparison is false, so the per-record path runs
+			// rather than the bulk insert.
+			if ((await Get (QuasaLio.Utils.SQLite.Utils.GetDBConnection ()))?.Count <= 0) {
+				
+                await this.InsertAll(enity, QuasaLio.Utils.SQLite.Utils.GetDBConnection());
+			} else {
+                enity?.ForEach (async(item) => {
+					var _element=await this.Get(x=>x.ID==item.ID,QuasaLio.Utils.SQLite.Utils.GetDBConnection());
+                    if (_element == null) await this.Insert(item, QuasaLio.Utils.SQLite.Utils.GetDBConnection());
+                    else await this.Update(item, QuasaLio.Utils.SQLite.Utils.GetDBConnection());
+                });
+            }
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using QuasaLio.BusinessLayer.Entity.DeltaDBModels;
+using QuasaLio.BusinessLayer.Entity.DeltaEntities;
+using QuasaLio.DAL;
+using QuasaLio.DataLayer;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace QuasaLio.Sync.DAL
+{
+    public class ReferenceRepository : Repository<Reference>
+    {
+        public async Task Save(List<Reference> enity)
+        {
+            if ((await Get())?.Count <= 0)
+            {
+                await InsertAll(enity);
+                return;
+            }
+            enity?.ForEach(async item =>
+            {
+                if (await Get(x => x.Identity == item.Identity) == null)
+                    await Insert(item);
+                else
+                    await Update(item);
+            });
+        }
+
+        public async Task<List<ReferenceModel>> GetAllReferences(string companyId, string userId)
+        {
+            return await db.QueryAsync<ReferenceModel>(string.Format(SqlQueries.GetAllReferenceValues, companyId, userId));
+        }
+    }
+}

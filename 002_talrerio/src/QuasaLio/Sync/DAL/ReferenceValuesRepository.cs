@@ -1,0 +1,38 @@
+using QuasaLio.BusinessLayer.Entity.DeltaEntities;
+using QuasaLio.DAL;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Forms.Internals;
+
+namespace QuasaLio.Sync.DAL
+{
+    public class ReferenceValuesRepository : Repository<ReferenceValues>
+    {
+        public async Task Save(List<ReferenceValues> enity)
+        {
+            // An empty table takes one bulk insert; otherwise each value is matched on Identity
+            // and inserted or updated.
+            var data = await Get(1);
+            if (data?.Count <= 0)
+            {
+                await InsertAll(enity, 1);
+            }
+            else
+            {
+                enity?.ForEach(async item =>
+                {
+                    if ((await Get(x => x.Identity == item.Identity, 1)) == null)
+                    {
+                        await Insert(item, 1);
+                    }
+                    else
+                    {
+                        await Update(item, 1);
+                    }
+                });
+            }
+        }
+    }
+}

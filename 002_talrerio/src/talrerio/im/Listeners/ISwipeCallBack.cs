@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using static QuasaLio.DAL.QuasaLiolicationDatabase;
+
+namespace talrerio.im.Listeners
+{
+    /// <summary>
+    /// Callbacks for left and right swipes on a view.
+    /// </summary>
+    interface ISwipeCallBack
+    {
+        void onLeftSwipe(View view);
+        void onRightSwipe(View view);
+    }
+}
