@@ -2491,5 +2491,34 @@ namespace QuasaLio {
                 return ResourceManager.GetString("RecentTransactionNotFoundLabel", resourceCulture);
             }
         }
+            public static string OnlineOnlyFeatureMessage {
+            get {
+                return ResourceManager.GetString("OnlineOnlyFeatureMessage", resourceCulture);
+            }
+        }
+        
+        public static string ResetPasswordTitle {
+            get {
+                return ResourceManager.GetString("ResetPasswordTitle", resourceCulture);
+            }
+        }
+        
+        public static string ResettingPassword {
+            get {
+                return ResourceManager.GetString("ResettingPassword", resourceCulture);
+            }
+        }
+        
+        public static string ChangePasswordError {
+            get {
+                return ResourceManager.GetString("ChangePasswordError", resourceCulture);
+            }
+        }
+        
+        public static string ChangePasswordSuccess {
+            get {
+                return ResourceManager.GetString("ChangePasswordSuccess", resourceCulture);
+            }
+        }
     }
 }

@@ -1,6 +1,4 @@
 using QuasaLio.BusinessLayer.Entity.DeltaEntities;
-using QuasaLio.Common.Interfaces;
-using QuasaLio.Common.Models;
 using QuasaLio.Helpers;
 using talrerio.im;
 using talrerio.im.Controls;
@@ -221,37 +219,6 @@ namespace QuasaLio.BusinessLayer
             {
                 udfLbl.IsVisible = false;
             }
-        }
-
-        void __InitComponentRuntime()
-        {
-            Extensions.LoadFromXaml(this, typeof(TransferRequisition));
-            pageHeader = this.FindByName<PageHeader>("pageHeader");
-            detailsView = this.FindByName<RelativeLayout>("detailsView");
-            stackContainer = this.FindByName<StackLayout>("stackContainer");
-            stackTopContainer = this.FindByName<StackLayout>("stackTopContainer");
-            destinationLocLbl = this.FindByName<LabelValueField>("destinationLocLbl");
-            destinationLocPicker = this.FindByName<CustomPicker>("destinationLocPicker");
-            SourceLocationLayout = this.FindByName<StackLayout>("SourceLocationLayout");
-            SourceLocationToolTipIcon = this.FindByName<Button>("SourceLocationToolTipIcon");
-            ToolTipParent = this.FindByName<RelativeLayout>("ToolTipParent");
-            toolTipArrowIcon = this.FindByName<Label>("toolTipArrowIcon");
-            toolTipArrowText = this.FindByName<StackLayout>("toolTipArrowText");
-            tooltip = this.FindByName<Label>("tooltip");
-            sourceLocPicker = this.FindByName<CustomPicker>("sourceLocPicker");
-            dueDateLbl = this.FindByName<Label>("dueDateLbl");
-            datePicker = this.FindByName<DatePicker>("datePicker");
-            transactionNote = this.FindByName<Label>("transactionNote");
-            stackEditor = this.FindByName<StackLayout>("stackEditor");
-            box = this.FindByName<BoxView>("box");
-            udfLbl = this.FindByName<Label>("udfLbl");
-            stackItemsContainer = this.FindByName<StackLayout>("stackItemsContainer");
-            receiveItemsText = this.FindByName<Label>("receiveItemsText");
-            itemsView = this.FindByName<StackLayout>("itemsView");
-            stackItemListContainer = this.FindByName<StackLayout>("stackItemListContainer");
-            SelectItemsButton = this.FindByName<Button>("SelectItemsButton");
-            RecieveButton = this.FindByName<Button>("RecieveButton");
-            quickScanView = this.FindByName<QuickScanView>("quickScanView");
         }
 
         /// <summary>

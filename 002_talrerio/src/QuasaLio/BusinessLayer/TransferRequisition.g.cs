@@ -1,6 +1,7 @@
 #pragma warning disable 108
 #pragma warning disable 114
 
+using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -8,6 +9,33 @@ namespace QuasaLio.BusinessLayer {
 
     public partial class TransferRequisition : global::talrerio.im.BasePage
     {
+		private global::talrerio.im.Controls.PageHeader pageHeader;
+		private RelativeLayout detailsView;
+		private StackLayout stackContainer;
+		private StackLayout stackTopContainer;
+		private global::talrerio.im.Controls.LabelValueField destinationLocLbl;
+		private global::talrerio.im.Controls.CustomPicker destinationLocPicker;
+		private StackLayout SourceLocationLayout;
+		private Button SourceLocationToolTipIcon;
+		private RelativeLayout ToolTipParent;
+		private Label toolTipArrowIcon;
+		private StackLayout toolTipArrowText;
+		private Label tooltip;
+		private global::talrerio.im.Controls.CustomPicker sourceLocPicker;
+		private Label dueDateLbl;
+		private DatePicker datePicker;
+		private Label transactionNote;
+		private StackLayout stackEditor;
+		private BoxView box;
+		private Label udfLbl;
+		private StackLayout stackItemsContainer;
+		private Label receiveItemsText;
+		private StackLayout itemsView;
+		private StackLayout stackItemListContainer;
+		private Button SelectItemsButton;
+		private Button RecieveButton;
+		private global::talrerio.im.Controls.QuickScanView quickScanView;
+
 		private void InitializeComponent() {
 			object AppResource(string key) => Application.Current.Resources[key];
 			string Translate(string key) => (string)((IMarkupExtension)new global::talrerio.im.Helpers.TranslateExtension { Text = key }).ProvideValue(null);
@@ -139,7 +167,7 @@ namespace QuasaLio.BusinessLayer {
 				AutomationId = "SourceLocationText",
 				Text = Translate("SourceLocationText"),
 				TextColor = Color.FromHex("#274E63"),
-				FontFamily = (string)AppResource("BoldFont"),
+				FontFamily = (OnPlatform<string>)AppResource("BoldFont"),
 				FontSize = 15,
 				WidthRequest = 50,
 				Margin = new Thickness(10),
@@ -161,7 +189,7 @@ namespace QuasaLio.BusinessLayer {
 			};
 			SourceLocationToolTipIcon.Clicked += SourceLocationToolTipIcon_Clicked;
 			SourceLocationLayout.Children.Add(SourceLocationToolTipIcon);
-			sourceLocationHost.Children.Add(SourceLocationLayout);
+			((ICollection<View>)sourceLocationHost.Children).Add(SourceLocationLayout);
 
 			ToolTipParent = new RelativeLayout();
 			RelativeLayout.SetXConstraint(ToolTipParent, Constraint.RelativeToView(SourceLocationLayout, (parent, view) => view.Width * 0.9));
@@ -201,8 +229,8 @@ namespace QuasaLio.BusinessLayer {
 			};
 			toolTipArrowText.Children.Add(toolTipFrame);
 			toolTip.Children.Add(toolTipArrowText);
-			ToolTipParent.Children.Add(toolTip);
-			sourceLocationHost.Children.Add(ToolTipParent);
+			((ICollection<View>)ToolTipParent.Children).Add(toolTip);
+			((ICollection<View>)sourceLocationHost.Children).Add(ToolTipParent);
 			sourceLocationRow.Children.Add(sourceLocationHost);
 			stackTopContainer.Children.Add(sourceLocationRow);
 
@@ -323,11 +351,11 @@ namespace QuasaLio.BusinessLayer {
 			SelectItemsButton.Clicked += OnSelectButtonClicked;
 			stackContainer.Children.Add(SelectItemsButton);
 
-			scrollContent.Children.Add(stackContainer);
+			((ICollection<View>)scrollContent.Children).Add(stackContainer);
 			detailsScroll.Content = scrollContent;
-			detailsView.Children.Add(detailsScroll);
+			((ICollection<View>)detailsView.Children).Add(detailsScroll);
 			detailsPage.Children.Add(detailsView);
-			mainContent.Children.Add(detailsPage);
+			((ICollection<View>)mainContent.Children).Add(detailsPage);
 
 			var bottomBar = new RelativeLayout { HeightRequest = 70 };
 			RelativeLayout.SetWidthConstraint(bottomBar, Constraint.RelativeToParent(parent => parent.Width));
@@ -339,7 +367,7 @@ namespace QuasaLio.BusinessLayer {
 			};
 			RelativeLayout.SetYConstraint(bottomBarLine, Constraint.Constant(0));
 			RelativeLayout.SetWidthConstraint(bottomBarLine, Constraint.RelativeToParent(parent => parent.Width));
-			bottomBar.Children.Add(bottomBarLine);
+			((ICollection<View>)bottomBar.Children).Add(bottomBarLine);
 
 			RecieveButton = new Button {
 				AutomationId = "RecieveButton",
@@ -353,15 +381,15 @@ namespace QuasaLio.BusinessLayer {
 			RecieveButton.Clicked += OnTransferButtonClicked;
 			RelativeLayout.SetYConstraint(RecieveButton, Constraint.Constant(10));
 			RelativeLayout.SetWidthConstraint(RecieveButton, Constraint.RelativeToParent(parent => parent.Width));
-			bottomBar.Children.Add(RecieveButton);
-			mainContent.Children.Add(bottomBar);
+			((ICollection<View>)bottomBar.Children).Add(RecieveButton);
+			((ICollection<View>)mainContent.Children).Add(bottomBar);
 
 			quickScanView = new global::talrerio.im.Controls.QuickScanView {
 				AutomationId = "QuickScanView",
 				IsVisible = false,
 				BackgroundColor = Color.Transparent
 			};
-			mainContent.Children.Add(quickScanView);
+			mainContent.Children.Add(quickScanView, widthConstraint: Constraint.RelativeToParent(parent => parent.Width), heightConstraint: Constraint.RelativeToParent(parent => parent.Height));
 
 			SetValue(global::talrerio.im.BasePage.MainContentProperty, mainContent);
 		}

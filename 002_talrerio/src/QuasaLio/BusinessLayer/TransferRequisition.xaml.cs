@@ -6,7 +6,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using FFImageLoading.Forms;
-using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Plugin.Permissions;
@@ -21,9 +20,7 @@ using talrerio.im.DM;
 using talrerio.im.Entity;
 using talrerio.im.Helpers;
 using talrerio.im.Utility;
-using static talrerio.im.Controls.PopUpBoxLocation;
 using static System.Net.WebRequestMethods;
-using talrerio.im.Converter;
 
 namespace QuasaLio.BusinessLayer
 {
@@ -88,7 +85,7 @@ namespace QuasaLio.BusinessLayer
                 RecieveButton.Text = AppResources.TransferButton;
                 receiveItemsText.Text = AppResources.ItemsToTransfer;
                 receiveItemsText.HorizontalOptions = LayoutOptions.CenterAndExpand;
-                GetCreateTransferUDfs();
+                GetExtraFields();
             }
 
             pageHeader.GetLocationPicker().LocationPickerPopup = this.LocationPickerPopup;
@@ -146,7 +143,7 @@ namespace QuasaLio.BusinessLayer
                     await _utility.PopToPage(Navigation, typeof(HomePage));
                 }
             }
-            BindLineItemsAsync();
+            BindBatchItemList();
 
             // Transfer stays disabled until at least one batch item has been added.
             RecieveButton.IsEnabled = _batchItemList?.Count > 0;
@@ -352,7 +349,7 @@ namespace QuasaLio.BusinessLayer
                     model.Line = list;
                     restockReq.Lines = model;
                     restockReqs.Add(restockReq);
-                    await PostTransferRequisitionData(restockReqs);
+                    await SubmitTransferRequest(restockReqs);
                     // Requisitions and their lines are refreshed only if the device is still
                     // online after the post. Both calls run in sequence, headers first.
                     if (DataManager.Instance.IsConnectedToIntrenet())

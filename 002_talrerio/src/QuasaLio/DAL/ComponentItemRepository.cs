@@ -84,7 +84,7 @@ namespace QuasaLio.DAL
         {
             // The inner join keeps only items with an Inventory row at the given location, and the
             // left join keeps items that have no bundle components.
-            var query = $"ComponentItem AS C INNER JOIN Inventory AS I ON C.item_name = I.item_name "
+            var query = $"Db_ComponentItem AS C INNER JOIN Db_Inventory AS I ON C.item_name = I.item_name "
                 + $"AND I.loc_mnemonic = ? LEFT OUTER JOIN BundleComponent AS B ON "
                 + $"C.item_name = B.item_name";
 
@@ -147,7 +147,7 @@ namespace QuasaLio.DAL
         {
             // searchStr is bound as given to both LIKE placeholders, so any % or _ wildcards must
             // already be in it.
-            var query = $"ComponentItem AS C INNER JOIN Inventory AS I ON C.item_name = I.item_name "
+            var query = $"Db_ComponentItem AS C INNER JOIN Db_Inventory AS I ON C.item_name = I.item_name "
                 + $"AND I.loc_mnemonic = ? LEFT OUTER JOIN BundleComponent AS B ON "
                 + $"C.item_name = B.item_name WHERE (C.item_name LIKE ? "
                 + $"OR C.short_desc LIKE ?)" ;
@@ -302,7 +302,7 @@ namespace QuasaLio.DAL
             var query = $"SELECT C.item_name AS comp_item_name, short_desc, long_desc, image_url, is_bundle, " +
                 $"base_uom, is_restricted, is_returnable, supplier_name, purch_uom, pref_supplier, " +
                 $"purch_min, purch_mult, price, currency, supplier_item_name" +
-                $" FROM ComponentItem AS C LEFT OUTER JOIN Supplier AS S ON" +
+                $" FROM Db_ComponentItem AS C LEFT OUTER JOIN Db_Supplier AS S ON" +
                 $" C.item_name = S.item_name WHERE C.item_name IN (";
 
             if (reqItemList == null)
@@ -329,7 +329,7 @@ namespace QuasaLio.DAL
             // The left join gives one row per alias, and an item with no alias appears once with
             // empty alias fields.
             var query = $"SELECT C.item_name AS comp_item_name, company_mnemonic, value, is_active" +
-                $" FROM ComponentItem AS C LEFT OUTER JOIN ItemAlias AS I ON" +
+                $" FROM Db_ComponentItem AS C LEFT OUTER JOIN Db_ItemAlias AS I ON" +
                 $" C.item_name = I.item_name WHERE C.item_name IN (";
 
             if (reqItemList == null)

@@ -27,7 +27,7 @@ namespace QuasaLio.DAL
         public async Task<int> DeleteAttachmentsForItem(string item_name)
         {
             // The scalar read of a DELETE yields 0, not the number of rows removed.
-            var result = await db.ExecuteScalarAsync<int>("DELETE FROM ItemAttachments WHERE item_name = ?", item_name).ConfigureAwait(false);
+            var result = await db.ExecuteScalarAsync<int>("DELETE FROM Db_ItemAttachments WHERE item_name = ?", item_name).ConfigureAwait(false);
             return result;
         }
 

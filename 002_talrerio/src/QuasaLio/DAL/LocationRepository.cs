@@ -51,7 +51,7 @@ namespace QuasaLio.DAL
         {
             // The DELETE is run through ExecuteScalar, so the int returned comes from that scalar
             // call and not from an affected-row count.
-            return await db.ExecuteScalarAsync<int>("DELETE FROM Location WHERE company_mnemonic = ?", companyMnemonic);
+            return await db.ExecuteScalarAsync<int>("DELETE FROM Db_Location WHERE company_mnemonic = ?", companyMnemonic);
         }
     }
     #endregion

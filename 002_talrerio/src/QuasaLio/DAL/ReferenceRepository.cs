@@ -49,7 +49,7 @@ namespace QuasaLio.DAL
         public async Task<int> DeleteReferenceWithCompany(string companyMnemonic)
         {
             // The int returned comes from the scalar call, not from a count of deleted rows.
-            return await db.ExecuteScalarAsync<int>("DELETE FROM Reference WHERE company_mnemonic = ?", companyMnemonic);
+            return await db.ExecuteScalarAsync<int>("DELETE FROM Db_Reference WHERE company_mnemonic = ?", companyMnemonic);
         }
     }
     #endregion

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using SQLite;
 using SQLiteNetExtensions.Extensions;
 using SQLiteNetExtensionsAsync.Extensions;
-using QuasaLio.Resx;
 using System.Linq;
 using System.Linq.Expressions;
 using talrerio.im.Db_Entity;
@@ -287,10 +286,9 @@ namespace QuasaLio.DAL
             {
                 using (await AsyncLock.LockAsync())
                 {
-                    // The table name comes from the class name, so this works only while no
-                    // mapping attribute renames the table.
+                    // The table name comes from the mapping, so a [Table] attribute is honoured.
                     if (db != null)
-                        await db.ExecuteScalarAsync<T>($"DELETE FROM {typeof(T).Name}");
+                        await db.ExecuteScalarAsync<T>($"DELETE FROM {(await db.GetMappingAsync<T>()).TableName}");
                 }
             }
             catch (SQLiteException ex)

@@ -46,7 +46,7 @@ namespace QuasaLio.DAL
         {
             // A DELETE returns no result row, so the scalar read yields the default 0 rather than
             // the deleted count.
-            var result = await db.ExecuteScalarAsync<int>("DELETE FROM Udf WHERE company_mnemonic = ?", companyMnemonic).ConfigureAwait(false);
+            var result = await db.ExecuteScalarAsync<int>("DELETE FROM Db_Udf WHERE company_mnemonic = ?", companyMnemonic).ConfigureAwait(false);
             return result;
         }
     }

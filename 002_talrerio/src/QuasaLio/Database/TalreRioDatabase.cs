@@ -8,6 +8,16 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using talrerio.im.Helpers;
 using QuasaLio.BusinessLayer.Helpers;
+using Company = QuasaLio.BusinessLayer.Entity.DeltaEntities.Company;
+using Reference = QuasaLio.BusinessLayer.Entity.DeltaEntities.Reference;
+using Udf = QuasaLio.BusinessLayer.Entity.DeltaEntities.Udf;
+using Location = QuasaLio.BusinessLayer.Entity.DeltaEntities.Location;
+using ComponentItem = QuasaLio.BusinessLayer.Entity.DeltaEntities.ComponentItem;
+using Supplier = QuasaLio.BusinessLayer.Entity.DeltaEntities.Supplier;
+using ItemAlias = QuasaLio.BusinessLayer.Entity.DeltaEntities.ItemAlias;
+using Inventory = QuasaLio.BusinessLayer.Entity.DeltaEntities.Inventory;
+using InventoryBin = QuasaLio.BusinessLayer.Entity.DeltaEntities.InventoryBin;
+using ItemAttachments = QuasaLio.BusinessLayer.Entity.DeltaEntities.ItemAttachments;
 
 namespace QuasaLio.Database
 {
@@ -152,6 +162,16 @@ namespace QuasaLio.Database
             await db.CreateTableAsync<ItemAttachments>();
             await db.CreateTableAsync<KitAttachments>();
             await db.CreateTableAsync<KitInventory>();
+            await db.CreateTableAsync<talrerio.im.Db_Entity.Company>();
+            await db.CreateTableAsync<talrerio.im.Db_Entity.Reference>();
+            await db.CreateTableAsync<talrerio.im.Db_Entity.Udf>();
+            await db.CreateTableAsync<talrerio.im.Db_Entity.Location>();
+            await db.CreateTableAsync<talrerio.im.Db_Entity.ComponentItem>();
+            await db.CreateTableAsync<talrerio.im.Db_Entity.Supplier>();
+            await db.CreateTableAsync<talrerio.im.Db_Entity.ItemAlias>();
+            await db.CreateTableAsync<talrerio.im.Db_Entity.Inventory>();
+            await db.CreateTableAsync<talrerio.im.Db_Entity.InventoryBin>();
+            await db.CreateTableAsync<talrerio.im.Db_Entity.ItemAttachments>();
             // The two view statements run after every table exists, since SQLite checks a view's
             // referenced tables when the view is used.
             await db.ExecuteAsync(SqlQueries.V_GetAllInventoryItems);
@@ -218,6 +238,16 @@ namespace QuasaLio.Database
                 db.DropTableAsync<ItemAttachments>().Wait();
                 db.DropTableAsync<KitAttachments>().Wait();
                 db.DropTableAsync<KitInventory>().Wait();
+                db.DropTableAsync<talrerio.im.Db_Entity.Company>().Wait();
+                db.DropTableAsync<talrerio.im.Db_Entity.Reference>().Wait();
+                db.DropTableAsync<talrerio.im.Db_Entity.Udf>().Wait();
+                db.DropTableAsync<talrerio.im.Db_Entity.Location>().Wait();
+                db.DropTableAsync<talrerio.im.Db_Entity.ComponentItem>().Wait();
+                db.DropTableAsync<talrerio.im.Db_Entity.Supplier>().Wait();
+                db.DropTableAsync<talrerio.im.Db_Entity.ItemAlias>().Wait();
+                db.DropTableAsync<talrerio.im.Db_Entity.Inventory>().Wait();
+                db.DropTableAsync<talrerio.im.Db_Entity.InventoryBin>().Wait();
+                db.DropTableAsync<talrerio.im.Db_Entity.ItemAttachments>().Wait();
 
                 #endregion
             }
@@ -289,6 +319,16 @@ namespace QuasaLio.Database
                 await db.DeleteAllAsync<CodeTypeSystem>();
                 await db.DeleteAllAsync<KitAttachments>();
                 await db.DeleteAllAsync<KitInventory>();
+                await db.DeleteAllAsync<talrerio.im.Db_Entity.Company>();
+                await db.DeleteAllAsync<talrerio.im.Db_Entity.Reference>();
+                await db.DeleteAllAsync<talrerio.im.Db_Entity.Udf>();
+                await db.DeleteAllAsync<talrerio.im.Db_Entity.Location>();
+                await db.DeleteAllAsync<talrerio.im.Db_Entity.ComponentItem>();
+                await db.DeleteAllAsync<talrerio.im.Db_Entity.Supplier>();
+                await db.DeleteAllAsync<talrerio.im.Db_Entity.ItemAlias>();
+                await db.DeleteAllAsync<talrerio.im.Db_Entity.Inventory>();
+                await db.DeleteAllAsync<talrerio.im.Db_Entity.InventoryBin>();
+                await db.DeleteAllAsync<talrerio.im.Db_Entity.ItemAttachments>();
                 #endregion
 
             }

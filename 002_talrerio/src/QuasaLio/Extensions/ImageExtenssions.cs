@@ -2,7 +2,7 @@ using System;
 using System.Net.Http;
 using System.Threading.Tasks;
 using QuasaLio.Helpers;
-using talrerio.im.App;
+using talrerio.im;
 using Plugin.Connectivity;
 using Xamarin.Forms;
 

@@ -66,7 +66,7 @@ namespace QuasaLio.Helpers
                     {
                         if (item.Item.Components != null)
                         {
-                            configuration.BatchItems.UpdateItemComponentsByAddingNewValue(batchItem, item);
+                            configuration.BatchItems.updateItemComponentsByAddingNewValue(batchItem, item);
                         }
                     }
                 }

@@ -8,6 +8,7 @@ using talrerio.im;
 using talrerio.im.DM;
 using talrerio.im.Entity;
 using talrerio.im.Helpers;
+using Company = QuasaLio.BusinessLayer.Entity.DeltaEntities.Company;
 
 namespace QuasaLio.Helpers
 {

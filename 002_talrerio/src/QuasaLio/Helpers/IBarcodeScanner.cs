@@ -10,8 +10,8 @@ namespace QuasaLio.Helpers
     public interface IBarcodeScanner
     {
         void openNativeScanner(EventHandler<string> OnScanSuccess,
-            OptionSearchPage optionSearchPage,
-            ItemSearchPage itemSearchPage,
-            ReceiveSearchPage receiveSearchPage);
+            OptionSearchPage optionSearchPage = null,
+            ItemSearchPage itemSearchPage = null,
+            ReceiveSearchPage receiveSearchPage = null);
     }
 }

@@ -1,4 +1,4 @@
-using talrerio.im.App;
+using talrerio.im;
 using talrerio.im.DM;
 using talrerio.im.Entity;
 using System;

@@ -13,6 +13,8 @@ namespace talrerio.im
         private static ILogger _loggingService;
 
         public static bool isAppSleeps;
+        /// <summary>Set while the sync screen (SyncApiViewModel) syncs; the periodic sync skips its run then.</summary>
+        public static bool IsManualSyncInProgress;
 
         public App()
         {

@@ -11,6 +11,16 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using Reference = QuasaLio.BusinessLayer.Entity.DeltaEntities.Reference;
+using Udf = QuasaLio.BusinessLayer.Entity.DeltaEntities.Udf;
+using Location = QuasaLio.BusinessLayer.Entity.DeltaEntities.Location;
+using ComponentItem = QuasaLio.BusinessLayer.Entity.DeltaEntities.ComponentItem;
+using Supplier = QuasaLio.BusinessLayer.Entity.DeltaEntities.Supplier;
+using ItemAlias = QuasaLio.BusinessLayer.Entity.DeltaEntities.ItemAlias;
+using Inventory = QuasaLio.BusinessLayer.Entity.DeltaEntities.Inventory;
+using InventoryBin = QuasaLio.BusinessLayer.Entity.DeltaEntities.InventoryBin;
+using ItemAttachments = QuasaLio.BusinessLayer.Entity.DeltaEntities.ItemAttachments;
+using Users = QuasaLio.BusinessLayer.Entity.DeltaEntities.Users;
 
 namespace talrerio.im
 {
@@ -58,6 +68,18 @@ namespace talrerio.im
             }
         }
         private bool SyncInprogress = false;
+
+        /// <summary>
+        /// The sync below run as the given delta sync type over the given inventory locations
+        /// (the periodic sync passes Manual and the configured locations).
+        /// </summary>
+        public Task SyncDataFromServer(Constants.DeltaSyncType deltaSyncType, string invLocIds)
+        {
+            ConfigurationManager.Instance.Configuration.deltaSyncType = deltaSyncType;
+            ConfigurationManager.Instance.Configuration.InvLocIDs = invLocIds;
+            return SyncDataFromServer();
+        }
+
         public async Task SyncDataFromServer()
         {
 

@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 using Plugin.Connectivity;
 using talrerio.im.Controls;
 using System.Diagnostics;
-using talrerio.im.Resources.BusinessLayer;
 using System.Runtime.CompilerServices;
 using Xamarin.Essentials;
 using talrerio.im;
@@ -314,7 +313,7 @@ namespace talrerio.im
             this.scanfobView = scanfobView;
         }
 
-        public void SetPageHeader(PageHeader pageHeader, bool isPickerEnable)
+        public void SetPageHeader(PageHeader pageHeader, bool isPickerEnable = false)
         {
             this.isPickerEnable = isPickerEnable;
             if (pageHeader != null)

@@ -437,7 +437,7 @@ namespace talrerio.im
 
             var client = new Plugin.RestClient.RestClient<ResponseDetails>();
             ResponseDetails response = await DataManager.Instance.Transaction<CycleCountInv>(TransactionType.CycleCount, _configuration.CurrentCompany, _configuration.Token,
-                                    _configuration.AppEndPoint, inv);
+                                    _configuration.AppEndPoint, inv, false);
 
             // Success is decided by comparing the status text with the name of HttpStatusCode.OK,
             // "OK", not by a numeric code.
@@ -732,7 +732,7 @@ namespace talrerio.im
 
             if (CameraStatus)
             {
-                DependencyService.Get<IBarcodeScanner>().openNativeScanner(OnUDFScanFinished);
+                DependencyService.Get<IBarcodeScanner>().openNativeScanner(OnUDFScanFinished, null, null, null);
             }
         }
 

@@ -17,9 +17,6 @@ using FFImageLoading.Forms;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using QuasaLio;
-using QuasaLio.StaticResources;
-using static QuasaLio.StaticResources.BaseViewModel;
-using QuasaLio.Helpers.Services;
 using talrerio.im.Utility;
 using talrerio.im.Controls;
 
@@ -443,7 +440,7 @@ namespace talrerio.im
             quickScanView.IsVisible = true;
             quickScanView.ItemIssuing(ItemId, "0");
             var response = await DataManager.Instance.Transaction(TransactionType.Destock, _configuration.CurrentCompany, _configuration.Token,
-                    _configuration.AppEndPoint, inv);
+                    _configuration.AppEndPoint, inv, false);
             if(response != null && response.ResponseMessage.Status != null)
             {
                 // Success is detected by comparing the status text with the enum name "OK", not a
@@ -745,7 +742,7 @@ namespace talrerio.im
             var permissionsGranted = await DataManager.Instance.checkPermissions(Navigation);
             if (permissionsGranted)
             {
-                DependencyService.Get<IBarcodeScanner>().openNativeScanner(OnUDFScanFinished);
+                DependencyService.Get<IBarcodeScanner>().openNativeScanner(OnUDFScanFinished, null, null, null);
             }
         }
 

@@ -9,23 +9,17 @@ using System.Net;
 using System.Threading.Tasks;
 using talrerio.im.Helpers;
 using System.Collections.ObjectModel;
-using talrerio.im.BusinessLayer;
 using talrerio.im.Controls;
 using System.Collections.Generic;
 using talrerio.im.Entity;
 using talrerio.im.DM;
 using Request = talrerio.im.Helpers.Settings;
 using QuasaLio.Logger;
-using talrerio.im.Entity.Response;
 using talrerio.im.Db_Entity;
-using talrerio.im.Db;
 using talrerio.im.Utility;
-using talrerio.im.Entity.Request;
 using System.Text;
 using SQLite;
 using SQLiteNetExtensions.Extensions;
-using talrerio.im.Entity.LocationResponse;
-using talrerio.im.Entity.CatalogResponse;
 using QuasaLio;
 using QuasaLio.BusinessLayer.Entity;
 
@@ -47,10 +41,7 @@ namespace talrerio.im
             pageHeader.GetAppHeader().HeaderSetter(AppResources.FailedTransactionsTitle,
                                                    OnLogoutButtonClicked,
                                                    OnSettingsButtonClicked,
-                                                   null,
-                                                   devInfoVisibilityConfig: false,
-                                                   locationPickerVisibilityConfig: false,
-                                                   popupViewVisibilityConfig: true);
+                                                   null);
             pageHeader.GetLocationPicker().LocationPickerPopup = LocationPickerPopup;
             SetPageHeader(pageHeader, true);
             configuration.TransactionType = TransactionType.FailedTransactions;

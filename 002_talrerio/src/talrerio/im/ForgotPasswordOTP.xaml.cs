@@ -55,7 +55,7 @@ namespace talrerio.im
                     // The same pair is computed again on submit, so both requests go to the same
                     // target.
                     var result = utility.GetUserNameAndURLForForgotPasswordOTP(username.Text);
-                    var forgetPasswordResponse = await DM.DataManager.Instance.GetOTP(string.Empty, result.Item1, string.Empty, string.Empty, result.Item2, null);
+                    var forgetPasswordResponse = await DM.DataManager.Instance.GetOTP(string.Empty, result.Item1, string.Empty, string.Empty, result.Item2);
                     if (!QuasaLio.Logger.MPValidation.IsResponseMessageOK(forgetPasswordResponse))
                     {
                         QuasaLio.Helpers.MPLoader.HideLoader();
@@ -110,7 +110,7 @@ namespace talrerio.im
                         // The loader is hidden before the push so it does not stay over the next
                         // page.
                         QuasaLio.Helpers.MPLoader.HideLoader();
-                        await Navigation.PushWithLogAsync(new ResetPassword(username.Text), true);
+                        await Navigation.PushAsync(new ResetPassword(username.Text), true);
                     }
                     else
                     {

@@ -114,7 +114,7 @@ namespace talrerio.im
             // request; a refusal sends the user to settings instead.
             if (await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera) != PermissionStatus.Granted)
             {
-                if (await CrossPermissions.Current.RequestPermissionsAsync(Permission.Camera)
+                if ((await CrossPermissions.Current.RequestPermissionsAsync(Permission.Camera))
                 [Permission.Camera] != PermissionStatus.Granted)
                 {
                     talrerio.im.DM.DataManager.Instance.OpenSettings(this.Navigation);

@@ -11,7 +11,6 @@ using Entity = talrerio.im.Entity;
 
 namespace talrerio.im
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ItemDetails : BasePage
     {
         /// <summary>

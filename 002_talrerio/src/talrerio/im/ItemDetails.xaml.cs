@@ -1,10 +1,9 @@
 using FFImageLoading.Forms;
+using FFImageLoading.Cache;
 using QuasaLio;
 using talrerio.im.Controls;
 using talrerio.im.Entity;
 using talrerio.im.Helpers;
-using talrerio.im.Managers;
-using talrerio.im.Pickers;
 using talrerio.im.Utility;
 using Newtonsoft.Json;
 using System;
@@ -188,80 +187,14 @@ namespace talrerio.im
             notes = new Xamarin.Forms.Editor { Style = (Style)this.Resources["Editor"], HeightRequest = 80, BackgroundColor = Color.White, TextColor = Color.FromHex("#000000") };
             ItemDetailsBind(itemDetails);
 
-            // This call is not awaited, so the constructor finishes while bins load. The method
-            // clears IsVisibleIndicator itself when it is done.
-            GetInventoryBins(itemDetails.ItemID);
+            // This call is not awaited, so the constructor finishes while bins load.
+            ShowItemDetails(itemDetails.ItemID);
             if (_moreDetailsView != null)
                 _moreDetailsView.IsVisible = false;
             if (_bundleMoreDetailsView != null)
                 _bundleMoreDetailsView.IsVisible = false;
             BindGlobalFailedTransactionDetails();
             isBackReload = false;
-        }
-
-        /// <summary>
-        /// The default bin text is chosen in this order: the cached PreferenceManager.DefaultBin,
-        /// then the lookup's item flagged IsDefault, then "No Bins". The lookup is always
-        /// requested, even when the cache wins.
-        /// </summary>
-        async Task GetInventoryBins(Guid ItemID)
-        {
-            IsVisibleIndicator = true;
-            var lookUp = await LookupServices.Instance.GetInventoryBins(ItemID);
-            // A cached default bin returns early, so the lookup result is ignored and no child
-            // refs are attached.
-            if (PreferenceManager.DefaultBin != null)
-            {
-                binsContent.Text = PreferenceManager.DefaultBin.Name;
-                IsVisibleIndicator = false;
-                return;
-            }
-
-            if (lookUp != null && string.IsNullOrEmpty(lookUp._Id) == false)
-            {
-                try
-                {
-                    var results = lookUp.GetResults();
-                    if (results != null && results.result != null && results.result.Any())
-                    {
-                        // SelectMany repeats the whole result list once per element. With 3
-                        // results that gives 9 entries, but the first IsDefault match is the same.
-                        var wa = results.result.SelectMany(X => results.result.ToList());
-                        // If no result has IsDefault set, FirstOrDefault gives null, .Name throws,
-                        // and the catch shows "No Bins".
-                        binsContent.Text = wa.Where(x => x.IsDefault == true).FirstOrDefault().Name;
-                        PreferenceManager.DefaultBin = wa.Where(x => x.IsDefault == true).FirstOrDefault();
-                    }
-                    else
-                    {
-                        binsContent.Text = "No Bins";
-                    }
-
-                }
-                catch (Exception ext)
-                {
-                    binsContent.Text = "No Bins";
-                    Debug.WriteLine("Exception log" + ext);
-                }
-                // This runs after the try/catch whether or not a default was found. Every result
-                // gets the add icon.
-                foreach (Entity.Ref refer in lookUp.GetResults().result)
-                {
-                    refer._AddIconPath = "AddIconMedium";
-                }
-
-                // The results are attached under the cached default bin. This relies on the try
-                // block having set DefaultBin.
-                PreferenceManager.DefaultBin.AddChildRef(lookUp.GetResults().result);
-            }
-            else
-            {
-                // With no lookup id, a placeholder default bin is cached. It has a Guid.Empty id
-                // and the NoBins name, so later visits return early with that text.
-                PreferenceManager.DefaultBin = new Entity.Ref(new List<Entity.Ref>() { new Entity.Ref { _Id = Guid.Empty.ToString(), _Name = AppResources.NoBins, IsDefault = true } });
-                binsContent.Text = AppResources.NoBins;
-            }
-            IsVisibleIndicator = false;
         }
 
         private void getDefaultComponnetsValue()
@@ -563,6 +496,396 @@ namespace talrerio.im
             await ViewReferenceCode(UserID);
         }
 
+
+
+        // The page's view is built in code by InitializeComponent below (there is no ItemDetails.xaml).
+        QuickScanView quickScanView;
+
+        PageHeader pageHeader;
+        RelativeLayout parentContainer;
+        RelativeLayout detailsView;
+        StackLayout stackContainer;
+        CachedImage itemImage;
+        Label ItemId;
+        ShortDescExpandableLabel ShortDesc;
+        LongDescHyperlinkExpandableLabel LongDesc;
+        StackLayout binsLayout;
+        Label binsContent;
+        StackLayout issueToLayout;
+        Label Issue;
+        Entry IssueTo;
+        Button IssueToButton;
+        Label Quantity;
+        CustomEntry Qty;
+        Label BaseUOM;
+        StackLayout notesStackContainer;
+        Button issueItemButton;
+        AbsoluteLayout indicatorBody;
+        ActivityIndicator indicator;
+        Button detailsButton;
+        Button moreDetailsButton;
+
+        private void InitializeComponent()
+        {
+            var secondaryLabelStyle = new Style(typeof(Label));
+            secondaryLabelStyle.Setters.Add(new Setter { Property = Label.TextColorProperty, Value = Color.FromHex("#082358") });
+            secondaryLabelStyle.Setters.Add(new Setter { Property = Label.FontAttributesProperty, Value = FontAttributes.Bold });
+            secondaryLabelStyle.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = 15d });
+
+            var entryStyle = new Style(typeof(Entry));
+            entryStyle.Setters.Add(new Setter { Property = View.MarginProperty, Value = new Thickness(10, 0, 10, 5) });
+
+            var pickerStyle = new Style(typeof(Picker));
+            pickerStyle.Setters.Add(new Setter { Property = VisualElement.BackgroundColorProperty, Value = Color.FromHex("#FBFBFB") });
+            pickerStyle.Setters.Add(new Setter { Property = View.MarginProperty, Value = new Thickness(10, 0, 10, 5) });
+
+            var editorStyle = new Style(typeof(Editor));
+            editorStyle.Setters.Add(new Setter { Property = View.MarginProperty, Value = new Thickness(10, 0, 10, 5) });
+
+            var labelStyle = new Style(typeof(Label));
+            labelStyle.Setters.Add(new Setter { Property = Label.FontFamilyProperty, Value = Application.Current.Resources["BoldFont"] });
+            labelStyle.Setters.Add(new Setter { Property = Label.TextColorProperty, Value = Color.FromHex("#20205E") });
+            labelStyle.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = 15d });
+            labelStyle.Setters.Add(new Setter { Property = View.MarginProperty, Value = new Thickness(11, 5, 11, 0) });
+
+            Resources = new ResourceDictionary
+            {
+                { "valueColor", Color.FromHex("#0968C6") },
+                { "label2", secondaryLabelStyle },
+                { "Entry", entryStyle },
+                pickerStyle,
+                { "Editor", editorStyle },
+                { "label", labelStyle }
+            };
+
+            NavigationPage.SetHasNavigationBar(this, false);
+            BackgroundColor = Color.FromHex("#EAEDF1");
+
+            pageHeader = new PageHeader
+            {
+                AutomationId = "PageHeader",
+                VerticalOptions = LayoutOptions.Start
+            };
+
+            itemImage = new CachedImage
+            {
+                AutomationId = "ItemImage",
+                BackgroundColor = Color.Transparent,
+                Aspect = Aspect.AspectFit,
+                Source = ImageSource.FromFile("placeholder.png"),
+                HeightRequest = 100,
+                VerticalOptions = LayoutOptions.Center,
+                Margin = new Thickness(10),
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                CacheType = CacheType.All
+            };
+            RelativeLayout.SetWidthConstraint(itemImage, Constraint.RelativeToParent(parent => parent.Width));
+
+            ItemId = new Label
+            {
+                AutomationId = "ItemIDText",
+                TextColor = Color.FromHex("#333333"),
+                HorizontalOptions = LayoutOptions.FillAndExpand
+            };
+
+            ShortDesc = new ShortDescExpandableLabel
+            {
+                AutomationId = "ShortDescriptionText",
+                HorizontalOptions = LayoutOptions.FillAndExpand
+            };
+            ShortDesc.SetValue(ShortDescExpandableLabel.TextColorProperty, Color.FromHex("#1165D4"));
+            ShortDesc.SetValue(ShortDescExpandableLabel.FontSizeProperty, 13);
+
+            LongDesc = new LongDescHyperlinkExpandableLabel
+            {
+                AutomationId = "LongDescriptionText",
+                HorizontalOptions = LayoutOptions.FillAndExpand
+            };
+            LongDesc.SetValue(LongDescHyperlinkExpandableLabel.TextColorProperty, Color.FromHex("#12256A"));
+            LongDesc.SetValue(LongDescHyperlinkExpandableLabel.FontSizeProperty, 13);
+
+            var descriptionLayout = new StackLayout
+            {
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                Children = { ItemId, ShortDesc, LongDesc }
+            };
+
+            binsContent = new Label
+            {
+                Text = "Bin",
+                TextColor = Color.FromHex("#333333"),
+                HorizontalOptions = LayoutOptions.FillAndExpand
+            };
+
+            var mapLabel = new ShortDescExpandableLabel
+            {
+                HorizontalOptions = LayoutOptions.FillAndExpand
+            };
+            mapLabel.SetBinding(ShortDescExpandableLabel.TextProperty, "Map");
+            mapLabel.SetValue(ShortDescExpandableLabel.TextColorProperty, Color.FromHex("#1165D4"));
+            mapLabel.SetValue(ShortDescExpandableLabel.FontSizeProperty, 13);
+
+            binsLayout = new StackLayout
+            {
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                Children = { binsContent, mapLabel }
+            };
+
+            var itemInfoLayout = new StackLayout
+            {
+                Margin = new Thickness(10),
+                Children = { descriptionLayout, binsLayout }
+            };
+
+            Issue = new Label
+            {
+                AutomationId = "IssuedToText",
+                Text = "Issued To:",
+                Style = labelStyle
+            };
+
+            IssueTo = new Entry
+            {
+                AutomationId = "IssuedToEntry",
+                TextColor = Color.Black,
+                BackgroundColor = Color.White,
+                Margin = new Thickness(10, 0, 10, 0)
+            };
+            AbsoluteLayout.SetLayoutBounds(IssueTo, new Rectangle(1, 0, 1, 50));
+            AbsoluteLayout.SetLayoutFlags(IssueTo, AbsoluteLayoutFlags.PositionProportional | AbsoluteLayoutFlags.WidthProportional);
+
+            IssueToButton = new Button
+            {
+                AutomationId = "IssueToButton",
+                Text = "",
+                TextColor = Color.Black,
+                BackgroundColor = Color.Transparent,
+                BorderRadius = 0,
+                Margin = new Thickness(10, 0, 10, 0)
+            };
+            IssueToButton.Clicked += IssueToButton_Clicked;
+            AbsoluteLayout.SetLayoutBounds(IssueToButton, new Rectangle(0, 0, 1, 50));
+            AbsoluteLayout.SetLayoutFlags(IssueToButton, AbsoluteLayoutFlags.PositionProportional | AbsoluteLayoutFlags.WidthProportional);
+
+            var issueToEntryLayout = new AbsoluteLayout
+            {
+                Children = { IssueTo, IssueToButton }
+            };
+
+            issueToLayout = new StackLayout
+            {
+                Children =
+                {
+                    Issue,
+                    issueToEntryLayout,
+                    new BoxView
+                    {
+                        Margin = new Thickness(5),
+                        HeightRequest = 1,
+                        BackgroundColor = Color.FromHex("#CDCDCD")
+                    }
+                }
+            };
+
+            Quantity = new Label
+            {
+                AutomationId = "QuantityText",
+                Text = TranslateText("Qntity"),
+                Style = labelStyle
+            };
+
+            Qty = new CustomEntry
+            {
+                AutomationId = "QuantityEntry",
+                Keyboard = Keyboard.Numeric,
+                Margin = new Thickness(10, 0, 10, 0),
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                HeightRequest = 50
+            };
+            Qty.SetValue(CustomEntry.MaxLengthProperty, 8);
+            Qty.OnEntryUnFocused += OnEntryUnFocusedClicked;
+
+            BaseUOM = new Label
+            {
+                AutomationId = "BaseUOMText",
+                Text = "1EA[5-1EA]",
+                Margin = new Thickness(0, 0, 11, 0),
+                WidthRequest = 100,
+                LineBreakMode = LineBreakMode.CharacterWrap,
+                HorizontalOptions = LayoutOptions.End,
+                VerticalOptions = LayoutOptions.Center
+            };
+
+            var quantityLayout = new StackLayout
+            {
+                Children =
+                {
+                    Quantity,
+                    new StackLayout
+                    {
+                        Orientation = StackOrientation.Horizontal,
+                        Children = { Qty, BaseUOM }
+                    },
+                    new BoxView
+                    {
+                        Margin = new Thickness(5),
+                        HeightRequest = 1,
+                        BackgroundColor = Color.FromHex("#CDCDCD")
+                    }
+                }
+            };
+
+            stackContainer = new StackLayout
+            {
+                Children = { itemImage, itemInfoLayout, issueToLayout, quantityLayout }
+            };
+
+            notesStackContainer = new StackLayout
+            {
+                AutomationId = "NotesStackContainer"
+            };
+
+            var scroll = new ScrollView
+            {
+                Content = new StackLayout
+                {
+                    Children = { stackContainer, notesStackContainer }
+                }
+            };
+            RelativeLayout.SetWidthConstraint(scroll, Constraint.RelativeToParent(parent => parent.Width));
+            RelativeLayout.SetHeightConstraint(scroll, Constraint.RelativeToParent(parent => parent.Height - 52));
+
+            issueItemButton = new Button
+            {
+                AutomationId = "IssueItemButton",
+                Text = TranslateText("IssueItemButton"),
+                Margin = new Thickness(10, 10, 10, 5),
+                BorderRadius = 2,
+                BackgroundColor = Color.FromHex("#E06A0A"),
+                TextColor = Color.FromHex("#E3E3E3")
+            };
+            issueItemButton.Clicked += OnIsuueItemButtonPressed;
+
+            var issueButtonLayout = new StackLayout
+            {
+                BackgroundColor = Color.Transparent,
+                Orientation = StackOrientation.Vertical,
+                Spacing = 0,
+                Children =
+                {
+                    new BoxView
+                    {
+                        HeightRequest = 1,
+                        BackgroundColor = Color.FromHex("#CDCDCD"),
+                        Color = Color.FromHex("#CDCDCD")
+                    },
+                    issueItemButton
+                }
+            };
+            RelativeLayout.SetHeightConstraint(issueButtonLayout, Constraint.Constant(60));
+            RelativeLayout.SetYConstraint(issueButtonLayout, Constraint.RelativeToParent(parent => parent.Height - 63));
+            RelativeLayout.SetWidthConstraint(issueButtonLayout, Constraint.RelativeToParent(parent => parent.Width));
+
+            indicator = new ActivityIndicator
+            {
+                AutomationId = "IssueActivityIndicator",
+                BackgroundColor = Color.Transparent,
+                Color = Color.Aqua
+            };
+            indicator.SetBinding(ActivityIndicator.IsRunningProperty, "IsVisibleIndicator");
+            AbsoluteLayout.SetLayoutBounds(indicator, new Rectangle(0.5, 0.5, 1, 50));
+            AbsoluteLayout.SetLayoutFlags(indicator, AbsoluteLayoutFlags.PositionProportional | AbsoluteLayoutFlags.WidthProportional);
+
+            indicatorBody = new AbsoluteLayout
+            {
+                BackgroundColor = Color.FromHex("#45000000"),
+                Children = { indicator }
+            };
+            indicatorBody.SetBinding(VisualElement.IsVisibleProperty, "IsVisibleIndicator");
+            RelativeLayout.SetWidthConstraint(indicatorBody, Constraint.RelativeToParent(parent => parent.Width));
+            RelativeLayout.SetHeightConstraint(indicatorBody, Constraint.RelativeToParent(parent => parent.Height));
+            RelativeLayout.SetYConstraint(indicatorBody, Constraint.Constant(0));
+            RelativeLayout.SetXConstraint(indicatorBody, Constraint.Constant(0));
+
+            detailsView = new RelativeLayout
+            {
+                Padding = new Thickness(20)
+            };
+            RelativeLayout.SetWidthConstraint(detailsView, Constraint.RelativeToParent(parent => parent.Width));
+            RelativeLayout.SetHeightConstraint(detailsView, Constraint.RelativeToParent(parent => parent.Height - 92));
+            RelativeLayout.SetYConstraint(detailsView, Constraint.Constant(0));
+            detailsView.Children.Add(scroll, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent(parent => parent.Width), Constraint.RelativeToParent(parent => parent.Height - 52));
+            detailsView.Children.Add(issueButtonLayout, Constraint.Constant(0), Constraint.RelativeToParent(parent => parent.Height - 63), Constraint.RelativeToParent(parent => parent.Width), Constraint.Constant(60));
+            detailsView.Children.Add(indicatorBody, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent(parent => parent.Width), Constraint.RelativeToParent(parent => parent.Height));
+
+            parentContainer = new RelativeLayout
+            {
+                VerticalOptions = LayoutOptions.End
+            };
+            parentContainer.Children.Add(detailsView, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent(parent => parent.Width), Constraint.RelativeToParent(parent => parent.Height - 92));
+
+            var mainLayout = new StackLayout
+            {
+                Orientation = StackOrientation.Vertical,
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                Spacing = 0,
+                Children = { pageHeader, parentContainer }
+            };
+            RelativeLayout.SetWidthConstraint(mainLayout, Constraint.RelativeToParent(parent => parent.Width));
+            RelativeLayout.SetHeightConstraint(mainLayout, Constraint.RelativeToParent(parent => parent.Height));
+
+            detailsButton = new Button
+            {
+                AutomationId = "DetailsButton",
+                Text = TranslateText("DetailsButton"),
+                TextColor = Color.White,
+                BorderRadius = 0,
+                BackgroundColor = Color.FromHex("#2F82B2")
+            };
+            RelativeLayout.SetWidthConstraint(detailsButton, Constraint.RelativeToParent(parent => parent.Width * 0.5));
+            RelativeLayout.SetHeightConstraint(detailsButton, Constraint.Constant(50));
+            RelativeLayout.SetYConstraint(detailsButton, Constraint.RelativeToParent(parent => parent.Height - 50));
+            detailsButton.Clicked += OnDetailsButtonClicked;
+
+            moreDetailsButton = new Button
+            {
+                AutomationId = "MoreDetailsButton",
+                Text = TranslateText("MoreDetailsButton"),
+                TextColor = Color.White,
+                BorderRadius = 0,
+                BackgroundColor = Color.FromHex("#323A45")
+            };
+            RelativeLayout.SetWidthConstraint(moreDetailsButton, Constraint.RelativeToParent(parent => parent.Width * 0.5));
+            RelativeLayout.SetHeightConstraint(moreDetailsButton, Constraint.Constant(50));
+            RelativeLayout.SetYConstraint(moreDetailsButton, Constraint.RelativeToParent(parent => parent.Height - 50));
+            RelativeLayout.SetXConstraint(moreDetailsButton, Constraint.RelativeToParent(parent => parent.Width * 0.5));
+            moreDetailsButton.Clicked += OnMoreDetailsButtonClicked;
+
+            quickScanView = new QuickScanView
+            {
+                AutomationId = "QuickScanView",
+                IsVisible = false,
+                BackgroundColor = Color.Transparent
+            };
+
+            var root = new RelativeLayout();
+            root.Children.Add(mainLayout, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent(parent => parent.Width), Constraint.RelativeToParent(parent => parent.Height));
+            root.Children.Add(detailsButton, Constraint.Constant(0), Constraint.RelativeToParent(parent => parent.Height - 50), Constraint.RelativeToParent(parent => parent.Width * 0.5), Constraint.Constant(50));
+            root.Children.Add(moreDetailsButton, Constraint.RelativeToParent(parent => parent.Width * 0.5), Constraint.RelativeToParent(parent => parent.Height - 50), Constraint.RelativeToParent(parent => parent.Width * 0.5), Constraint.Constant(50));
+            root.Children.Add(quickScanView, Constraint.Constant(0), Constraint.Constant(0));
+
+            SetValue(MainContentProperty, root);
+        }
+
+        /// <summary>
+        /// Resolves a translation key outside XAML by calling the markup extension directly with no
+        /// service provider.
+        /// </summary>
+        static string TranslateText(string key)
+        {
+            return (string)((IMarkupExtension)new talrerio.im.Helpers.TranslateExtension { Text = key }).ProvideValue(null);
+        }
 
     }
 }

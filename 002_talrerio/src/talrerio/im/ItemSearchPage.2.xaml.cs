@@ -14,6 +14,7 @@ using QuasaLio.Helpers;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using Xamarin.Forms;
+using Component = talrerio.im.Entity.Component;
 
 namespace talrerio.im
 {
@@ -92,7 +93,7 @@ namespace talrerio.im
             hideRecentSearches();
         }
 
-        bool SetLoadButtonStatus(string status, bool animStatus)
+        bool SetLoadButtonStatus(string status, bool animStatus = false)
         {
             if (animStatus)
             {
@@ -100,9 +101,9 @@ namespace talrerio.im
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     var imageAnimation = new Animation();
-                    imageAnimation.Add(0, 0.5, new Animation(v => loadImage.Scale = v, begin: 1, end: 1.29));
+                    imageAnimation.Add(0, 0.5, new Animation(v => loadImage.Scale = v, start: 1, end: 1.29));
                     imageAnimation.Add(0, 1, new Animation(v => loadImage.Rotation = v, 0, 360));
-                    imageAnimation.Add(0.5, 1, new Animation(v => loadImage.Scale = v, begin: 1.29, end: 1));
+                    imageAnimation.Add(0.5, 1, new Animation(v => loadImage.Scale = v, start: 1.29, end: 1));
 
                     imageAnimation.Commit(this, "loaderAnimation", rate: 15, length: 1700, easing: Easing.Linear, repeat: () => true, finished: (v, c) => loadImage.Scale = 1);
                 });
@@ -402,7 +403,7 @@ namespace talrerio.im
                             else
                             {
                                 Supplier supplier = null;
-                                supplier = await GetSupplierInfo(catalogDetails, supplier);
+                                supplier = await GetPreferredSupplierFromLocalDb(catalogDetails);
                                 // Replenishment outside quick scan needs a preferred supplier;
                                 // without one, the details page is not opened.
                                 if (supplier == null)

@@ -12,7 +12,6 @@ using FFImageLoading;
 using FFImageLoading.Forms;
 using talrerio.im.Helpers;
 using Plugin.Connectivity;
-using talrerio.im.Services;
 using QuasaLio;
 
 namespace talrerio.im
@@ -27,7 +26,7 @@ namespace talrerio.im
             // Performs a quick replenish of one unit from the item's preferred supplier, either
             // straight to the server or, in batch mode, into the pending batch.
             Supplier preferredSupplier = null;
-            preferredSupplier = await GetSupplierInfo(item, preferredSupplier);
+            preferredSupplier = await GetPreferredSupplierFromLocalDb(item);
             // Without a preferred supplier there is no price, currency or supplier item id to
             // order with, so the scan view is closed and the user is told.
             if (preferredSupplier == null)
@@ -108,8 +107,8 @@ namespace talrerio.im
             List<ReplenishInventory> datalist = new List<ReplenishInventory>() { inv };
             quickScanView.ItemIssuing(itemId, "1");
 
-            // This request is sent online and is not marked as sent on the device.
-            var response = await DataManager.Instance.Transaction<ReplenishInventory>(TransactionType.FreeIssueReplenishment, configuration.CurrentCompany, configuration.Token, configuration.AppEndPoint, datalist, offline: false, markAsSent: false);
+            // A single replenishment: not a bundle and not a batch.
+            var response = await DataManager.Instance.Transaction<ReplenishInventory>(TransactionType.FreeIssueReplenishment, configuration.CurrentCompany, configuration.Token, configuration.AppEndPoint, datalist, false, false);
             // A null response is shown as a general free-issue error.
             if (response == null)
             {

@@ -1,15 +1,27 @@
 using talrerio.im.Controls;
 using talrerio.im.Helpers;
-using talrerio.im.Models;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace talrerio.im
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ItemSearchPage : BasePage
     {
+        // The page's view is built in code by InitializeComponent below (there is no ItemSearchPage.xaml).
+        PageHeader pageHeader;
+        CustomEntry searchBar;
+        Label NoItemFoundLabel;
+        StackLayout listViewParent;
+        Grid gridView;
+        NativeListView nativeListView;
+        Button addToBatchButton;
+        BoxView transparentLayer;
+        Grid searchListParent;
+        ListView recentSearchesListView;
+        QuickScanView quickScanView;
+        ScanfobView scanfobView;
+
         /// <summary>
         /// Builds the view tree in code; children added later in a RelativeLayout draw on top, so
         /// quick-scan and scanner panels overlay the content.
@@ -118,11 +130,11 @@ namespace talrerio.im
                 Margin = new Thickness(10d, 0d, 10d, 10d),
                 HeightRequest = 50d
             };
-            addToBatchButton.Clicked += OnAddToBatchItemButtonPressed;
+            addToBatchButton.Clicked += btnSebmit_Clicked;
             Grid.SetRow(addToBatchButton, 1);
             gridView.Children.Add(addToBatchButton);
 
-            listLayout.Children.Add(gridView);
+            listLayout.Children.Add(gridView, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent(parent => parent.Width), Constraint.RelativeToParent(parent => parent.Height));
 
             transparentLayer = new BoxView
             {
@@ -132,7 +144,7 @@ namespace talrerio.im
             };
             RelativeLayout.SetWidthConstraint(transparentLayer, Constraint.RelativeToParent(parent => parent.Width));
             RelativeLayout.SetHeightConstraint(transparentLayer, Constraint.RelativeToParent(parent => parent.Height));
-            listLayout.Children.Add(transparentLayer);
+            listLayout.Children.Add(transparentLayer, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent(parent => parent.Width), Constraint.RelativeToParent(parent => parent.Height));
 
             searchListParent = new Grid
             {
@@ -158,10 +170,10 @@ namespace talrerio.im
             recentSearchesListView.ItemTemplate = new DataTemplate(recentSearchTemplate.LoadDataTemplate);
             searchListParent.Children.Add(recentSearchesListView);
 
-            listLayout.Children.Add(searchListParent);
+            listLayout.Children.Add(searchListParent, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent(parent => parent.Width));
             listViewParent.Children.Add(listLayout);
             contentStack.Children.Add(listViewParent);
-            mainLayout.Children.Add(contentStack);
+            mainLayout.Children.Add(contentStack, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent(parent => parent.Width), Constraint.RelativeToParent(parent => parent.Height));
 
             quickScanView = new QuickScanView
             {
@@ -170,7 +182,7 @@ namespace talrerio.im
             };
             RelativeLayout.SetHeightConstraint(quickScanView, Constraint.RelativeToParent(parent => parent.Height));
             RelativeLayout.SetWidthConstraint(quickScanView, Constraint.RelativeToParent(parent => parent.Width));
-            mainLayout.Children.Add(quickScanView);
+            mainLayout.Children.Add(quickScanView, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent(parent => parent.Width), Constraint.RelativeToParent(parent => parent.Height));
 
             scanfobView = new ScanfobView
             {
@@ -179,7 +191,7 @@ namespace talrerio.im
             };
             RelativeLayout.SetHeightConstraint(scanfobView, Constraint.RelativeToParent(parent => parent.Height));
             RelativeLayout.SetWidthConstraint(scanfobView, Constraint.RelativeToParent(parent => parent.Width));
-            mainLayout.Children.Add(scanfobView);
+            mainLayout.Children.Add(scanfobView, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent(parent => parent.Width), Constraint.RelativeToParent(parent => parent.Height));
 
             SetValue(MainContentProperty, mainLayout);
         }

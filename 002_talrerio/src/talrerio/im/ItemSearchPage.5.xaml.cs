@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using talrerio.global;
 using Plugin.Settings;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -18,8 +17,6 @@ using System.Net;
 using QuasaLio.BusinessLayer.Helpers;
 using Xamarin.Essentials;
 using talrerio.im.Entity;
-using talrerio.im.Resx;
-using talrerio.im.Others;
 using talrerio.im.DM;
 
 namespace talrerio.im
@@ -100,12 +97,12 @@ namespace talrerio.im
             {
                // The currency code is looked up by the supplier's CurrencyID; if it is not found,
                // _Currency is null rather than the lookup failing.
-               var enumResult = await DataManager.Instance.CodeTypeSystemRepository.Get(c => c.ID == supplierDetails.CurrencyID,true);
+               var enumResult = await DataManager.Instance.CodeTypeSystemRepository.Get(c => c.ID == supplierDetails.CurrencyID);
 
                 // This writes the supplier name back onto the passed item as a side effect, even
                 // though the method also returns the supplier.
                 item._PrefSupplier = supplierDetails?.SupplierCompanyName;
-                var compItem = await DataManager.Instance.ComponentItemRepository.Get(i => i.ID == supplierDetails.SupplierItemID,true);
+                var compItem = await DataManager.Instance.ComponentItemRepository.Get(i => i.ID == supplierDetails.SupplierItemID);
                 preferredSupplier = new talrerio.im.Entity.Supplier();
                 preferredSupplier._Currency = enumResult?.Code;
                 // The price becomes a string through Convert.ToString, which formats with the
@@ -172,54 +169,5 @@ namespace talrerio.im
                 return new System.Tuple<Boolean, talrerio.im.Entity.ResponseDetails>(false, null);
             }
         }
-
-
-        #region Can be excluded
-
-        private void EditBatchItemfromList(talrerio.im.Entity.BatchItem batchItem)
-        {
-            // The existence check matches on item ID, but the index is then looked up with the
-            // batch item itself, so both must refer to the same entry.
-            var alreadyexists = collecteditems.InWhere(x => x.Item._Id == batchItem.Item._Id);
-
-            if (alreadyexists)
-            {
-                var index = collecteditems.IndexOfMe(batchItem);
-                collecteditems.SwapItems(index, batchItem);
-            }
-        }
-        private void DeleteBatchItemFromList(talrerio.im.Entity.BatchItem batchItem)
-        {
-
-            var alreadyexists = collecteditems.InWhere(x => x.Item._Id == batchItem.Item._Id);
-
-            if (alreadyexists)
-            {
-                // Removal relies on IndexOfMe finding the entry after the ID check has passed.
-                collecteditems.RemoveAt(collecteditems.IndexOfMe(batchItem));
-            }
-
-        }
-
-        #endregion
-
-        #region Initialization code
-        private void __InitComponentRuntime()
-        {
-            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(ItemSearchPage));
-            pageHeader = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::talrerio.im.Controls.PageHeader> (this, "pageHeader");
-            searchBar = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::talrerio.im.Controls.CustomEntry> (this, "searchBar");
-            NoItemFoundLabel = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label> (this, "NoItemFoundLabel");
-            listViewParent = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.StackLayout> (this, "listViewParent");
-            gridView = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Grid> (this, "gridView");
-            nativeListView = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::talrerio.im.Controls.NativeListView> (this, "nativeListView");
-            addToBatchButton = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Button> (this, "addToBatchButton");
-            transparentLayer = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.BoxView> (this, "transparentLayer");
-            searchListParent = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Grid> (this, "searchListParent");
-            recentSearchesListView = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.ListView> (this, "recentSearchesListView");
-            quickScanView = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::talrerio.im.Controls.QuickScanView> (this, "quickScanView");
-            scanfobView = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::talrerio.im.Controls.ScanfobView> (this, "scanfobView");
-        }
-        #endregion
     }
 }

@@ -4,8 +4,10 @@ namespace talrerio.im
 {
     public partial class ItemSearchPage : global::talrerio.im.BasePage
     {
-        private sealed partial class hr
+        private sealed partial class RecentSearchCellTemplate
         {
+            internal ItemSearchPage root;
+
             /// <summary>
             /// Builds one recent-search row: a cell wrapping a single label, both bound to the same
             /// item so their automation ids share the item's AutomationIndex.

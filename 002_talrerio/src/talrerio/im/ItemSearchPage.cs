@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using System.Diagnostics;
 using System.Net;
 using talrerio.im.Controls;
-using talrerio.im.CustomViews;
 using talrerio.im.DM;
 using talrerio.im.Helpers;
 using talrerio.im.Entity;
@@ -18,7 +17,7 @@ namespace talrerio.im
 {
 	public partial class ItemSearchPage: BasePage
 	{
-private async void btnSebmit_Clicked()
+private async void btnSebmit_Clicked(object sender, EventArgs e)
         {
             string message;
             int result;

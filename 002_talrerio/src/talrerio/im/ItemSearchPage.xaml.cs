@@ -1,6 +1,5 @@
 using QuasaLio.BusinessLayer.Entity.DeltaEntities;
-using QuasaLio.BusinessLayer.Entity.FFEntities;
-using talrerio.im.BusLogic;
+using QuasaLio;
 using talrerio.im.Controls;
 using talrerio.im.DM;
 using talrerio.im.Entity;
@@ -19,6 +18,7 @@ using NavigationPage = Xamarin.Forms.NavigationPage;
 using Page = Xamarin.Forms.Page;
 using Settings = talrerio.im.Helpers.Settings;
 using Supplier = QuasaLio.BusinessLayer.Entity.DeltaEntities.Supplier;
+using Button = Xamarin.Forms.Button;
 namespace talrerio.im
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
@@ -214,7 +214,7 @@ namespace talrerio.im
             MessagingCenter.Send(this, MessageKeys.ListViewScrollState, ListViewState.Restore);
             // Supplier lookup runs over the whole accumulated list after each page, not just the
             // new rows.
-            await GetSuppliersFromLocalDB(itemListSource);
+            await GetCatalogInfoForSuppliersFromServer(itemListSource);
         }
 
         void OnBackButtonPressedQuickScanView(object sender, EventArgs args)

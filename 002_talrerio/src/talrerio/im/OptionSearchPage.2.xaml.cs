@@ -401,7 +401,7 @@ namespace talrerio.im
                         // The supplier lookup runs only when the item has no preferred supplier.
                         // If preferSupplierDetails is still null afterwards, the alert below stops
                         // the flow.
-                        preferSupplierDetails = await GetSupplierInfo(itemDetails, preferSupplierDetails);
+                        preferSupplierDetails = await GetPrefferedSupplier(itemDetails);
                     }
                     
                     if (preferSupplierDetails == null)

@@ -9,12 +9,9 @@ using Newtonsoft.Json;
 using FFImageLoading;
 using FFImageLoading.Forms;
 using QuasaLio.Helpers;
-using QuasaLio.Globals;
 using talrerio.im.Entity;
 using talrerio.im.Utility;
 using talrerio.im.Controls;
-using talrerio.im.Service;
-using talrerio.im.Adaptor;
 using talrerio.im.Listeners;
 using objects = talrerio.im.Entity;
 using talrerio.im.Helpers;
@@ -93,7 +90,7 @@ namespace talrerio.im
             Supplier preferredSupplier = null;
             if (string.IsNullOrEmpty(item._PrefSupplier))
             {
-                preferredSupplier = await GetSupplierInfo(item, preferredSupplier);
+                preferredSupplier = await GetPrefferedSupplier(item);
             }
 
             if (preferredSupplier == null)
@@ -275,7 +272,7 @@ namespace talrerio.im
 
                 if (await checkPermissions())
                 {
-                    DependencyService.Get<IBarcodeScanner>().openNativeScanner(OnItemScanFinished, this);
+                    DependencyService.Get<IBarcodeScanner>().openNativeScanner(OnItemScanFinished, this, null, null);
                 }
             }
         }

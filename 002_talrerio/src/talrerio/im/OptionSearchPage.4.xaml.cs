@@ -4,15 +4,20 @@ using global::System.Collections.Generic;
 using global::System.Linq;
 using global::Xamarin.Forms;
 using global::Xamarin.Forms.Xaml;
-using talrerio.im.Services;
 using Xamarin.Essentials;
-using talrerio.im.BusinessLayer;
 using talrerio.im.Listeners;
 using talrerio.im.Controls;
 using talrerio.im.Helpers;
 namespace talrerio.im {
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class OptionSearchPage : BasePage, IFailedCountUpdateListener {
+
+        // The page's view is built in code by InitializeComponent below (there is no OptionSearchPage.xaml).
+        PageHeader pageHeader;
+        Frame quickButtonFrame, searchButtonFrame, FailedTransactionCountFrame, batchMode;
+        Button quickButton, searchButton, batchButton;
+        Label quickIconLabel, quickLabel, searchIconLabel, searchLabel, failedTransactionCountLabel, batchLabel, batchCount;
+        QuickScanView quickScanView;
+        ScanfobView scanfobView;
 
         /// <summary>
         /// Builds the page in code; the two overlays are added after the main stack so they draw

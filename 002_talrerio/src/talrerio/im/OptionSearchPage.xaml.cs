@@ -12,10 +12,10 @@ using Plugin.Permissions;
 using Xamarin.Essentials;
 using talrerio.im.DM;
 using talrerio.im.Listeners;
-using DeviceOrientation = talrerio.im.Utility.DeviceOrientation;
-using talrerio.App.SyncService;
 using QuasaLio;
 using QuasaLio.BusinessLayer;
+using PermissionStatus = Plugin.Permissions.Abstractions.PermissionStatus;
+using RecentTransactions = QuasaLio.BusinessLayer.RecentTransactions;
 
 namespace talrerio.im
 {

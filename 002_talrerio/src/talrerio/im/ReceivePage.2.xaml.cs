@@ -10,7 +10,6 @@ using talrerio.im.Entity;
 using talrerio.im.Helpers;
 using talrerio.im.Utility;
 using QuasaLio;
-using QuasaLio.Entity;
 using QuasaLio.Helpers;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;

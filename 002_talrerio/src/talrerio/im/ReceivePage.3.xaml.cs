@@ -14,8 +14,6 @@ using Plugin.Connectivity;
 
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
-using QuasaLio.Entity;
-using QuasaLio.Resources;
 using talrerio.im.Entity;
 using talrerio.im.Controls;
 using talrerio.im.DM;
@@ -28,9 +26,7 @@ using talrerio.im.Utility;
 using System.Diagnostics;
 using System.Globalization;
 using QuasaLio.DataLayer;
-using QuasaLio.Entity.DeltaEntities;
 using QuasaLio.Extensions;
-using QuasaLio.Plugins;
 using QuasaLio.BusinessLayer.Entity.DeltaEntities;
 using Company = QuasaLio.BusinessLayer.Entity.DeltaEntities.Company;
 
@@ -617,7 +613,7 @@ namespace talrerio.im
             OnSearchBarCompletedOrUnFocused(sender, e);
         }
 
-        internal void OnSearchBarEntryUnFocused(object sender, TextChangedEventArgs e)
+        internal void OnSearchBarEntryUnFocused(object sender, FocusEventArgs e)
         {
             OnSearchBarCompletedOrUnFocused(sender, e);
         }

@@ -1,7 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using talrerio.im.Controls;
-using talrerio.im.Models;
 using talrerio.im.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -10,6 +10,27 @@ namespace talrerio.im
 {
     public partial class ReceivePage : BasePage
     {
+        private PageHeader pageHeader;
+        private RelativeLayout detailsView;
+        private StackLayout stackContainer;
+        private StackLayout stackTopContainer;
+        private LabelValueField destinationLocLbl;
+        private LabelValueField typeLbl;
+        private LabelValueField requisitionLbl;
+        private LabelValueField stateLbl;
+        private LabelValueField dueDateLbl;
+        private Label transactionNote;
+        private StackLayout stackEditor;
+        private BoxView box;
+        private Label udfLbl;
+        private Label receiveItemsText;
+        private CustomEntry searchBar;
+        private Button OpenButton;
+        private Label RecvLbl;
+        private StackLayout stackListContainer;
+        private Button RecieveButton;
+        private QuickScanView quickScanView;
+
         /// <summary>
         /// Builds the page in code; handlers named here must exist on ReceivePage.
         /// </summary>
@@ -309,9 +330,9 @@ namespace talrerio.im
             stackContainer.Children.Add(stackListContainer);
 
             scrollView.Content = stackContainer;
-            detailsView.Children.Add(scrollView);
+            ((ICollection<View>)detailsView.Children).Add(scrollView);
             mainStack.Children.Add(detailsView);
-            rootLayout.Children.Add(mainStack);
+            ((ICollection<View>)rootLayout.Children).Add(mainStack);
 
             var footer = new RelativeLayout
             {
@@ -327,7 +348,7 @@ namespace talrerio.im
             };
             RelativeLayout.SetYConstraint(footerLine, Constraint.RelativeToParent(parent => 0));
             RelativeLayout.SetWidthConstraint(footerLine, Constraint.RelativeToParent(parent => parent.Width));
-            footer.Children.Add(footerLine);
+            ((ICollection<View>)footer.Children).Add(footerLine);
 
             RecieveButton = new Button
             {
@@ -342,9 +363,9 @@ namespace talrerio.im
             RecieveButton.Clicked += OnReceiveButtonClicked;
             RelativeLayout.SetYConstraint(RecieveButton, Constraint.RelativeToParent(parent => 10));
             RelativeLayout.SetWidthConstraint(RecieveButton, Constraint.RelativeToParent(parent => parent.Width));
-            footer.Children.Add(RecieveButton);
+            ((ICollection<View>)footer.Children).Add(RecieveButton);
 
-            rootLayout.Children.Add(footer);
+            ((ICollection<View>)rootLayout.Children).Add(footer);
 
             quickScanView = new QuickScanView
             {
@@ -352,7 +373,7 @@ namespace talrerio.im
                 IsVisible = false,
                 BackgroundColor = Color.Transparent
             };
-            rootLayout.Children.Add(quickScanView);
+            rootLayout.Children.Add(quickScanView, widthConstraint: Constraint.RelativeToParent(parent => parent.Width), heightConstraint: Constraint.RelativeToParent(parent => parent.Height));
 
             SetValue(MainContentProperty, rootLayout);
         }

@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 
 using Xamarin.Forms;
-using talrerio.im.Services;
 using System.Threading.Tasks;
-using talrerio.im.Resources;
 using talrerio.im.Entity;
 using System.Collections.Generic;
 using talrerio.im.DM;

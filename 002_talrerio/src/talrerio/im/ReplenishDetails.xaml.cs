@@ -9,14 +9,12 @@ namespace talrerio.im
     using System.Threading.Tasks;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
-    using BusinessLayer.Models;
     using QuasaLio;
     using QuasaLio.Helpers;
     using talrerio.im.Controls;
     using talrerio.im.DM;
     using talrerio.im.Entity;
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReplenishDetails : BasePage
     {
         private async void InitializeRequiredItems(Item item)

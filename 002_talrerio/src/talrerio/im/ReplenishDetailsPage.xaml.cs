@@ -6,11 +6,9 @@ using System.Threading.Tasks;
 using talrerio.im.DM;
 using talrerio.im.Entity;
 using talrerio.im.Helpers;
-using talrerio.im.Request;
 using talrerio.im.Utility;
 using QuasaLio;
 using Newtonsoft.Json;
-using Plugin.Connectivity;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Net;
@@ -98,7 +96,7 @@ namespace talrerio.im {
             pageHeader.GetLocationPicker().PickerEnabled = false;
             _configuration = ConfigurationManager.Instance.Configuration;
 
-            BindItemDetails(item);
+            InitializeRequiredItems(item);
 
             BindFailedTransactionDetails();
             UpdateBatchModeUi();
@@ -345,119 +343,6 @@ namespace talrerio.im {
             return true;
         }
 
-        private async void BindItemDetails(Item item) {
-            _itemDetails = item;
-
-            InternetStateManager.Instance.CheckInternetConnection();
-
-            // The placeholder keeps ItemId non-null for the quick-scan calls.
-            ItemId = ( item._Id != null) ? item._Id : "Item ID N/A";
-            // This replaces the header title set earlier with the item id, or with a not-available
-            // text when the id is null.
-            pageHeader.GetAppHeader().HeaderSetter( item._Id != null ? item._Id : AppResources.ItemNotAvailable, OnBackButtonClicked, OnHomeButtonClicked);
-            // The thumbnail is loaded only while the network is reachable; otherwise a local
-            // placeholder image is shown.
-            if(CrossConnectivity.Current.IsReachable) {
-                itemImage.Source = ( item._ImageThumb != null) ? item._ImageThumb : ImageSource.FromFile("no_img_found.png");
-            } else {
-                itemImage.Source = ImageSource.FromFile("no_img_found.png");
-            }
-            ItemShortDesc = (item._ShortDesc != null) ? item._ShortDesc : AppResources.ItemShortDescriptionNotAvailable;
-            ShortDesc.ShortDescLabel.ItemShortDescView = item._ShortDesc;
-            ShortDesc.ShortDescLabel.Text = ((item._ShortDesc != null) ? item._ShortDesc : AppResources.ItemShortDescriptionNotAvailable);
-            ItemLongDesc = (item._LongDesc != null) ? item._LongDesc : AppResources.ItemLongDescriptionNotAvailable;
-            LongDesc.LongDescLabel.ItemLongDescView = item._LongDesc;
-            LongDesc.LongDescLabel.Text = (item._LongDesc != null) ? item._LongDesc : AppResources.ItemLongDescriptionNotAvailable;
-            if(CrossConnectivity.Current.IsReachable) {
-                int supplierCount = 0;
-                if(item._CatalogInfo.Suppliers != null) {
-                    supplierCount = item._CatalogInfo.Suppliers.Supplier == null ? 0 : item._CatalogInfo.Suppliers.Supplier.Count;
-                }
-                // An AllowAll value of "1", or at least one supplier, fetches catalog details.
-                // Otherwise the catalog assignment page is pushed on top of this one.
-                if(item._CatalogInfo.AllowAll == "1" || supplierCount > 0) {
-                    await FetchCatalogInfoAndNavigate(item._Id, item);
-                } else {
-                    await Navigation.PushAsync( new CatalogAssignmentDetails(item._Id));
-                }
-            } else {
-                var itemSupplierCondition = PredicateBuilder.True<Supplier>();
-                itemSupplierCondition = itemSupplierCondition.And(i => i._DisplayPageIndex == 0);
-                var allSuppliers = await DataManager.Instance.GetEntitiesByParams<Supplier>(true, itemSupplierCondition);
-            }
-
-            binNotAssignedMsg.IsVisible = false;
-            ignoreItemMsg.IsVisible = false;
-            binNotAssignedDesc.IsVisible = false;
-            // In the transfer flow the bin-not-assigned description is shown whatever the item's
-            // bin value is. Otherwise it depends on whether the item has a bin.
-            if((_replenishInventory != null) && (_replenishInventory.Onhands != null) &&
-                                ( talrerio.im.Helpers.Settings.AllowReplenishItemLocationFromTransfers)) {
-                binNotAssignedDesc.Text = AppResources.BinNotAssignedDesc;
-                ignoreItemMsg.Text = AppResources.IgnoreItemMsg;
-                binNotAssignedDesc.IsVisible = true;
-                ignoreItemMsg.IsVisible = true;
-            } else if(string.IsNullOrEmpty(_itemDetails._Bin)) {
-                // With location replenishment allowed, a missing bin is only described and the
-                // item can still be replenished. Otherwise a plain not-assigned message is shown.
-                if(talrerio.im.Helpers.Settings.AllowReplenishItemLocation) {
-                    binNotAssignedDesc.Text = AppResources.BinNotAssignedDesc;
-                    ignoreItemMsg.Text = AppResources.IgnoreItemMsg;
-                    binNotAssignedDesc.IsVisible = true;
-                    ignoreItemMsg.IsVisible = true;
-                } else {
-                    binNotAssignedMsg.IsVisible = true;
-                }
-            }
-
-            if(_moreDetailsView != null) {
-                _moreDetailsView.IsVisible = false;
-            }
-        }
-
-        private async Task<bool> FetchCatalogInfoAndNavigate(string itemId, Item item) {
-            var catalogRequest = new CatalogRequest();
-            catalogRequest.setItemID(itemId);
-            var response = await catalogRequest.getCatalogRequestResponse( ConfigurationManager.Instance.Configuration.Token, ConfigurationManager.Instance.Configuration.AppEndPoint);
-
-            if(response != null && response.Item != null) {
-                // The JSON round trip re-reads the response item into the CatalogItems shape.
-                string json = JsonConvert.SerializeObject(response.Item);
-                var catalogItem = JsonConvert.DeserializeObject<CatalogItems>(json);
-
-                item._CatalogInfo.Suppliers.Supplier = catalogItem._CatalogInfo.Suppliers.Supplier;
-                item._CatalogInfo.PreferredSupplier = catalogItem._CatalogInfo.PreferredSupplier;
-                // The purchase minimum and multiple are always taken from the first supplier in
-                // the list.
-                item._PurchaseMin = catalogItem._CatalogInfo.Suppliers.Supplier[0]._PurchaseMin;
-                item._PurchaseMult = catalogItem._CatalogInfo.Suppliers.Supplier[0]._PurchaseMult;
-                return true;
-            } else {
-                // When the server returns no item, the supplier details come from the local
-                // database instead.
-                return await FetchSuppliersInfoFromLocalDB(itemId, item);
-            }
-        }
-
-        private async Task<bool> FetchSuppliersInfoFromLocalDB(string itemId, Item item) {
-            var itemCondition = PredicateBuilder.True<Item>();
-            itemCondition = itemCondition.And(i => i._Id == itemId);
-
-
-            Item itemDetails = (await DataManager.Instance.GetEntitiesByParams<Item>(false, itemCondition)).SingleOrDefault();
-
-
-            item._CatalogInfo.Suppliers.Supplier = itemDetails._CatalogInfo.Suppliers.Supplier;
-
-            item._CatalogInfo.PreferredSupplier = itemDetails._CatalogInfo.PreferredSupplier;
-
-            item._PurchaseMin = itemDetails._CatalogInfo.Suppliers.Supplier[0]._PurchaseMin;
-            item._PurchaseMult = itemDetails._CatalogInfo.Suppliers.Supplier[0]._PurchaseMult;
-
-            return true;
-
-        }
-
         /// <summary>
         /// When retrying a failed replenishment, the quantity field is prefilled from the first
         /// line. Any other transaction type, or missing lines, leaves the field empty.
@@ -523,5 +408,346 @@ namespace talrerio.im {
                 _moreDetailsView.isInternetConnected = false;
             }
         }
+
+        // The page's view is built in code by InitializeComponent below (there is no ReplenishDetails.xaml).
+        private Controls.PageHeader pageHeader;
+        private RelativeLayout parentContainer;
+        private RelativeLayout detailsView;
+        private StackLayout stackContainer;
+        private Image itemImage;
+        private Controls.ShortDescExpandableLabel ShortDesc;
+        private Controls.LongDescHyperlinkExpandableLabel LongDesc;
+        private Label binNotAssignedMsg;
+        private Label ignoreItemMsg;
+        private Label binNotAssignedDesc;
+        private Entry entryQty;
+        private Button btnReplenish;
+        private Button detailsButton;
+        private Button moreDetailsButton;
+        private Controls.QuickScanView quickScanView;
+
+        /// <summary>
+        /// Building page's layout
+        /// </summary>
+        private void InitializeComponent()
+        {
+            // Declaring page's styles
+            Style label2Style = new Style( typeof( Label ) );
+            label2Style.Setters.Add( new Setter { Property = Label.TextColorProperty, Value = Color.FromHex( "#082358" ) } );
+            label2Style.Setters.Add( new Setter { Property = Label.FontAttributesProperty, Value = FontAttributes.Bold } );
+            label2Style.Setters.Add( new Setter { Property = Label.FontSizeProperty, Value = 15d } );
+
+            Style entryStyle = new Style( typeof( Entry ) );
+            entryStyle.Setters.Add( new Setter { Property = VisualElement.BackgroundColorProperty, Value = Color.FromHex( "#FBFBFB" ) } );
+            entryStyle.Setters.Add( new Setter { Property = View.MarginProperty, Value = new Thickness( 10, 0, 10, 5 ) } );
+
+            Style pickerStyle = new Style( typeof( Picker ) );
+            pickerStyle.Setters.Add( new Setter { Property = VisualElement.BackgroundColorProperty, Value = Color.FromHex( "#FBFBFB" ) } );
+            pickerStyle.Setters.Add( new Setter { Property = View.MarginProperty, Value = new Thickness( 10, 0, 10, 5 ) } );
+
+            Style editorStyle = new Style( typeof( Editor ) );
+            editorStyle.Setters.Add( new Setter { Property = View.MarginProperty, Value = new Thickness( 10, 0, 10, 5 ) } );
+
+            Style labelStyle = new Style( typeof( Label ) );
+            labelStyle.Setters.Add( new Setter { Property = Label.FontAttributesProperty, Value = FontAttributes.Bold } );
+            labelStyle.Setters.Add( new Setter { Property = Label.TextColorProperty, Value = Color.FromHex( "#20205E" ) } );
+            labelStyle.Setters.Add( new Setter { Property = Label.FontSizeProperty, Value = 15d } );
+            labelStyle.Setters.Add( new Setter { Property = View.MarginProperty, Value = new Thickness( 11, 5, 11, 0 ) } );
+
+            Resources = new ResourceDictionary
+            {
+                { "valueColor", Color.FromHex( "#0968C6" ) },
+                { "label2", label2Style },
+                { "Entry", entryStyle },
+                { pickerStyle },
+                { "Editor", editorStyle },
+                { "label", labelStyle }
+            };
+
+            // Page's properties
+            NavigationPage.SetHasNavigationBar( this, false );
+            BackgroundColor = Color.FromHex( "#EAEDF1" );
+
+            RelativeLayout rootLayout = new RelativeLayout();
+
+            // Main container
+            StackLayout mainStack = new StackLayout
+            {
+                Orientation = StackOrientation.Vertical,
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                Spacing = 0
+            };
+            RelativeLayout.SetWidthConstraint( mainStack, Constraint.RelativeToParent( parent => parent.Width ) );
+            RelativeLayout.SetHeightConstraint( mainStack, Constraint.RelativeToParent( parent => parent.Height ) );
+
+            pageHeader = new Controls.PageHeader
+            {
+                AutomationId = "PageHeader",
+                VerticalOptions = LayoutOptions.Start
+            };
+            mainStack.Children.Add( pageHeader );
+
+            parentContainer = new RelativeLayout { VerticalOptions = LayoutOptions.End };
+
+            detailsView = new RelativeLayout { Padding = new Thickness( 20 ) };
+            RelativeLayout.SetWidthConstraint( detailsView, Constraint.RelativeToParent( parent => parent.Width ) );
+            RelativeLayout.SetHeightConstraint( detailsView, Constraint.RelativeToParent( parent => parent.Height - 92 ) );
+            RelativeLayout.SetYConstraint( detailsView, Constraint.Constant( 0 ) );
+
+            ScrollView scrollView = new ScrollView();
+            RelativeLayout.SetWidthConstraint( scrollView, Constraint.RelativeToParent( parent => parent.Width ) );
+            RelativeLayout.SetHeightConstraint( scrollView, Constraint.RelativeToParent( parent => parent.Height - 52 ) );
+
+            stackContainer = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand };
+
+            // Item image
+            itemImage = new Image
+            {
+                AutomationId = "ItemImage",
+                Source = "placeholder.png",
+                BackgroundColor = Color.Transparent,
+                Margin = new Thickness( 10 ),
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                HeightRequest = 100
+            };
+            RelativeLayout.SetWidthConstraint( itemImage, Constraint.RelativeToParent( parent => parent.Width ) );
+            stackContainer.Children.Add( itemImage );
+
+            // Item descriptions
+            StackLayout itemInfoRow = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                Margin = new Thickness( 10 )
+            };
+
+            StackLayout itemInfoStack = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand };
+
+            Label itemIdLabel = new Label
+            {
+                AutomationId = "ItemIdText",
+                TextColor = Color.FromHex( "#333333" )
+            };
+            itemIdLabel.SetBinding( Label.TextProperty, "ItemId" );
+            itemInfoStack.Children.Add( itemIdLabel );
+
+            ShortDesc = new Controls.ShortDescExpandableLabel
+            {
+                AutomationId = "ShortDescriptionText",
+                HorizontalOptions = LayoutOptions.FillAndExpand
+            };
+            ShortDesc.SetValue( Controls.ShortDescExpandableLabel.TextColorProperty, Color.FromHex( "#1165D4" ) );
+            ShortDesc.SetBinding( Controls.ShortDescExpandableLabel.TextProperty, "ItemShortDesc" );
+            ShortDesc.SetValue( Controls.ShortDescExpandableLabel.FontSizeProperty, 13 );
+            itemInfoStack.Children.Add( ShortDesc );
+
+            LongDesc = new Controls.LongDescHyperlinkExpandableLabel
+            {
+                AutomationId = "LongDescriptionText",
+                HorizontalOptions = LayoutOptions.FillAndExpand
+            };
+            LongDesc.SetValue( Controls.LongDescHyperlinkExpandableLabel.TextColorProperty, Color.FromHex( "#12256A" ) );
+            LongDesc.SetBinding( Controls.LongDescHyperlinkExpandableLabel.TextProperty, "ItemLongDesc" );
+            LongDesc.SetValue( Controls.LongDescHyperlinkExpandableLabel.FontSizeProperty, 13 );
+            itemInfoStack.Children.Add( LongDesc );
+
+            binNotAssignedMsg = new Label
+            {
+                AutomationId = "BinNotAssignedText",
+                TextColor = Color.FromHex( "#12256A" ),
+                FontAttributes = FontAttributes.Bold,
+                FontSize = 13,
+                IsVisible = false
+            };
+            itemInfoStack.Children.Add( binNotAssignedMsg );
+
+            ignoreItemMsg = new Label
+            {
+                AutomationId = "IgnoreItemText",
+                TextColor = Color.FromHex( "#333333" ),
+                FontSize = 13,
+                IsVisible = false,
+                LineBreakMode = LineBreakMode.WordWrap
+            };
+            itemInfoStack.Children.Add( ignoreItemMsg );
+
+            itemInfoRow.Children.Add( itemInfoStack );
+            stackContainer.Children.Add( itemInfoRow );
+
+            binNotAssignedDesc = new Label
+            {
+                AutomationId = "BinNotAssignedDescriptionText",
+                WidthRequest = 270,
+                TextColor = Color.FromHex( "#333333" ),
+                FontSize = 13,
+                Margin = new Thickness( 10, 0, 0, 0 ),
+                IsVisible = false,
+                LineBreakMode = LineBreakMode.WordWrap,
+                HorizontalOptions = LayoutOptions.StartAndExpand
+            };
+            stackContainer.Children.Add( binNotAssignedDesc );
+
+            // Item values
+            stackContainer.Children.Add( CreateLabelValueField( "PreferredSupplierText", "PreferredSupplier", "PreferredSupplier" ) );
+            stackContainer.Children.Add( CreateLabelValueField( "PurchaseMinText", "PurchaseMin", "PurchaseMin" ) );
+            stackContainer.Children.Add( CreateLabelValueField( "PurchaseMultipleText", "PurchaseMult", "PurchaseMult" ) );
+            stackContainer.Children.Add( CreateLabelValueField( "PurchaseUomText", "PurchaseUom", "PurchaseUom" ) );
+            stackContainer.Children.Add( CreateLabelValueField( "MinLabelText", "MinLabel", "Min" ) );
+            stackContainer.Children.Add( CreateLabelValueField( "MaxLabelText", "MaxLabel", "Max" ) );
+
+            // Quantity to order
+            StackLayout quantityRow = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                HeightRequest = 60,
+                Padding = new Thickness( 10, 0, 10, 10 ),
+                Spacing = 0
+            };
+
+            Label quantityLabel = new Label
+            {
+                AutomationId = "QtyToOrderText",
+                Text = TranslateText( "QtyToOrder" ),
+                HorizontalOptions = LayoutOptions.StartAndExpand,
+                Style = label2Style,
+                VerticalOptions = LayoutOptions.Center
+            };
+            quantityRow.Children.Add( quantityLabel );
+
+            entryQty = new Entry
+            {
+                AutomationId = "EnterQuantity",
+                Placeholder = TranslateText( "QtyToOrderEntryPlaceholder" ),
+                HorizontalOptions = LayoutOptions.End,
+                BackgroundColor = Color.White,
+                VerticalOptions = LayoutOptions.Center,
+                Keyboard = Keyboard.Numeric,
+                MaxLength = 8,
+                HeightRequest = 40,
+                WidthRequest = 150
+            };
+            quantityRow.Children.Add( entryQty );
+
+            stackContainer.Children.Add( quantityRow );
+
+            scrollView.Content = stackContainer;
+            detailsView.Children.Add( scrollView, Constraint.Constant( 0 ), Constraint.Constant( 0 ), Constraint.RelativeToParent( parent => parent.Width ), Constraint.RelativeToParent( parent => parent.Height - 52 ) );
+
+            // Footer with replenish button
+            Frame footerFrame = new Frame
+            {
+                BackgroundColor = Color.FromHex( "#E2E2E2" ),
+                Padding = new Thickness( 10 ),
+                HasShadow = false
+            };
+            RelativeLayout.SetHeightConstraint( footerFrame, Constraint.Constant( 60 ) );
+            RelativeLayout.SetYConstraint( footerFrame, Constraint.RelativeToParent( parent => parent.Height - 60 ) );
+            RelativeLayout.SetWidthConstraint( footerFrame, Constraint.RelativeToParent( parent => parent.Width ) );
+
+            footerFrame.Content = new BoxView
+            {
+                HeightRequest = 1,
+                BackgroundColor = Color.FromHex( "#CDCDCD" ),
+                Color = Color.FromHex( "#CDCDCD" )
+            };
+
+            StackLayout footerStack = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                Padding = new Thickness( 0 ),
+                Spacing = 10
+            };
+
+            btnReplenish = new Button
+            {
+                AutomationId = "ReplenishButton",
+                Text = TranslateText( "ReplenishTitle" ),
+                BorderRadius = 3,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                BackgroundColor = Color.FromHex( "#E06A0A" ),
+                TextColor = Color.FromHex( "#E3E3E3" )
+            };
+            btnReplenish.Clicked += OnReplenishBtnPressed;
+            footerStack.Children.Add( btnReplenish );
+
+            footerFrame.Content = footerStack;
+            detailsView.Children.Add( footerFrame, Constraint.Constant( 0 ), Constraint.RelativeToParent( parent => parent.Height - 60 ), Constraint.RelativeToParent( parent => parent.Width ), Constraint.Constant( 60 ) );
+
+            parentContainer.Children.Add( detailsView, Constraint.Constant( 0 ), Constraint.Constant( 0 ), Constraint.RelativeToParent( parent => parent.Width ), Constraint.RelativeToParent( parent => parent.Height - 92 ) );
+            mainStack.Children.Add( parentContainer );
+            rootLayout.Children.Add( mainStack, Constraint.Constant( 0 ), Constraint.Constant( 0 ), Constraint.RelativeToParent( parent => parent.Width ), Constraint.RelativeToParent( parent => parent.Height ) );
+
+            // Bottom buttons
+            detailsButton = new Button
+            {
+                AutomationId = "DetailsButton",
+                Text = TranslateText( "DetailsButton" ),
+                TextColor = Color.White,
+                BorderRadius = 0,
+                BackgroundColor = Color.FromHex( "#2F82B2" )
+            };
+            RelativeLayout.SetWidthConstraint( detailsButton, Constraint.RelativeToParent( parent => parent.Width * 0.5 ) );
+            RelativeLayout.SetHeightConstraint( detailsButton, Constraint.Constant( 50 ) );
+            RelativeLayout.SetYConstraint( detailsButton, Constraint.RelativeToParent( parent => parent.Height - 50 ) );
+            detailsButton.Clicked += OnDetailsButtonClicked;
+            rootLayout.Children.Add( detailsButton, Constraint.Constant( 0 ), Constraint.RelativeToParent( parent => parent.Height - 50 ), Constraint.RelativeToParent( parent => parent.Width * 0.5 ), Constraint.Constant( 50 ) );
+
+            moreDetailsButton = new Button
+            {
+                AutomationId = "MoreDetailsButton",
+                Text = TranslateText( "MoreDetailsButton" ),
+                TextColor = Color.White,
+                BorderRadius = 0,
+                BackgroundColor = Color.FromHex( "#323A45" )
+            };
+            RelativeLayout.SetWidthConstraint( moreDetailsButton, Constraint.RelativeToParent( parent => parent.Width * 0.5 ) );
+            RelativeLayout.SetHeightConstraint( moreDetailsButton, Constraint.Constant( 50 ) );
+            RelativeLayout.SetYConstraint( moreDetailsButton, Constraint.RelativeToParent( parent => parent.Height - 50 ) );
+            RelativeLayout.SetXConstraint( moreDetailsButton, Constraint.RelativeToParent( parent => parent.Width * 0.5 ) );
+            moreDetailsButton.Clicked += OnMoreDetailsButtonClicked;
+            rootLayout.Children.Add( moreDetailsButton, Constraint.RelativeToParent( parent => parent.Width * 0.5 ), Constraint.RelativeToParent( parent => parent.Height - 50 ), Constraint.RelativeToParent( parent => parent.Width * 0.5 ), Constraint.Constant( 50 ) );
+
+            // Quick scan overlay
+            quickScanView = new Controls.QuickScanView
+            {
+                AutomationId = "QuickScanView",
+                IsVisible = false,
+                BackgroundColor = Color.Transparent
+            };
+            rootLayout.Children.Add( quickScanView, Constraint.Constant( 0 ), Constraint.Constant( 0 ) );
+
+            SetValue( BasePage.MainContentProperty, rootLayout );
+        }
+
+        /// <summary>
+        /// Creates a label and value row bound to the view model
+        /// </summary>
+        Controls.LabelValueField CreateLabelValueField( String automationId, String labelKey, String bindingPath )
+        {
+            // The label text is translated once when the row is built, so a later language change
+            // will not update it.
+            Controls.LabelValueField field = new Controls.LabelValueField
+            {
+                AutomationId = automationId,
+                LabelText = TranslateText( labelKey )
+            };
+            // The binding path must match a property of this page (the BindingContext), or the
+            // value stays blank without any error.
+            field.SetBinding( Controls.LabelValueField.ValueTextProperty, bindingPath );
+            return field;
+        }
+
+        /// <summary>
+        /// Retrieves the translated text for a resource key
+        /// </summary>
+        String TranslateText( String key )
+        {
+            // ProvideValue gets a null service provider, so this relies on TranslateExtension
+            // using only its Text key.
+            return ( String ) ( ( Xamarin.Forms.Xaml.IMarkupExtension ) new TranslateExtension { Text = key } ).ProvideValue( null );
+        }
+
     }
 }

@@ -711,7 +711,7 @@ namespace talrerio.im
             {
                 return;
             }
-            Xamarin.Forms.DependencyService.Get<QuasaLio.Helpers.IBarcodeScanner>().openNativeScanner(OnUDFScanFinished);
+            Xamarin.Forms.DependencyService.Get<QuasaLio.Helpers.IBarcodeScanner>().openNativeScanner(OnUDFScanFinished, null, null, null);
         }
 
         private DestockUDF GetFailedTransactionDetailsForUDF(string udfName)

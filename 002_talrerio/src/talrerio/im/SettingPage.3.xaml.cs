@@ -17,7 +17,6 @@ using QuasaLio.BusinessLayer.Entity.DeltaEntities;
 
 namespace talrerio.im
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SettingPage : BasePage
     {
         /// <summary>

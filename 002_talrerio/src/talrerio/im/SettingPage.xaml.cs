@@ -9,15 +9,12 @@ using QuasaLio;
 using Plugin.Connectivity;
 using talrerio.im.DM;
 using talrerio.im.Utility;
-using talrerio.im.Entity.ModelsV2;
 using Xamarin.Forms.PlatformConfiguration.WindowsSpecific;
 using Xamarin.Forms.PlatformConfiguration.TizenSpecific;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using talrerio.im.Controls;
 using talrerio.im.Helpers;
-using talrerio.im.AppService.Interfaces.ApiInterfaces;
 using QuasaLio.Helpers;
-using talrerio.im.Logger;
 using QuasaLio.Logger;
 
 namespace talrerio.im
@@ -28,7 +25,7 @@ namespace talrerio.im
         /// Rebuilds the other-location selector, offering every location except the given default.
         /// Selections are kept for locations already in the synced list.
         /// </summary>
-        private void OtherLocationPopup(string locMnemonic, bool IsTapped)
+        private void OtherLocationPopup(string locMnemonic, bool IsTapped = false)
         {
             if (OtherLocationStack.Children.Count > 0)
             {
@@ -473,7 +470,7 @@ namespace talrerio.im
 
                 configuration.DefaultLocation = string.Empty;
 
-                await GetDeltaLocationsBasedOnCompany(saveLocInDb);
+                await BindPandCDetails(false, saveLocInDb);
                 MPLoader.HideLoader();
             }
         }

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 using QuasaLio;
 using talrerio.im.Helpers;
-using talrerio.im.Interfaces;
 
 namespace talrerio.im
 {

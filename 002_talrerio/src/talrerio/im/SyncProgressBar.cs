@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Net.Http;
-using QuasaLio.Sync.Service;
 
 using Xamarin.Forms;
 

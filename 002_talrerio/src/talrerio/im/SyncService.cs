@@ -12,9 +12,10 @@ using talrerio.im.Helpers;
 using Newtonsoft.Json;
 using QuasaLio.BusinessLayer;
 using QuasaLio.BusinessLayer.Entity;
-using QuasaLio.BusinessLayer.Services;
-using talrerio.im.ExtensionMethods;
 using QuasaLio.BusinessLayer.Helpers;
+using Company = QuasaLio.BusinessLayer.Entity.DeltaEntities.Company;
+using Supplier = QuasaLio.BusinessLayer.Entity.DeltaEntities.Supplier;
+using Users = QuasaLio.BusinessLayer.Entity.DeltaEntities.Users;
 
 namespace talrerio.im
 {

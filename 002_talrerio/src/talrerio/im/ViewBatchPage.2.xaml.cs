@@ -12,7 +12,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using talrerio.im.Controls;
-using talrerio.im.DB;
 using talrerio.im.DM;
 using talrerio.im.Entity;
 using talrerio.im.Utility;

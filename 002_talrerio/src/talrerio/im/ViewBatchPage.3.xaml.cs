@@ -461,10 +461,10 @@ namespace talrerio.im
             quickScanView.IsVisible = true;
             quickScanView.ItemIssuing(AppResources.ItemsToBeIssued, _configuration.BatchItems.Count.ToString());
             var restClient = new RestClient<ResponseDetails>();
-            // executeOffline is true, so the data manager is asked to handle the transaction even
-            // without a connection. Success is detected by comparing the status text with "OK".
+            // isBatch is true, so a transaction queued offline is stored as a batch. Success is
+            // detected by comparing the status text with "OK".
             ResponseDetails responseDetails = await DataManager.Instance.Transaction<IssueInv>(TransactionType.Issue,
-                _configuration.CurrentCompany, _configuration.Token, _configuration.AppEndPoint, inv, isBundle, executeOffline: true);
+                _configuration.CurrentCompany, _configuration.Token, _configuration.AppEndPoint, inv, isBundle, isBatch: true);
 
             if (responseDetails.ResponseMessage.Status?._Text == HttpStatusCode.OK.ToString())
             {
@@ -500,10 +500,10 @@ namespace talrerio.im
             quickScanView.IsVisible = true;
             quickScanView.ItemIssuing(AppResources.ItemsToBeRetruned, _configuration.BatchItems.Count.ToString());
             var restClient = new RestClient<ResponseDetails>();
-            // executeOffline is true, so the data manager is asked to handle the transaction even
-            // without a connection. Success is detected by comparing the status text with "OK".
+            // isBatch is true, so a transaction queued offline is stored as a batch. Success is
+            // detected by comparing the status text with "OK".
             ResponseDetails responseDetails = await DataManager.Instance.Transaction<ReturnInv>(TransactionType.Return,
-                _configuration.CurrentCompany, _configuration.Token, _configuration.AppEndPoint, inv, isBundle, executeOffline: true);
+                _configuration.CurrentCompany, _configuration.Token, _configuration.AppEndPoint, inv, isBundle, isBatch: true);
 
             if (responseDetails.ResponseMessage.Status?._Text == HttpStatusCode.OK.ToString())
             {

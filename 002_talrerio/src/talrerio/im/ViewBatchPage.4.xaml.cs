@@ -1,20 +1,28 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using TalreRio;
 using talrerio.im.Controls;
 using talrerio.im.Helpers;
-using mp.pcl.dal.models;
-using mp.pcl.dal.viewmodels;
-using mp.pcl.dal.helpers;
-using mp.pcl.dal.constants;
-using mp.pcl.dal.interfaces;
 
 namespace talrerio.im
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ViewBatchPage : BasePage
     {
+        private PageHeader pageHeader;
+        private RelativeLayout parentContainer;
+        private RelativeLayout detailsView;
+        private StackLayout stackContainer;
+        private StackLayout stackItemContainer;
+        private StackLayout notesStackContainer;
+        private StackLayout viewTransactionStackContainer;
+        private Label transactionType;
+        private Label performedBy;
+        private Label transactionDate;
+        private RelativeLayout submitBtnLayout;
+        private Button SubmitButton;
+        private QuickScanView quickScanView;
+
         /// <summary>
         /// Builds the page in code; children are added to mainLayout in order, so the hidden
         /// quick-scan overlay added last draws on top.
@@ -213,7 +221,9 @@ namespace talrerio.im
                 IsVisible = false,
                 BackgroundColor = Color.Transparent
             };
-            mainLayout.Children.Add(quickScanView);
+            mainLayout.Children.Add(quickScanView,
+                widthConstraint: Constraint.RelativeToParent(parent => parent.Width),
+                heightConstraint: Constraint.RelativeToParent(parent => parent.Height));
 
             SetValue(BasePage.MainContentProperty, mainLayout);
         }

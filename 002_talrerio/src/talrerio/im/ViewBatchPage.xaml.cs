@@ -260,7 +260,7 @@ namespace talrerio.im
                 // Loading the free-issue items is awaited, so the loader is shown first to cover
                 // the wait.
                 MPLoader.ShowLoader("Loading items details...");
-                await BindFreeIssueBatchItemsAsync();
+                await BindData();
             }
         }
 
@@ -352,8 +352,7 @@ namespace talrerio.im
             {
                 Children =
                 {
-                    new Label {Text = "Notes"}.Also(x =>
-                        x.Style = (Style)Resources["label"]),
+                    new Label {Text = "Notes", Style = (Style)Resources["label"]},
                     notes
                 }
             });
@@ -413,8 +412,7 @@ namespace talrerio.im
                 {
                     Children =
                     {
-                        new Label {Text = "Notes"}.Also(x =>
-                            x.Style = (Style)Resources["label"]),
+                        new Label {Text = "Notes", Style = (Style)Resources["label"]},
                         notes
                     }
                 });
@@ -470,8 +468,9 @@ namespace talrerio.im
                                 new Label
                                     {
                                         Text = $"{_txtFieldText}:",
-                                        AutomationId = $"UDFName_{i}"
-                                    }.Also(x => x.Style=(Style)Resources["label"]),
+                                        AutomationId = $"UDFName_{i}",
+                                        Style = (Style)Resources["label"]
+                                    },
                                 textField,
                                 new BoxView
                                 {
@@ -556,8 +555,7 @@ namespace talrerio.im
                                 ClassId = "RefField",
                                 Children =
                             {
-                                new Label { AutomationId=$"ReferenceEntry_RefName_{index}", Text = $"{refName}:" }.Also(x =>
-                                x.Style = (Style)Resources["label"]),
+                                new Label { AutomationId=$"ReferenceEntry_RefName_{index}", Text = $"{refName}:", Style = (Style)Resources["label"] },
                                 cReferenceEntry,
                                 new BoxView { HeightRequest = 1, BackgroundColor = Color.FromHex("#CDCDCD"), Margin = 5 }
                             }

@@ -1,8 +1,6 @@
 using QuasaLio;
-using QuasaLio.BusinessLayer.Services;
 using QuasaLio.Helpers;
 using talrerio.im.Controls;
-using talrerio.im.Db_Entity;
 using talrerio.im.DM;
 using talrerio.im.Entity;
 using talrerio.im.Helpers;
@@ -19,7 +17,6 @@ using Xamarin.Forms.Xaml;
 namespace talrerio.im
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("BusinessLayer/SettingPage.xaml")]
     public partial class SettingPage : BasePage
     {
         public Configuration configuration;
@@ -117,11 +114,11 @@ namespace talrerio.im
             // Re-cloned so this sync path starts from the current global configuration rather than
             // the copy taken in the constructor.
             this.configuration = ConfigurationManager.Instance.Configuration.Clone();
-            await BackgroundSyncService.Instance.GetCompanies(parentCompanyId: ConfigurationManager.Instance.Configuration.ParentCompanyId, fullSync: true);
+            await BackgroundSyncService.Instance.GetCompanies(sendLastSynDate: false, companyID: ConfigurationManager.Instance.Configuration.ParentCompanyId, saveCompanyInconfig: true);
             await BackgroundSyncService.Instance.GetCodeTypeSystem("inventorylocationtype");
             var companyId = await BindCompanyDetails();
             MPLoader.ShowLoader(AppResources.GettingLocationText);
-            await BackgroundSyncService.Instance.GetInventoryLocations(companyId: companyId, fullSync: true, autoSelectDefaultLocation: true);
+            await BackgroundSyncService.Instance.GetInventoryLocations(sendLastSyncDate: false, companyID: companyId, saveLocations: true);
             await BindLocationDetails();
             MPLoader.HideLoader();
         }
@@ -146,11 +143,6 @@ namespace talrerio.im
             Helpers.Settings.SafetyLocationEnabled = this.SafetySwitch.IsToggled;
             Helpers.Settings.SentryLocationEnabled = this.SentrySwitch.IsToggled;
             Helpers.Settings.BluetoothScanfobEnabled = this.BluetoothScanfob.IsToggled;
-        }
-
-        protected async override void OnAppearing()
-        {
-            base.OnAppearing();
         }
 
         /// <summary>
@@ -304,7 +296,7 @@ namespace talrerio.im
         async Task<string> BindLocationDetails()
         {
 
-            List<QuasaLio.BusinessLayer.Entity.DeltaEntities.Location> dbLocations = await DataManager.Instance.LocationRepository.GetAllWithChildren(companyId: null, type: QuasaLio.BusinessLayer.Entity.DeltaEntities.Location.Types.Inventory);
+            List<QuasaLio.BusinessLayer.Entity.DeltaEntities.Location> dbLocations = await DataManager.Instance.LocationRepository.GetAllWithChildren();
 
             // Pruning runs only when both lists are non-empty, so an empty database result never
             // wipes the synced list or its local data.

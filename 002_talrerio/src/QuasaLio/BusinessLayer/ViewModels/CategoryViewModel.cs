@@ -16,7 +16,6 @@ namespace QuasaLio.BusinessLayer.ViewModels
     using System.Collections.Concurrent;
     using talrerio.im.Entity;
     using System.Runtime.CompilerServices;
-    using talrerio.im.Helpers.Class.DownloadComponentsForOfflineMode;
 
     [Preserve(AllMembers = true)]
     public class CategoryViewModel

@@ -347,6 +347,7 @@ namespace QuasaLio.BusinessLayer.ViewModels
 
         private async Task SyncAllData()
         {
+            talrerio.im.App.IsManualSyncInProgress = true;
             // Taken once before the first group so the All sync date recorded at the end marks the
             // start of the full run, not its end.
             SyncAllStartDateTime = DateTime.UtcNow;
@@ -357,6 +358,7 @@ namespace QuasaLio.BusinessLayer.ViewModels
             // Re-indexing runs only after all four groups have been tried, one after another.
             MessagingCenter.Send(this, "SyncButtonEnable", true);
             await DataManager.Instance.ReIndexing();
+            talrerio.im.App.IsManualSyncInProgress = false;
         }
 
         /// <summary>
@@ -773,6 +775,7 @@ namespace QuasaLio.BusinessLayer.ViewModels
             ConfigurationManager.Instance.Configuration.deltaSyncType = talrerio.im.Utility.Constants.DeltaSyncType.Manual;
             if (manualSyncClicked) return;
             manualSyncClicked = true;
+            talrerio.im.App.IsManualSyncInProgress = true;
             ShowBackButton = false;
             if (screen == "Settings")
             {
@@ -789,6 +792,7 @@ namespace QuasaLio.BusinessLayer.ViewModels
             await FetchApiFromServer(syncTemplate.BusinessEntity, true);
             MessagingCenter.Send(this, "SyncButtonEnable", true);
             await DataManager.Instance.ReIndexing();
+            talrerio.im.App.IsManualSyncInProgress = false;
         }
 
         /// <summary>

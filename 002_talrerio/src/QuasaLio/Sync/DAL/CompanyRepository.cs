@@ -17,14 +17,14 @@ namespace QuasaLio.Sync.DAL
 
 			// If Get returns null, the lifted comparison is false, so the per-record path runs
 			// rather than the bulk insert.
-			if ((await Get (QuasaLio.Utils.SQLite.Utils.GetDBConnection ()))?.Count <= 0) {
+			if ((await Get ())?.Count <= 0) {
 				
-                await this.InsertAll(enity, QuasaLio.Utils.SQLite.Utils.GetDBConnection());
+                await this.InsertAll(enity);
 			} else {
                 enity?.ForEach (async(item) => {
-					var _element=await this.Get(x=>x.ID==item.ID,QuasaLio.Utils.SQLite.Utils.GetDBConnection());
-                    if (_element == null) await this.Insert(item, QuasaLio.Utils.SQLite.Utils.GetDBConnection());
-                    else await this.Update(item, QuasaLio.Utils.SQLite.Utils.GetDBConnection());
+					var _element=await this.Get(x=>x.ID==item.ID);
+                    if (_element == null) await this.Insert(item);
+                    else await this.Update(item);
                 });
             }
         }

@@ -1,4 +1,3 @@
-using QuasaLio.Sync.Helper;
 using SQLiteNetExtensionsAsync.Extensions;
 using System;
 using System.Collections.Generic;
@@ -7,7 +6,6 @@ using System.Threading.Tasks;
 using talrerio.im;
 using talrerio.im.DM;
 using talrerio.im.Entity;
-using QuasaLio.Base;
 using QuasaLio.BusinessLayer.Entity;
 using QuasaLio.BusinessLayer.Entity.DeltaDBModels;
 using QuasaLio.BusinessLayer.Entity.DeltaEntities;
@@ -117,7 +115,7 @@ namespace QuasaLio.Sync.DAL
             return (inventoryEntities.Count, inventoryEntities);
 
         }
-        public async Task<(int, List<ItemInventoryModel>)> SearchInventoryItems(
+        public async Task<(int totalRecord, List<ItemInventoryModel> result)> SearchInventoryItems(
             string locId,
             string searchStr, int startIndex,
             int limit,

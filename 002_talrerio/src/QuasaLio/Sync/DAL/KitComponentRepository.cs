@@ -1,7 +1,6 @@
 using FFImageLoading.Helpers;
 using QuasaLio.BusinessLayer.Entity.DeltaEntities;
 using QuasaLio.DAL;
-using QuasaLio.Sync.Interface;
 using SQLite;
 using SQLiteNetExtensionsAsync.Extensions;
 using System;

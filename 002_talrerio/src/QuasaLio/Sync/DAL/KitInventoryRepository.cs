@@ -23,17 +23,12 @@ namespace QuasaLio.Sync.DAL
             {
                 enity?.ForEach(async item =>
                 {
-                    // Keeps the previously stored image path so the update does not overwrite it
-                    // with the incoming value.
-                    var ImagePath = (await Get(x => x.ID == item.ID, 1))?.ImagePath;
-
                     if ((await Get(x => x.ID == item.ID, 1)) == null)
                     {
                         await Insert(item, 1);
                     }
                     else
                     {
-                        item.ImagePath = ImagePath;
                         await Update(item, 1);
                     }
                 });

@@ -4,6 +4,7 @@ using QuasaLio.DAL;
 using QuasaLio.DataLayer;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace QuasaLio.Sync.DAL
@@ -31,6 +32,21 @@ namespace QuasaLio.Sync.DAL
         public async Task<List<LocModel>> GetLocations(string CompanyMnemonic)
         {
             return await db.QueryAsync<LocModel>(string.Format(SqlQueries.GetLocation, CompanyMnemonic));
+        }
+
+        /// <summary>
+        /// Live bins of the inventory rows at the location with this mnemonic: of one item, or of
+        /// every item when itemId is null. Locations hold no company link, so, as in GetLocations,
+        /// the company does not filter.
+        /// </summary>
+        public async Task<List<InventoryBin>> GetInventoryBins(string locMnemonic, string companyMnemonic, string itemId)
+        {
+            var location = await Get(x => x.Mnemonic == locMnemonic);
+            if (location == null)
+                return new List<InventoryBin>();
+            var inventories = await db.Table<Inventory>().Where(x => x.InventoryLocationID == location.ID).ToListAsync();
+            var inventoryIds = inventories.Where(x => itemId == null || x.ItemID == Guid.Parse(itemId)).Select(x => x.ID).ToList();
+            return await db.Table<InventoryBin>().Where(x => inventoryIds.Contains(x.InventoryID) && x.DeleteDate == null).ToListAsync();
         }
     }
 }

@@ -34,7 +34,7 @@ namespace QuasaLio.Sync.DAL
         /// Returns the count alongside the list so callers get both in one call; reqNo narrows the
         /// result after the query, not in SQL.
         /// </summary>
-        public async Task<(int Count, List<ReceiveRequisitionModel> reqList)> GetRestockRequisition(string locId, string reqNo = null)
+        public async Task<(int totalRecord, List<ReceiveRequisitionModel> result)> GetRestockRequisition(string locId, string reqNo = null)
         {
             var reqList = await db.QueryAsync<ReceiveRequisitionModel>(string.Format(SqlQueries.GetRestockRequisition, QuoteLiteral(locId)));
             if (!string.IsNullOrEmpty(reqNo))

@@ -36,7 +36,7 @@ namespace QuasaLio.Sync.DAL
             }
         }
 
-        public async Task<(int, List<ReceiveRequisitionModel>)> GetOutboundRequisition(string locId, string reqNo = null)
+        public async Task<(int totalRecord, List<ReceiveRequisitionModel> result)> GetOutboundRequisition(string locId, string reqNo = null)
         {
             // The location ID is quoted with EscapeSql before it goes into the SQL text.
             var reqList =  await db.QueryAsync<ReceiveRequisitionModel>(string.Format(SqlQueries.GetOutboundRequisition, EscapeSql(locId)));
@@ -50,7 +50,7 @@ namespace QuasaLio.Sync.DAL
         }
        
 
-        public async Task<(int, List<ReceiveRequisitionModel>)> GetTransferRequisitionForReceive(string LocId, string reqNo = null)
+        public async Task<(int totalRecord, List<ReceiveRequisitionModel> result)> GetTransferRequisitionForReceive(string LocId, string reqNo = null)
         {
             var reqList = await db.QueryAsync<ReceiveRequisitionModel>(string.Format(SqlQueries.GetTransferRequisitionForReceive, EscapeSql(LocId)));
             if (!string.IsNullOrEmpty(reqNo))

@@ -1,9 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System;
-using talrerio.im.Pages;
-using static talrerio.im.Helpers.Constants;
-using talrerio.im.Models.Domain;
 using QuasaLio;
 
 namespace talrerio.im.Controls

@@ -1,4 +1,3 @@
-using talrerio.im.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using talrerio.im.Entity;
 using talrerio.im.Helpers;
-using talrerio.im.Interface;
 using QuasaLio;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -6,7 +6,6 @@ using talrerio.im.Helpers;
 using FFImageLoading;
 using FFImageLoading.Work;
 using Xamarin.Essentials;
-using talrerio.im.Multilingual;
 
 namespace talrerio.im.Controls
 {
@@ -20,6 +19,12 @@ namespace talrerio.im.Controls
             typeof(string), typeof(CustomEntry), null, BindingMode.TwoWay);
 
         public static readonly BindableProperty IsPasswordProperty = BindableProperty.Create(nameof(IsPassword),
+            typeof(bool), typeof(CustomEntry), false, BindingMode.TwoWay);
+
+        /// <summary>
+        /// Shows the eye button that switches the field between hidden and plain text.
+        /// </summary>
+        public static readonly BindableProperty IsShowPassButtonVisibleProperty = BindableProperty.Create(nameof(IsShowPassButtonVisible),
             typeof(bool), typeof(CustomEntry), false, BindingMode.TwoWay);
 
         /// <summary>
@@ -68,6 +73,12 @@ namespace talrerio.im.Controls
         {
             get { return (bool)GetValue(IsPasswordProperty); }
             set { SetValue(IsPasswordProperty, value); }
+        }
+
+        public bool IsShowPassButtonVisible
+        {
+            get { return (bool)GetValue(IsShowPassButtonVisibleProperty); }
+            set { SetValue(IsShowPassButtonVisibleProperty, value); }
         }
 
         public bool IsCrossImageVisible
@@ -190,6 +201,15 @@ namespace talrerio.im.Controls
                 textField.Focus();
         }
 
+        /// <summary>
+        /// Flips IsPassword; the icon shows the state a tap switches to (eye = show, struck eye = hide).
+        /// </summary>
+        void ShowPassButtonClicked(object sender, EventArgs e)
+        {
+            IsPassword = !IsPassword;
+            showPassButton.Text = IsPassword ? "\ue8f4" : "\ue8f5";
+        }
+
         public event EventHandler<TextChangedEventArgs> OnTextChanged;
         void textFieldTextChanged(object sender, TextChangedEventArgs e)
         {
@@ -215,14 +235,14 @@ namespace talrerio.im.Controls
             OnTextCompleted?.Invoke(sender, e);
         }
 
-        public event EventHandler<TextChangedEventArgs> OnEntryFocused;
-        void EntryFocused(object sender, TextChangedEventArgs e)
+        public event EventHandler<FocusEventArgs> OnEntryFocused;
+        void EntryFocused(object sender, FocusEventArgs e)
         {
             OnEntryFocused?.Invoke(sender, e);
         }
 
-        public event EventHandler<TextChangedEventArgs> OnEntryUnFocused;
-        void EntryUnFocused(object sender, TextChangedEventArgs e)
+        public event EventHandler<FocusEventArgs> OnEntryUnFocused;
+        void EntryUnFocused(object sender, FocusEventArgs e)
         {
             OnEntryUnFocused?.Invoke(sender, e);
         }

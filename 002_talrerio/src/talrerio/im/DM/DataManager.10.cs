@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
-using Entity;
 using talrerio.im.Entity;
 using talrerio.im.Helpers;
 using QuasaLio;
@@ -14,13 +13,8 @@ using QuasaLio.Sync.DAL;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
 using SQLite;
-using WebAPIRetrieveType;
-using static QuasaLio.Sync.SyncService;
-using static QuasaLio.ViewModels.AddJobHeaderViewModel;
-using static QuasaLio.ViewModels.EntryPointViewModel;
 using Xamarin.Forms;
 using System.Linq.Expressions;
-using QuasaLio.Entity;
 
 namespace talrerio.im.DM
 {

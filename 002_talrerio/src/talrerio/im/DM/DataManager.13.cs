@@ -5,26 +5,15 @@ using System.Threading.Tasks;
 using QuasaLio.BusinessLayer.Entity.DeltaEntities;
 using talrerio.im.Entity;
 using talrerio.im.Helpers;
-using talrerio.im.ViewModels;
-using talrerio.im.Constants;
-using talrerio.im.Helpers.Interfaces;
-using talrerio.im.Interface;
-using System.ComponentModel.DataAnnotations;
 using SQLite;
 using QuasaLio.DAL;
 using Db_Entity = talrerio.im.Db_Entity;
 using System.Xml.Serialization;
 using Xamarin.Essentials;
 using System.Net.Http;
-using QuasaLio.Sync.Constants;
-using talrerio.im.Views;
 using Plugin.Connectivity;
 using Location = QuasaLio.BusinessLayer.Entity.DeltaEntities.Location;
-using talrerio.im.DTO;
 using talrerio.im.Db_Entity;
-using talrerio.im.Resources;
-using QuasaLio.DAL.Interfaces;
-using QuasaLio.Sync.DAL.Interface;
 
 
 namespace talrerio.im.DM
@@ -312,145 +301,5 @@ namespace talrerio.im.DM
             }
         }
         
-        /// <summary>
-        /// A cycle count records no custom fields, references or components. It adds lot number,
-        /// case UOM and count time instead.
-        /// </summary>
-        public async Task<ResponseDetails> OfflineCount(TransactionType transactionType, List<CycleCountInv> cycleCountInvs)
-        {
-            
-            try
-            {
-             
-                var trans = new OfflineTransaction();
-                var details = new List<TransactionDetail>();
-                // Count transactions are always stored as non-batch, whatever the caller intends.
-                trans.is_batch = false;
-                trans.transaction_type = transactionType.ToString();
-                trans.LocationID = Settings.CurrentLocationID;
-
-                foreach (var cycleCountInv in cycleCountInvs)
-                {
-                    var inventory = await InventoryRepository.Get(x => x.ItemID.Equals(cycleCountInv.ItemID) && x.InventoryLocationID == Settings.CurrentLocationID, 1);
-                    int.TryParse(Convert.ToString(inventory?.Quantity), out var previousQty);
-                    var detail = new TransactionDetail
-                    {
-                        returned_by = Settings.CycleCountUserID,
-                        loc_mnemonic = cycleCountInv._LocMnemonic,
-                        ItemID = cycleCountInv.ItemID,
-                        item_name = cycleCountInv._LocMnemonic,
-                        item_short_description = cycleCountInv._Itemshortdesc,
-                        item_long_description = cycleCountInv._Itemlongdesc,
-                        lot_number = Convert.ToString((cycleCountInv._LotNumber)),
-                        issue_Uom = cycleCountInv._IssueUom,
-                        qty = _utility.ConvertInt(cycleCountInv._Qty),
-                        due_date = _utility.GetCurrentTransDateTime(),
-                        previousQty = previousQty,
-                        LocationID = cycleCountInv.LocID,
-                        CaseQuantityUom = cycleCountInv._CaseQuantityUom,
-                        CycqleCountTime = cycleCountInv._CycleCountDateTime
-                    };
-
-                    details.Add(detail);
-                }
-                trans.transactionDetail = details;
-
-                // Every detail is built before this single save.
-                await _offlineTranRepo.SaveOfflineTransactionsWithChildren(trans);
-
-                var response = _utility.GetEmptyResponse();
-                response.ResponseMessage.Status._Code = "200";
-                response.ResponseMessage.Status._Text = HttpStatusCode.OK.ToString();
-                response.ResponseMessage.Body = null;
-
-                return response;
-            }
-            catch (SQLiteException dbex)
-            {
-                App.LoggingService.Info("Database exception in OfflineCount API : " + dbex.Message);
-
-                // Database failures are reported with the same code 1100 as the other offline
-                // operations.
-                return GetCustomError(dbex.Message, 1100.ToString());
-            }
-            catch (Exception e)
-            {
-                App.LoggingService.Info("Exception in OfflineCount API :" + e.Message);
-
-                throw e;
-            }
-        }
-
-        /// <summary>
-        /// This builds the same detail shape as OfflineCount. The difference is that the count user
-        /// is stored in issue_to instead of returned_by.
-        /// </summary>
-        public async Task<ResponseDetails> OfflineComplete(TransactionType transactionType, List<CycleCountInv> cycleCountInvs)
-        {
-
-            try
-            {
-
-                var trans = new OfflineTransaction();
-                var details = new List<TransactionDetail>();
-                // Count-completion transactions are always non-batch.
-                trans.is_batch = false;
-                trans.transaction_type = transactionType.ToString();
-                trans.LocationID = Settings.CurrentLocationID;
-
-                foreach (var cycleCountInv in cycleCountInvs)
-                {
-                    var inventory = await InventoryRepository.Get(x => x.ItemID.Equals(cycleCountInv.ItemID) && x.InventoryLocationID == Settings.CurrentLocationID, 1);
-                    // An unparseable or missing quantity becomes 0, as in the other methods.
-                    int.TryParse(Convert.ToString(inventory?.Quantity), out var previousQty);
-                    var detail = new TransactionDetail
-                    {
-                        issue_to = Settings.CycleCountUserID,
-                        loc_mnemonic = cycleCountInv._LocMnemonic,
-                        ItemID = cycleCountInv.ItemID,
-                        item_name = cycleCountInv._LocMnemonic,
-                        item_short_description = cycleCountInv._Itemshortdesc,
-                        item_long_description = cycleCountInv._Itemlongdesc,
-                        lot_number = Convert.ToString((cycleCountInv._LotNumber)),                        
-                        issue_Uom = cycleCountInv._IssueUom,
-                        qty = _utility.ConvertInt(cycleCountInv._Qty),
-                        due_date = _utility.GetCurrentTransDateTime(),
-                        previousQty = previousQty,
-                        LocationID = cycleCountInv.LocID,
-                        CaseQuantityUom = cycleCountInv._CaseQuantityUom,
-                        CycqleCountTime = cycleCountInv._CycleCountDateTime
-                    };
-                    details.Add(detail);
-                }
-                trans.transactionDetail = details;
-                // The save happens once, after all rows are built.
-                await _offlineTranRepo.SaveOfflineTransactionsWithChildren(trans);
-
-                var response = _utility.GetEmptyResponse();
-                response.ResponseMessage.Status._Code = "200";
-                response.ResponseMessage.Status._Text = HttpStatusCode.OK.ToString();
-                response.ResponseMessage.Body = null;
-
-                return response;
-            }
-            catch (SQLiteException dbex)
-            {
-                // Both the message and the stack trace are logged before the error response with
-                // code 1100 is returned.
-                App.LoggingService.Info("Database exception in OfflineCount API : " + dbex.Message);
-                App.LoggingService.Info("Database exception in OfflineCount API : " + dbex.StackTrace);
-
-                return GetCustomError(dbex.Message, 1100.ToString());
-            }
-            catch (Exception e)
-            {
-                // Other exceptions are logged with their stack trace and then rethrown to the
-                // caller.
-                App.LoggingService.Info("Exception in OfflineCount API :" + e.Message);
-                App.LoggingService.Info("Exception in OfflineCount API : " + e.StackTrace);
-
-                throw e;
-            }
-        }
     }
 }

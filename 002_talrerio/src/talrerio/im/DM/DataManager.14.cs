@@ -9,17 +9,12 @@ using QuasaLio.Sync.DAL;
 using Newtonsoft.Json.Linq;
 using System.Linq;
 using System.Linq.Expressions;
-using talrerio.im.Utilities;
-using talrerio.im.Resources;
 using System.Runtime.Serialization.Json;
-using QuasaLio.BusinessLayer.ServerModel;
 using talrerio.im.Helpers;
 using QuasaLio.BusinessLayer.Entity;
-using talrerio.im.REST;
 using QuasaLio.BusinessLayer.Utility;
 using Newtonsoft.Json;
 using SQLiteNetExtensions.Extensions;
-using static talrerio.im.DM.AppUtilityManager;
 using SQLite;
 using Xamarin.Essentials;
 

@@ -1,9 +1,7 @@
 using FFImageLoading;
 using QuasaLio.BusinessLayer.Entity.DeltaEntities;
 using QuasaLio.Sync.DAL;
-using QuasaLio.Utilities;
 using talrerio.im.Entity;
-using talrerio.im.Locator;
 using talrerio.im.Utility;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

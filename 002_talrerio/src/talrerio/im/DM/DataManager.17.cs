@@ -1,29 +1,20 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using BaseLayer;
 using Plugin.GoogleAnalytics;
 using Plugin.Settings;
 using SQLite;
 using SQLiteNetExtensions.Extensions;
 using QuasaLio.BusinessLayer.Entity.DeltaEntities;
-using QuasaLio.Services;
-using QuasaLio.Services.DI;
 using QuasaLio.Sync;
 using QuasaLio.Sync.DAL;
-using talrerio.im.Control_Class;
 using talrerio.im.Data;
 using talrerio.im.Entity;
 using talrerio.im.Helpers;
 using talrerio.im.Utility;
-using talrerio.im.View;
-using talrerio.im.ViewModel;
 using Xamarin.Forms;
 using Constants = talrerio.im.Utility.Constants;
 using Environment = System.Environment;
-using Delta = BusinessLayer.Delta;
-using StatusRepository = BusinessLayer.StatusRepository;
-using TerminalRepository = BusinessLayer.TerminalRepository;
 
 namespace talrerio.im.DM
 {

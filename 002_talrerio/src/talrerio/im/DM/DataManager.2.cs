@@ -12,21 +12,13 @@ using Newtonsoft.Json;
 using talrerio.im.Entity;
 using talrerio.im.Db_Entity;
 using talrerio.im.Utility;
-using talrerio.im.Entity.VirtualList.Comment;
-using talrerio.im.Entity.VirtualList.Custom;
-using talrerio.im.Entity.VirtualList.CrossRef;
 using Plugin.Connectivity;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using Environment = System.Environment;
-using talrerio.im.Entity.VirtualList.TestResult;
-using talrerio.im.Helper;
-using QuasaLio.Notifications;
-using talrerio.im.Entity.VirtualList.Attachment;
+using QuasaLio;
 using QuasaLio.DataAccessLayer;
-using talrerio.im.Entity.VirtualList.Quality;
-using QuasaLio.DAL; using QuasaLio.Sync.DAL; using QuasaLio.EntityHelpers; using QuasaLio.BusinessLayer.Entity.DeltaEntities; using QuasaLio.Utils; using QuasaLio.Logger; using QuasaLio.Extensions; using QuasaLio.Database; using Plugin.LatestVersion; using QuasaLio.BusinessLayer.Entity.EntityHelpers;
-using QuasaLio.View; using QuasaLio.ViewModel;
+using QuasaLio.DAL; using QuasaLio.Sync.DAL; using QuasaLio.BusinessLayer.Entity.DeltaEntities; using QuasaLio.Logger; using QuasaLio.Extensions; using QuasaLio.Database; using Plugin.LatestVersion;
 
 namespace talrerio.im.DM
 {
@@ -507,7 +499,7 @@ namespace talrerio.im.DM
         /// <returns>Returns user references</returns>
         public async Task GetReferences()
         {
-            await Instance.GetReferenceDetails(_configuration.CurrentCompany, _configuration.Token, _configuration.AppEndPoint);
+            await Instance.GetReferenceDetails();
         }
 
         /// <summary>

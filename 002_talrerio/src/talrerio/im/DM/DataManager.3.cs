@@ -6,15 +6,8 @@ using QuasaLio.BusinessLayer.Entity;
 using QuasaLio.BusinessLayer.Entity.DeltaDBModels;
 using QuasaLio.BusinessLayer.Entity.DeltaEntities;
 using QuasaLio.DAL;
-using QuasaLio.BusinessLayer.Services;
-using QuasaLio.Services;
-using QuasaLio.Interfaces;
 using QuasaLio.Extensions;
-using FetchArchievedTransferBody = QuasaLio.BusinessLayer.Entity.FetchArchievedTransferBody;
-using FetchTransferBody = QuasaLio.BusinessLayer.Entity.FetchTransferBody;
-using QuasaLio.ApiControler;
 using talrerio.im.Utility;
-using talrerio.im.Constants;
 using talrerio.im.Helpers;
 using talrerio.im.Entity;
 using System.Net;
@@ -22,17 +15,14 @@ using Body = talrerio.im.Entity.Body;
 using Loc = talrerio.im.Entity.Loc;
 using Locs = talrerio.im.Entity.Locs;
 using ItemAttachments = talrerio.im.Db_Entity.ItemAttachments;
+using Inventory = talrerio.im.Db_Entity.Inventory;
+using InventoryBin = talrerio.im.Db_Entity.InventoryBin;
 using talrerio.im.Db_Entity;
 using System.Collections.Concurrent;
 using System.Dynamic;
 using Plugin.RestClient;
-using talrerio.im.DAL;
-using talrerio.im.Utility.DAL;
 using QuasaLio.Sync.DAL;
-using QuasaLio.BusinessLayer.Entity.DeltaEntities.Sync;
 using QuasaLio.Logger;
-using QuasaLio.Sync.MULocations;
-using QuasaLio.Sync.SyncInterfaces;
 using SQLite;
 
 namespace talrerio.im.DM
@@ -156,6 +146,46 @@ namespace talrerio.im.DM
                 throw ex;
             }
 
+            return responseDetails;
+        }
+
+        /// <summary>
+        /// Sets a new password at the given Mobile API address. The forgot-password flow has no
+        /// session, so no token is sent; "Login" as the logging name keeps the password out of the
+        /// request log.
+        /// </summary>
+        public async Task<ResponseDetails> ChangePassword(string username, string password, string appUrl)
+        {
+            ResponseDetails responseDetails = null;
+            try
+            {
+                if (IsConnectedToIntrenet())
+                    responseDetails = await _utility.GetHttpContentResponse(null, appUrl, _utility.GetChangePasswordEnvelope(username, password), "Login");
+            }
+            catch (MPException ex)
+            {
+                await ShowExceptionAlert(ex);
+                responseDetails = GetCustomError(QuasaLio.AppResources.NetworkError, 1000.ToString());
+            }
+            return responseDetails;
+        }
+
+        /// <summary>
+        /// Support e-mail and phone of a company, read from the Mobile API at appUrl.
+        /// </summary>
+        public async Task<ResponseDetails> GetBrandingInfo(string appUrl, string companyId)
+        {
+            ResponseDetails responseDetails = null;
+            try
+            {
+                if (IsConnectedToIntrenet())
+                    responseDetails = await _utility.GetHttpContentResponse(null, appUrl, _utility.GetBrandingInfoEnvelope(companyId), "Getting branding info");
+            }
+            catch (MPException ex)
+            {
+                await ShowExceptionAlert(ex);
+                responseDetails = GetCustomError(QuasaLio.AppResources.NetworkError, 1000.ToString());
+            }
             return responseDetails;
         }
 

@@ -15,10 +15,10 @@ using Plugin.Settings;
 using QuasaLio.Logger;
 using QuasaLio.Sync.DAL;
 using QuasaLio.BusinessLayer.Entity.DeltaEntities;
+using Users = QuasaLio.BusinessLayer.Entity.DeltaEntities.Users;
 using QuasaLio.BusinessLayer.Entity.DeltaDBModels;
 using QuasaLio.BusinessLayer.Utility.DeltaSync;
 using QuasaLio.DAL;
-using QuasaLio.BusinessLayer.Utility.DBManagement;
 using SQLite;
 
 namespace talrerio.im.DM
@@ -134,7 +134,7 @@ namespace talrerio.im.DM
                     // The total comes from a second, unpaged query over all users, so it ignores
                     // searchStr. If that query returns null, Convert.ToString gives an empty
                     // string rather than "0".
-                    responseDetails.ResponseMessage.Status._TotalRecords = Convert.ToString((await UserRepository.GetAllUsers())?.Count());
+                    responseDetails.ResponseMessage.Status._TotalRecords = Convert.ToString((await UserRepository.GetAllUsers(0, int.MaxValue))?.Count());
 
                 }
                 else

@@ -1,10 +1,6 @@
 using QuasaLio;
-using QuasaLio.AppLogger;
 using QuasaLio.BusinessLayer.Entity.DeltaDBModels;
-using QuasaLio.BusinessLayer.SearchQueryBuilder;
 using QuasaLio.DAL;
-using QuasaLio.Intefaces;
-using QuasaLio.Listeners;
 using QuasaLio.Logger;
 using QuasaLio.Sync.DAL;
 
@@ -12,7 +8,6 @@ using talrerio.im.Db_Entity;
 using talrerio.im.Entity;
 using talrerio.im.Helpers;
 using talrerio.im.Listeners;
-using talrerio.im.Manager;
 using talrerio.im.Utility;
 
 using Newtonsoft.Json;
@@ -312,7 +307,7 @@ namespace talrerio.im.DM
             {
                 if (!string.IsNullOrEmpty(req_num))
                 {
-                    Db_Entity.Requisition req = await _requisitionRepo.GetWithChildren(req_num, true);
+                    Db_Entity.Requisition req = await _requisitionRepo.GetWithChildren(req_num);
                     if (req != null)
                     {
                         List<Entity.Requisition> reqList = _dAL2SALConverter.DAL2SALRequisition(new List<Db_Entity.Requisition> { req });
@@ -420,13 +415,13 @@ namespace talrerio.im.DM
             {
                 if (talrerio.im.Helpers.Settings.CurrentLocationID == failedTransactionWithDetails.FailedTransaction.LocationID)
                 {
-                    await _failedTransactionRepo.DeleteWithChildren(failedTransactionWithDetails.FailedTransaction, true);
+                    await _failedTransactionRepo.DeleteWithChildren(failedTransactionWithDetails.FailedTransaction);
                     // The count is refreshed between the two deletes, so the listener sees the new
                     // failed count right after the failed row is removed. A SQLite error on the
                     // second delete is caught, so the failed row can be gone while the offline row
                     // is left in place.
                     await GetFailedTransactionCount();
-                    await _offlineTranRepo.DeleteWithChildren(failedTransactionWithDetails.OfflineTransaction, true);
+                    await _offlineTranRepo.DeleteWithChildren(failedTransactionWithDetails.OfflineTransaction);
                     return;
                 }
             }
@@ -562,8 +557,8 @@ namespace talrerio.im.DM
                 // stay cleared.
                 if (deleteUserData)
                 {
-                    await _permissionRepo.DeleteAllFromTable(true);
-                    await _notificationRepo.DeleteAllFromTable(true);
+                    await _permissionRepo.DeleteAllFromTable(1);
+                    await _notificationRepo.DeleteAllFromTable(1);
                 }
                 if (deleteLocationData)
                 {
@@ -571,14 +566,14 @@ namespace talrerio.im.DM
                 }
                 if (deleteTransactions)
                 {
-                    await _offlineTranRepo.DeleteAllFromTable(true);
-                    await _offlineReferenceRepo.DeleteAllFromTable(true);
-                    await _offlineBundleRepo.DeleteAllFromTable(true);
-                    await _offlineLineRepo.DeleteAllFromTable(true);
-                    await _offlineUdfRepo.DeleteAllFromTable(true);
-                    await _transactionDetailRepo.DeleteAllFromTable(true);
-                    await _failedTransactionRepo.DeleteAllFromTable(true);
-                    await _failedTranscationReasonRepository.DeleteAllFromTable(true);
+                    await _offlineTranRepo.DeleteAllFromTable(1);
+                    await _offlineReferenceRepo.DeleteAllFromTable(1);
+                    await _offlineBundleRepo.DeleteAllFromTable(1);
+                    await _offlineLineRepo.DeleteAllFromTable(1);
+                    await _offlineUdfRepo.DeleteAllFromTable(1);
+                    await _transactionDetailRepo.DeleteAllFromTable(1);
+                    await _failedTransactionRepo.DeleteAllFromTable(1);
+                    await _failedTranscationReasonRepository.DeleteAllFromTable(1);
                 }
             }
             catch (SQLiteException e)
@@ -603,36 +598,36 @@ namespace talrerio.im.DM
             {
                 if (deleteUserData)
                 {
-                    await _userRepo.DeleteAllFromTable(true);
-                    await _permissionRepo.DeleteAllFromTable(true);
-                    await _notificationRepo.DeleteAllFromTable(true);
-                    await _referenceRepo.DeleteAllFromTable(true);
-                    await _udfRepo.DeleteAllFromTable(true);
-                    await _companyRepo.DeleteAllFromTable(true);
-                    await _userListRepo.DeleteAllFromTable(true);
-                    await _locRepo.DeleteAllFromTable(true);
+                    await _userRepo.DeleteAllFromTable(1);
+                    await _permissionRepo.DeleteAllFromTable(1);
+                    await _notificationRepo.DeleteAllFromTable(1);
+                    await _referenceRepo.DeleteAllFromTable(1);
+                    await _udfRepo.DeleteAllFromTable(1);
+                    await _companyRepo.DeleteAllFromTable(1);
+                    await _userListRepo.DeleteAllFromTable(1);
+                    await _locRepo.DeleteAllFromTable(1);
                 }
                 if (deleteLocationData)
                 {
-                    await _componentItemRepo.DeleteAllFromTable(true);
-                    await _inventoryRepo.DeleteAllFromTable(true);
-                    await _bundleComponentRepo.DeleteAllFromTable(true);
-                    await _itemAliasRepo.DeleteAllFromTable(true);
-                    await _supplierRepo.DeleteAllFromTable(true);
-                    await _inventoryBinRepo.DeleteAllFromTable(true);
-                    await _requisitionRepo.DeleteAllFromTable(true);
-                    await _requisitionLineRepo.DeleteAllFromTable(true);
+                    await _componentItemRepo.DeleteAllFromTable(1);
+                    await _inventoryRepo.DeleteAllFromTable(1);
+                    await _bundleComponentRepo.DeleteAllFromTable(1);
+                    await _itemAliasRepo.DeleteAllFromTable(1);
+                    await _supplierRepo.DeleteAllFromTable(1);
+                    await _inventoryBinRepo.DeleteAllFromTable(1);
+                    await _requisitionRepo.DeleteAllFromTable(1);
+                    await _requisitionLineRepo.DeleteAllFromTable(1);
                 }
                 if (deleteTransactions)
                 {
-                    await _offlineTranRepo.DeleteAllFromTable(true);
-                    await _offlineReferenceRepo.DeleteAllFromTable(true);
-                    await _offlineBundleRepo.DeleteAllFromTable(true);
-                    await _offlineLineRepo.DeleteAllFromTable(true);
-                    await _offlineUdfRepo.DeleteAllFromTable(true);
-                    await _transactionDetailRepo.DeleteAllFromTable(true);
-                    await _failedTransactionRepo.DeleteAllFromTable(true);
-                    await _failedTranscationReasonRepository.DeleteAllFromTable(true);
+                    await _offlineTranRepo.DeleteAllFromTable(1);
+                    await _offlineReferenceRepo.DeleteAllFromTable(1);
+                    await _offlineBundleRepo.DeleteAllFromTable(1);
+                    await _offlineLineRepo.DeleteAllFromTable(1);
+                    await _offlineUdfRepo.DeleteAllFromTable(1);
+                    await _transactionDetailRepo.DeleteAllFromTable(1);
+                    await _failedTransactionRepo.DeleteAllFromTable(1);
+                    await _failedTranscationReasonRepository.DeleteAllFromTable(1);
                 }
             }
             catch (SQLiteException e)

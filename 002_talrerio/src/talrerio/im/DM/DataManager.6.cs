@@ -2,7 +2,6 @@ using SQLite;
 using SQLiteNetExtensions.Extensions;
 using QuasaLio;
 using QuasaLio.Logger;
-using QuasaLio.TalreRio;
 using Newtonsoft.Json;
 using Plugin.RestClient;
 using System;
@@ -17,13 +16,10 @@ using Entity = talrerio.im.Entity;
 
 using Xamarin.Essentials;
 using talrerio.im.Entity;
-using talrerio.im.Exceptions;
 using System.Diagnostics.CodeAnalysis;
 using QuasaLio.Sync.DAL;
 using QuasaLio.DAL;
-using QuasaLio.BusinessLayer.LocalDatabase.Entity;
-using QuasaLio.BusinessLayer.Log;
-using Log = QuasaLio.BusinessLayer.Log;
+using InventoryRepository = QuasaLio.Sync.DAL.InventoryRepository;
 
 namespace talrerio.im.DM
 {
@@ -37,7 +33,7 @@ namespace talrerio.im.DM
         /// <param name="AppUrl">URL</param>
         /// <param name="inv">List of Issue for each items</param>
         /// <returns></returns>
-        public async Task<ResponseDetails> Transaction<T>(TransactionType transactionType, string CompanyMnemonic, string Token, string AppUrl, List<T> inv, bool isBundle, bool isBatch = false)
+        public async Task<ResponseDetails> Transaction<T>(TransactionType transactionType, string CompanyMnemonic, string Token, string AppUrl, List<T> inv, bool isBundle = false, bool isBatch = false)
         {
             // Stays null for transaction types that no case below handles, and the method then
             // returns null.
@@ -220,14 +216,14 @@ namespace talrerio.im.DM
                         // NullReferenceException.
                         var issue = inv as List<IssueInv>;
                         foreach (var req in issue)
-                            await UpdateIssue(transactionType, req._ItemID, req._Qty);
+                            await UpdateIssue(transactionType, req.ItemID, Convert.ToDouble(req._Qty));
                         break;
                     }
                 case (TransactionType.Return):
                     {
                         var issue = inv as List<ReturnInv>;
                         foreach (var req in issue)
-                            await UpdateReturn(transactionType, req._ItemID, req._Qty);
+                            await UpdateReturn(transactionType, req.ItemID, Convert.ToDouble(req._Qty));
                         break;
                     }
 
@@ -239,44 +235,42 @@ namespace talrerio.im.DM
         /// </summary>
         async Task UpdateIssue(TransactionType transactionType, Guid ItemID, double Qty)
         {
-            var invService = new InventoryRepository();
-            var lstInv = await invService.GetListByItemID(ItemID);
-            if (null != lstInv && lstInv.Count != 0)
+            var inventory = await InventoryRepository.Get(x => x.ItemID == ItemID && x.InventoryLocationID == _configuration.DefaultLocationID);
+            if (null != inventory)
             {
-                // Only the first bin at the configured location is changed. If the item has no bin
-                // there, nothing is updated.
-                var invBin = lstInv.Where(j => j.InventoryBin._LocID == _configuration.LocationId).FirstOrDefault();
+                // Only the first bin of the item at the configured location is changed. If the
+                // item has no bin there, nothing is updated.
                 var invBinService = new QuasaLio.Sync.DAL.InventoryBinRepository();
+                var invBin = await invBinService.Get(x => x.InventoryID == inventory.ID && x.DeleteDate == null);
                 if (null != invBin)
                 {
-                    invBin.InventoryBin.Quantity = invBin.InventoryBin.Quantity - Qty;
-                    await invBinService.Update(invBin.InventoryBin);
+                    invBin.Quantity = invBin.Quantity - Qty;
+                    await invBinService.Update(invBin);
                     // Runs after the bin is saved so the re-read bin list includes the new
                     // quantity.
-                    await UpdateInvQtyAsPerInvBins(invBin.Inventory);
+                    await UpdateInvQtyAsPerInvBins(inventory);
                 }
             }
         }
         async Task UpdateReturn(TransactionType transactionType, Guid ItemID, double Qty)
         {
-            var invService = new InventoryRepository();
-            var lstInv = await invService.GetListByItemID(ItemID);
-            if (null != lstInv && lstInv.Count != 0)
+            var inventory = await InventoryRepository.Get(x => x.ItemID == ItemID && x.InventoryLocationID == _configuration.DefaultLocationID);
+            if (null != inventory)
             {
-                var invBin = lstInv.Where(j => j.InventoryBin._LocID == _configuration.LocationId).FirstOrDefault();
                 var invBinService = new QuasaLio.Sync.DAL.InventoryBinRepository();
+                var invBin = await invBinService.Get(x => x.InventoryID == inventory.ID && x.DeleteDate == null);
                 if (null != invBin)
                 {
-                    invBin.InventoryBin.Quantity = invBin.InventoryBin.Quantity + Qty;
-                    await invBinService.Update(invBin.InventoryBin);
-                    await UpdateInvQtyAsPerInvBins(invBin.Inventory);
+                    invBin.Quantity = invBin.Quantity + Qty;
+                    await invBinService.Update(invBin);
+                    await UpdateInvQtyAsPerInvBins(inventory);
                 }
             }
         }
 
 
         /// <summary>
-        /// Sets QOH to the sum of all bin quantities divided by the UOM conversion factor. Example:
+        /// Sets QOH to the sum of all bin quantities divided by the issue conversion factor (1 when unset). Example:
         /// bins 12 and 24 with a factor of 12 give QOH 3. With no bins, QOH becomes 0. A factor
         /// that converts to 0 throws DivideByZeroException on the decimal division.
         /// </summary>
@@ -284,17 +278,17 @@ namespace talrerio.im.DM
         {
             decimal sumof_listinvBin = 0;
             var invBinService = new QuasaLio.Sync.DAL.InventoryBinRepository();
-            var lstInvBin = await invBinService.GetList(inventory._ID);
+            var lstInvBin = await invBinService.GetAllWithChildren(x => x.InventoryID == inventory.ID && x.DeleteDate == null);
             if (null != lstInvBin && lstInvBin.Count != 0)
             {
                 foreach(var inv in lstInvBin)
                 {
                     sumof_listinvBin = sumof_listinvBin + Convert.ToDecimal(inv.Quantity);
                 }
-                sumof_listinvBin  = sumof_listinvBin / _utility.ConvertInt(inventory.uom_conv_factor);
+                sumof_listinvBin  = sumof_listinvBin / Convert.ToDecimal(inventory.IssueConversionFactor ?? 1);
             }
-            inventory._QOH = Convert.ToDouble(sumof_listinvBin);
-            await _inventoryRepo.Update(inventory);
+            inventory.Quantity = Convert.ToDouble(sumof_listinvBin);
+            await InventoryRepository.Update(inventory);
         }
         /// <summary>
         /// txQty is in issue units and is scaled by IssueConversionFactor, or by 1 when that is
@@ -330,44 +324,10 @@ namespace talrerio.im.DM
             }
         }
 
-        /// <summary>
-        /// Undoes local quantity changes. The item is read from the first element as a ReturnInv,
-        /// so an empty list throws, and a first element of another type makes itemID null.
-        /// </summary>
-        public async Task RevertBackInventory<T>(List<T> inv, TransactionType transactionType)
-        {
-            var invService = new InventoryRepository();
-            var itemID = inv[0] as ReturnInv;
-            var lstInv = await invService.GetListByItemID(itemID._ItemID);
-            if (null != lstInv && lstInv.Count != 0)
-            {
-                // If no bin exists at the configured location, invBin is null and the dereferences
-                // below throw.
-                var invBin = lstInv.Where(j => j.InventoryBin._LocID == _configuration.LocationId).FirstOrDefault();
-                switch (transactionType)
-                {
-                    case (TransactionType.Return):
-                        foreach (var issue in inv)
-                            await UpdateReturnTransaction(issue as ReturnInv , invBin.Inventory);
-                        break;
-                    case (TransactionType.Issue):
-                        foreach (var issue in inv)
-                            await UpdateIssueTransaction(issue as IssueInv, invBin.Inventory);
-                        break;
-                    default:
-                        foreach (var issue in inv)
-                            await revertCycleCountInventoryBinInLocalDeltaDB(invBin.InventoryBin, issue as CycleCountInv, invBin.Inventory, transactionType);
-                        break;
-                }
-
-                // Recomputes QOH from the reverted bins. It must run after all bin updates.
-                await RevertInvQtyAsPerInvBins(invBin.Inventory);
-            }
-        }
         async Task UpdateReturnTransaction(ReturnInv issue, QuasaLio.BusinessLayer.Entity.DeltaEntities.Inventory inventory)
         {
             var invBinService = new QuasaLio.Sync.DAL.InventoryBinRepository();
-            var invBin = await invBinService.GetListByItemIDNLoc(issue._ItemID, issue._LocMnemonic);
+            var invBin = inventory == null ? null : await invBinService.Get(x => x.InventoryID == inventory.ID && x.DeleteDate == null);
             if (null != invBin)
             {
                 // Reverses a return by subtracting the scaled quantity that the return added.
@@ -378,7 +338,7 @@ namespace talrerio.im.DM
         async Task UpdateIssueTransaction(IssueInv issue, QuasaLio.BusinessLayer.Entity.DeltaEntities.Inventory inventory)
         {
             var invBinService = new QuasaLio.Sync.DAL.InventoryBinRepository();
-            var invBin = await invBinService.GetListByItemIDNLoc(issue._ItemID, issue._LocMnemonic);
+            var invBin = inventory == null ? null : await invBinService.Get(x => x.InventoryID == inventory.ID && x.DeleteDate == null);
             if (null != invBin)
             {
                 // Reverses an issue by adding back the scaled quantity.
@@ -391,17 +351,17 @@ namespace talrerio.im.DM
         {
             decimal sumof_listinvBin = 0;
             var invBinService = new QuasaLio.Sync.DAL.InventoryBinRepository();
-            var lstInvBin = await invBinService.GetList(inventory._ID);
+            var lstInvBin = await invBinService.GetAllWithChildren(x => x.InventoryID == inventory.ID && x.DeleteDate == null);
             if (null != lstInvBin && lstInvBin.Count != 0)
             {
                 foreach (var inv in lstInvBin)
                 {
                     sumof_listinvBin = sumof_listinvBin + Convert.ToDecimal(inv.Quantity);
                 }
-                sumof_listinvBin = sumof_listinvBin / _utility.ConvertInt(inventory.uom_conv_factor);
+                sumof_listinvBin = sumof_listinvBin / Convert.ToDecimal(inventory.IssueConversionFactor ?? 1);
             }
-            inventory._QOH = Convert.ToDouble(sumof_listinvBin);
-            await _inventoryRepo.Update(inventory);
+            inventory.Quantity = Convert.ToDouble(sumof_listinvBin);
+            await InventoryRepository.Update(inventory);
         }
         private async Task revertCycleCountInventoryBinInLocalDeltaDB(QuasaLio.BusinessLayer.Entity.DeltaEntities.InventoryBin inventoryBin, CycleCountInv issue, QuasaLio.BusinessLayer.Entity.DeltaEntities.Inventory inventory, TransactionType transactionType)
         {
@@ -561,13 +521,13 @@ namespace talrerio.im.DM
                     case (TransactionType.Issue):
                         {
                             var issues = inv.Cast<IssueInv>().ToList();
-                            resDetails = await OfflineIssue(issues, transactionType , isBatch);
+                            resDetails = await OfflineIssue(transactionType, isBatch, issues);
                             break;
                         }
                     case (TransactionType.Return):
                         {
                             var returns = inv.Cast<ReturnInv>().ToList();
-                            resDetails = await OfflineReturn(returns, transactionType ,isBatch);
+                            resDetails = await OfflineReturn(transactionType, isBatch, returns);
                             break;
                         }
                     case (TransactionType.Destock):
@@ -575,7 +535,7 @@ namespace talrerio.im.DM
                     case (TransactionType.CycleCount):
                         {
                             var issues = inv.Cast<CycleCountInv>().ToList();
-                            resDetails = await OfflineCycleCount(issues, transactionType);
+                            resDetails = await OfflineCycleCount(transactionType, issues);
                             break;
                         }
                     case (TransactionType.Receive):
@@ -629,57 +589,5 @@ namespace talrerio.im.DM
             }
             return resDetails;
         }
-        #region Offline Transaction
-
-        async Task<ResponseDetails> OfflineIssue(List<IssueInv> issueInvs, TransactionType transactionType ,bool isBatch = false)
-        {
-            try
-            {
-                var itemLocList = new List<string>();
-                var issueInvList = new List<Db_Entity.Inventory>();
-                var dbInventoryBinList = new List<Db_Entity.InventoryBin>();
-
-                IssueInv IssueInv;
-
-                for (int i = 0; i < issueInvs.Count; i++)
-                {
-                    IssueInv = issueInvs[i];
-                    itemLocList.Add(IssueInv._ItemID + "_" + IssueInv._LocMnemonic);
-                }
-
-                // The data source is limited to the "ItemID_LocMnemonic" keys of this request.
-                var ve = new Controls.DataSource(itemLocList, 0, 0);
-                var invDetailList = await ve.GetInventoryDetailList("", null, null, null, true);
-                if (invDetailList.Item1 != null)
-                {
-                    foreach (var itemList in invDetailList.Item1)
-                    {
-                        var item = itemList.itemDetails;
-                        setDBInventoryList(issueInvList, dbInventoryBinList, item);
-                    }
-                }
-
-                await saveIssueOfflineToLocalDB(issueInvs, issueInvList);
-
-                if (isBatch)
-                {
-                    // Batch mode returns the shared common response. Otherwise a per-method issue
-                    // response is built.
-                    _utility.ConstructCommonResponse();
-
-                    return _utility.offlineResponse;
-                }
-
-
-                return _utility.getResponse(Utility.Constants.InventoryIssueRequestMethod);
-            }
-            catch(Exception ex)
-            {
-                App.LoggingService.Info("OfflineIssue: " + ex);
-                throw ex;
-            }
-            
-        }
-        #endregion
     }
 }

@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using QuasaLio;
-using talrerio.im.CM;
-using talrerio.im.DAL;
 using talrerio.im.Db_Entity;
 using talrerio.im.Entity;
 using talrerio.im.Helpers;
@@ -17,7 +15,6 @@ using QuasaLio.Helpers;
 using QuasaLio.DAL;
 using Xamarin.Forms;
 using QuasaLio.Extensions;
-using QuasaLio.Models;
 using System.Net;
 using System.Runtime.CompilerServices;
 
@@ -240,157 +237,6 @@ namespace talrerio.im.DM
             catch (Exception ex)
             {
                 App.LoggingService.Info("Exception in OfflineReplenish API :" + ex.Message);
-                throw ex;
-            }
-            return resp;
-        }
-
-        /// <summary>
-        /// Only the first return supplies the header fields (location, supplier location, write-off
-        /// flag). Lines from every return in the list go into the same single detail.
-        /// </summary>
-        private async Task<ResponseDetails> OfflineReturn(List<ReturnInv> issueInvs,
-                                                          TransactionType transactionType,
-                                                          bool isBatch = false)
-        {
-            ResponseDetails resp = null;
-            try
-            {
-                OfflineTransaction offlineTransaction = new OfflineTransaction();
-                var transactionDetails = new List<TransactionDetail>();
-                offlineTransaction.transaction_type = transactionType.ToString();
-                offlineTransaction.is_batch = isBatch;
-                offlineTransaction.LocationID = Settings.CurrentLocationID;
-
-                // Offline Lines
-                var offlineLineList = new List<OfflineLine>();
-                // issueInvs[0] throws on an empty list. That exception is logged and rethrown, and
-                // nothing is saved.
-                TransactionDetail transactionDetail = new TransactionDetail
-                {
-                    loc_mnemonic = issueInvs[0]._LocMnemonic,
-                    supp_loc_mnemonic = issueInvs[0]._SuppLocMnemonic,
-                    is_write_off_io = issueInvs[0]._IsWriteOffIO,
-                    due_date = _utility.GetCurrentTransDateTime()
-                };
-                foreach (ReturnInv inventory in issueInvs)
-                {
-                    foreach (talrerio.im.Entity.ReturnInvLine line in inventory.Inv.Line)
-                    {
-                        OfflineLine offlineItem = new OfflineLine
-                        {
-                            item_id = line._ItemId,
-                            reason_code = line._ReasonCode,
-                            qty = _utility.ConvertInt(line._Qty),
-                            lot_num = line._OrigLotNum,
-
-                        };
-
-                        // NOTE : To make alias search work in history screen this parameter used This parameter is added in Collection List screen.
-                        if (string.IsNullOrWhiteSpace(transactionDetail.item_name))
-                        {
-                            transactionDetail.item_name = line._ItemId;
-                        }
-
-                        offlineLineList.Add(offlineItem);
-                    }
-                }
-                transactionDetail.offline_Lines = offlineLineList;
-                transactionDetails.Add(transactionDetail);
-
-                offlineTransaction.transactionDetail = transactionDetails;
-                await _offlineTranRepo.SaveOfflineTransactionsWithChildren(offlineTransaction);
-                resp = _utility.GetEmptyResponse();
-                resp.ResponseMessage.Status._Code = ((int)HttpStatusCode.OK).ToString();
-                resp.ResponseMessage.Status._Text = HttpStatusCode.OK.ToString();
-                resp.ResponseMessage.Body = null;
-                return resp;
-
-            }
-            catch (SQLiteException ex)
-            {
-                App.LoggingService.Info("Database exception in OfflineReturn API : " + ex.Message);
-                resp = GetCustomError(ex.Message, 1100.ToString());
-            }
-            catch (Exception ex)
-            {
-                App.LoggingService.Info("Exception in OfflineReturn API :" + ex.Message);
-                throw ex;
-            }
-            return resp;
-        }
-
-        /// <summary>
-        /// Save cycleCount into offline
-        /// </summary>
-        /// <returns>The response.</returns>
-        /// <param name="cycleCountInvs">Cycle count inventories.</param>
-        /// <param name="transactionType">Transaction type.</param>
-        private async Task<ResponseDetails> OfflineCycleCount(List<CycleCountInv> cycleCountInvs, TransactionType transactionType)
-        {
-            ResponseDetails resp = null;
-            try
-            {
-                OfflineTransaction offlineTransaction = new OfflineTransaction();
-                var transactionDetails = new List<TransactionDetail>();
-                offlineTransaction.transaction_type = transactionType.ToString();
-                offlineTransaction.LocationID = Settings.CurrentLocationID;
-
-                // Offline Lines
-                var offlineLineList = new List<OfflineLine>();
-                // The lot and supplier lot numbers come only from the first count and apply to the
-                // whole detail. An empty list throws here and the exception is rethrown.
-                TransactionDetail transactionDetail = new TransactionDetail
-                {
-                    loc_mnemonic = cycleCountInvs[0]._LocMnemonic,
-                    lot_num = cycleCountInvs[0]._LotNum,
-                    supp_lot_num = cycleCountInvs[0]._SupplierLotNum,
-                    due_date = _utility.GetCurrentTransDateTime()
-                };
-                foreach (CycleCountInv inventory in cycleCountInvs)
-                {
-                    // Lines from every count are flattened into the one detail, in list order.
-                    foreach (CycleCountLine line in inventory.Line)
-                    {
-                        OfflineLine offlineItem = new OfflineLine
-                        {
-                            item_id = line._ItemId,
-                            qty = _utility.ConvertInt(line._Qty),
-                            package_uom = line._PackageUOM,
-                            bin_id = line._BinId,
-
-                        };
-
-                        // NOTE : To make alias search work in history screen this parameter used This parameter is added in Collection List screen.
-                        if (string.IsNullOrWhiteSpace(transactionDetail.item_name))
-                        {
-                            transactionDetail.item_name = line._ItemId;
-                        }
-                        offlineLineList.Add(offlineItem);
-                    }
-                }
-                transactionDetail.offline_Lines = offlineLineList;
-                transactionDetails.Add(transactionDetail);
-
-                offlineTransaction.transactionDetail = transactionDetails;
-                await _offlineTranRepo.SaveOfflineTransactionsWithChildren(offlineTransaction);
-                resp = _utility.GetEmptyResponse();
-                resp.ResponseMessage.Status._Code = ((int)HttpStatusCode.OK).ToString();
-                resp.ResponseMessage.Status._Text = HttpStatusCode.OK.ToString();
-                resp.ResponseMessage.Body = null;
-                return resp;
-
-            }
-            catch (SQLiteException ex)
-            {
-                // These log messages carry the receive wording even though this method saves a
-                // cycle count.
-                App.LoggingService.Info("Database exception in OfflineRecieve API : " + ex.Message);
-                resp = GetCustomError(ex.Message, 1100.ToString());
-            }
-            catch (Exception ex)
-            {
-                App.LoggingService.Info("Exception in OfflineRecieve API :" + ex.Message);
                 throw ex;
             }
             return resp;
@@ -694,43 +540,6 @@ namespace talrerio.im.DM
             return true;
         }
 
-        /// <summary>
-        /// method to delete location level data - location specific - from the given location
-        /// </summary>
-        /// <returns></returns>
-        public async Task<bool> DeleteLocationLevelData(talrerio.im.Entity.Loc location)
-        {
-            try
-            {
-                // Each delete is scoped by a table constant followed by the location mnemonic. A
-                // null location throws here, and the exception is rethrown.
-                await ComponentItemRepository.DeleteAllFromTable(1, false, Constants.COMPONENT + location.mnemonic);
-                await InventoryRepository.DeleteAllFromTable(1, false, Constants.INVENTORY + location.mnemonic);
-                await ItemAttachmentRepository.DeleteAllFromTable(1, false, Constants.ITEM_ATTACH + location.mnemonic);
-                await KitAttachmentsRespository.DeleteAllFromTable(1, false, Constants.KIT_ATTACH + location.mnemonic);
-                await KitComponentRepository.DeleteAllFromTable(1, false, Constants.KIT_COMPONENT + location.mnemonic);
-                await KitInventoryRepository.DeleteAllFromTable(1, false, Constants.KIT_INVENTORY + location.mnemonic);
-                await KitRepository.DeleteAllFromTable(1, false, Constants.KIT + location.mnemonic);
-                await ItemAliasRepository.DeleteAllFromTable(1, false, Constants.ALIAS + location.mnemonic);
-                await InventoryBinRepository.DeleteAllFromTable(1, false, Constants.BIN + location.mnemonic);
-                await RestockRequisitionLineRepository.DeleteAllFromTable(1, false, Constants.RESTOCK_LINE + location.mnemonic);
-                await RestockRequisitionRepository.DeleteAllFromTable(1, false, Constants.RESTOCK + location.mnemonic);
-                await TransferRequistionRepository.DeleteAllFromTable(1, false, Constants.TRANSFER + location.mnemonic);
-                await TransferRequistionLineRespository.DeleteAllFromTable(1, false, Constants.TRANSFER_LINE + location.mnemonic);
-            }
-            catch (SQLiteException ex)
-            {
-                App.LoggingService.Info("Database exception in UpdateLocationLevelData API : " + ex.Message);
-                return false;
-            }
-            catch (Exception ex)
-            {
-                App.LoggingService.Info("Exception in UpdateLocationLevelData API :" + ex.Message);
-                throw ex;
-            }
-            return true;
-        }
-
         public async Task<bool> UpdateCompanyLevelData(string oldCompanyMnemonic)
         {
             // Save data with changes from Master DB
@@ -884,27 +693,6 @@ namespace talrerio.im.DM
             }
             return offlineTransactions;
         }
-        /// <summary>
-        /// Get List of offlinetransactions
-        /// </summary>
-        public async Task<List<OfflineTransaction>> GetOfflineTransactionsBasedOnLocation(Guid? locID)
-        {
-            List<OfflineTransaction> offlineTransactions = new List<OfflineTransaction>();
-            try
-            {
-                // A null location id is queried as Guid.Empty.
-                offlineTransactions = await _offlineTranRepo.GetOfflineTransactionsBasedOnLocation(locID ?? Guid.Empty, 1);
-            }
-            catch (Exception ex)
-            {
-                App.LoggingService.Info("Exception in offlineTransactions :" + ex.Message);
-            }
-            return offlineTransactions;
-        }
-
-
-
-
 
         public async Task<List<FailedTransaction>> GetfailedTransactions()
         {
@@ -918,39 +706,6 @@ namespace talrerio.im.DM
                 App.LoggingService.Info("Exception in GetfailedTransactions :" + ex.Message);
             }
             return failedTransactions;
-        }
-        public async Task<List<FailedTransaction>> GetFailedTransactionsBasedLocation(Guid locationID)
-        {
-            List<FailedTransaction> failedTransactions = new List<FailedTransaction>();
-            try
-            {
-                // On an exception the empty list created above is returned.
-                failedTransactions = await _failedTransactionRepo.GetFailedTransactionsWithBasedOnLocation(locationID, 1);
-            }
-            catch (Exception ex)
-            {
-                App.LoggingService.Info("Exception in GetFailedTransactionsBasedLocation :" + ex.Message);
-            }
-            return failedTransactions;
-        }
-        /// <summary>
-        /// Checks if exist in failed transaction.
-        /// </summary>
-        public async Task<bool> CheckExistInFailedTransaction()
-        {
-            Boolean isExist = false;
-            try
-            {
-                // This loads every failed transaction just to count them. It returns false when
-                // the read fails.
-                var failtransactions = await _failedTransactionRepo.Get(1);
-                isExist = failtransactions.Count > 0;
-            }
-            catch (Exception ex)
-            {
-                App.LoggingService.Info("Exception in CheckExistInFailedTransaction :" + ex.Message);
-            }
-            return isExist;
         }
     }
 }

@@ -1,7 +1,6 @@
 using QuasaLio;
 using QuasaLio.BusinessLayer.Entity.DeltaDBModels;
 using QuasaLio.BusinessLayer.Entity.DeltaEntities;
-using QuasaLio.BusinessLayer.Repository;
 using QuasaLio.DAL;
 using QuasaLio.Helpers;
 using QuasaLio.Logger;
@@ -13,7 +12,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using talrerio.im.Controls;
 using talrerio.im.DM;
-using QuasaLio.Service;
 using talrerio.im.Utility;
 using talrerio.im.Entity;
 using talrerio.im.Db_Entity;
@@ -22,6 +20,9 @@ using talrerio.im.Helpers;
 using QuasaLio.Sync.DAL;
 using Item = talrerio.im.Entity.Item;
 using finalDBModel = talrerio.im.Db_Entity;
+using Location = QuasaLio.BusinessLayer.Entity.DeltaEntities.Location;
+using Inventory = QuasaLio.BusinessLayer.Entity.DeltaEntities.Inventory;
+using ItemAttachments = talrerio.im.Db_Entity.ItemAttachments;
 
 
 
@@ -257,8 +258,31 @@ namespace talrerio.im.DM
         public async Task SaveRequistionLines(string reqNum, string reqType, Lines lines, string reqId)
         {
             // Supplemental restock lines are stored under the restock requisition type; every
-            // other type is saved as passed.
-            await LocationRepository.SaveRequistionLines(lines.Line, reqId, reqType == talrerio.im.Utility.Constants.SUPPLEMENTAL_RESTOCK ? Constants.RESTOCK_REQ : reqType);
+            // other type is saved as passed. Each line's open quantity is written back to the
+            // stored line: open receive for restock and transfer-in, open transfer for outbound.
+            reqType = reqType == talrerio.im.Utility.Constants.SUPPLEMENTAL_RESTOCK ? Constants.RESTOCK_REQ : reqType;
+            Guid.TryParse(reqId, out Guid reqGuid);
+            foreach (var line in lines.Line)
+            {
+                Guid.TryParse(line._Id, out Guid lineId);
+                if (reqType == Constants.RESTOCK_REQ)
+                {
+                    var reqLine = await RestockRequisitionLineRepository.Get(x => x.RestockRequisitionID == reqGuid && x.ID == lineId);
+                    if (reqLine == null) continue;
+                    reqLine.OpenReceiveQuantity = Convert.ToDouble(_utility.ConvertInt(line._OpenQty));
+                    await RestockRequisitionLineRepository.Update(reqLine);
+                }
+                else
+                {
+                    var reqLine = await TransferRequistionLineRespository.Get(x => x.TransferRequisitionID == reqGuid && x.ID == lineId);
+                    if (reqLine == null) continue;
+                    if (reqType == Constants.TRANSFER_REQ)
+                        reqLine.OpenReceiveQuantity = Convert.ToDouble(_utility.ConvertInt(line._OpenReceiveQty));
+                    else
+                        reqLine.OpenTransferQuantity = Convert.ToDouble(_utility.ConvertInt(line._OpenTransferQty));
+                    await TransferRequistionLineRespository.Update(reqLine);
+                }
+            }
         }
         /// <summary>
         /// Returns true when the UDF list configured for the given transaction type holds at least
@@ -484,7 +508,7 @@ namespace talrerio.im.DM
         /// the first returned item onto the passed item, which is then returned. The result is null
         /// when the response is missing, its status is not "OK", or it has no items.
         /// </summary>
-        private async Task<Item> GetCatalogInfo(Item item)
+        public async Task<Item> GetCatalogInfo(Item item)
         {
             var catlogRequestItem = new CatlogRequestItem()
             {

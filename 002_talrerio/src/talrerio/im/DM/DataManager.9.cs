@@ -1,14 +1,9 @@
 using QuasaLio.BusinessLayer;
-using QuasaLio.BusinessLayer.Entity.AppClasses;
 using QuasaLio.BusinessLayer.Entity.DeltaEntities;
 using QuasaLio.DAL;
-using QuasaLio.Entity;
-using talrerio.im.Constants;
-using talrerio.im.DAL;
 using talrerio.im.Db_Entity;
 using talrerio.im.Entity;
 using talrerio.im.Helpers;
-using MDataLayer.ModelData.Base;
 using System;
 using System.Collections.Generic;
 using System.Linq;

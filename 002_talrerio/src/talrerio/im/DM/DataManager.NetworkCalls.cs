@@ -9,19 +9,22 @@ using Plugin.Settings;
 using Plugin.Settings.Abstractions;
 using QuasaLio.Logger;
 using talrerio.im.Entity;
-using talrerio.im.Util;
 using Plugin.RestClient;
 using static SQLite.SQLite3;
-using QuasaLio.Sync.Database;
 using SQLite;
 using talrerio.im.Db_Entity;
 using BusinessLayer = QuasaLio.BusinessLayer;
 using System.Collections.Concurrent;
 using SQLiteNetExtensions.Extensions;
-using talrerio.im.DM.Utility;
 using System.Runtime.InteropServices;
 using System.Net.Http;
 using QuasaLio.BusinessLayer.Entity.DeltaEntities;
+using ComponentItem = talrerio.im.Db_Entity.ComponentItem;
+using Supplier = talrerio.im.Db_Entity.Supplier;
+using ItemAlias = talrerio.im.Db_Entity.ItemAlias;
+using Inventory = talrerio.im.Db_Entity.Inventory;
+using InventoryBin = talrerio.im.Db_Entity.InventoryBin;
+using ItemAttachments = talrerio.im.Db_Entity.ItemAttachments;
 
 namespace talrerio.im.DM
 {
@@ -330,67 +333,6 @@ namespace talrerio.im.DM
             return responseDetails;
         }
 
-        /// <summary>
-        /// Pairs each active failed transaction with its converted offline transaction. It returns
-        /// null when there are no active failures and also on any exception, so callers cannot tell
-        /// an empty result apart from an error.
-        /// </summary>
-        public async Task<List<FailedTransactionWithDetails>> GetAllFailedTransactionWithDetails()
-        {
-            try
-            {
-                var _failedTransactions = await FailedTransactionRepository.GetList(x => x.IsActive.Equals(true));
-                // Both a null result and an empty one give null, not an empty list.
-                if (_failedTransactions == null || _failedTransactions.Count <= 0)
-                {
-                    return null;
-                }
-                else
-                {
-                    var failedTransactionWithDetails = new List<FailedTransactionWithDetails>();
-                    foreach (var failedTransaction in _failedTransactions)
-                    {
-                        if (failedTransaction != null)
-                        {
-                            // A failed entry whose offline transaction is missing, or cannot be
-                            // converted, is skipped quietly. The result can therefore be an empty
-                            // list even when failed transactions exist.
-                            var _offlineTransaction = await OfflineTransactionRepository.Get(failedTransaction.OfflineTransactionUID);
-                            if (_offlineTransaction != null)
-                            {
-                                var offlineTransaction = _dAL2SALConverter.DAL2SALOfflineTransaction(_offlineTransaction);
-                                if (offlineTransaction != null)
-                                {
-                                    var failedTransactionWithDetail = new FailedTransactionWithDetails()
-                                    {
-                                        FailedTransaction = failedTransaction,
-                                        OfflineTransaction = offlineTransaction
-                                    };
-                                    failedTransactionWithDetails.Add(failedTransactionWithDetail);
-                                }
-
-                            }
-                        }
-                    }
-                    return failedTransactionWithDetails;
-                }
-            }
-            catch (MPException exx)
-            {
-                await ShowExceptionAlert(exx);
-                return null;
-            }
-            catch (SQLiteException ex)
-            {
-                App.LoggingService.Debug("Database exception in GetAllFailedTransactionWithDetails : " + ex.Message);
-                return null;
-            }
-            catch (Exception ex)
-            {
-                App.LoggingService.Debug("Exception in GetAllFailedTransactionWithDetails :" + ex.Message);
-                return null;
-            }
-        }
         #endregion
     }
 }

@@ -3,7 +3,6 @@ using QuasaLio.BusinessLayer.Entity;
 using talrerio.im.Utility;
 using QuasaLio.Logger;
 using QuasaLio.Sync.DAL;
-using QuasaLio.Sync.Entity;
 using Newtonsoft.Json.Linq;
 using Plugin.Connectivity;
 using QuasaLio.DataAccessLayer;
@@ -126,6 +125,7 @@ namespace talrerio.im.DM
             RestockRequisitionRepository = new RestockRequisitionRepository();
             TransferRequistionRepository = new TransferRequistionRepository();
             KitInventoryRepository = new KitInventoryRepository();
+            CategoryRepository = new CategoryRepository();
         }
         public CodeTypeSystemRepository CodeTypeSystemRepository;
         #region Delta Sync variables
@@ -190,6 +190,7 @@ namespace talrerio.im.DM
         public RestockRequisitionRepository RestockRequisitionRepository;
         public TransferRequistionRepository TransferRequistionRepository;
         public KitInventoryRepository KitInventoryRepository;
+        public CategoryRepository CategoryRepository;
         #region Variables
         /// <summary>
         /// To hold whole configuration variables which is helpful for other areas like Url-base link, user token, receive-put,bin,etc.,
@@ -555,7 +556,7 @@ namespace talrerio.im.DM
         {
             // The data source is queried for the first page of up to 100 rows.
             Controls.DataSource source = new Controls.DataSource(null, 0, 100, null);
-            var restockResponse = await source.GetInventoryDetailList(itemId, destinationLocation, sourceLocation, isBarCodeScan: false);
+            (List<Controls.DataSource> inventoryList, int) restockResponse = await source.GetInventoryDetailList(itemId, destinationLocation, sourceLocation);
             if (restockResponse.inventoryList != null && restockResponse.inventoryList?.Count > 0)
             {
                 // When several rows come back, only one whose item id equals itemId, ignoring

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 namespace talrerio.im.Db_Entity
 {
+    [Table("Db_Company")]
     public class Company
     {
         [PrimaryKey, NotNull, Unique, MaxLength(256)]

@@ -4,6 +4,7 @@ using SQLiteNetExtensions.Attributes;
 
 namespace talrerio.im.Db_Entity
 {
+    [Table("Db_ComponentItem")]
     public class ComponentItem
     {
         [PrimaryKey, NotNull, MaxLength(256)]

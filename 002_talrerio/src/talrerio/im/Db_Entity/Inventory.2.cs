@@ -8,6 +8,7 @@ namespace talrerio.im.Db_Entity
     /// One row per item and location, keyed by the derived item_n_loc; bins hang off it and cascade
     /// with it.
     /// </summary>
+    [Table("Db_Inventory")]
     public class Inventory
     {
         [PrimaryKey]

@@ -6,6 +6,7 @@ namespace talrerio.im.Db_Entity
     /// <summary>
     /// Stock held in one bin map of an inventory row, linked through the derived item_n_loc key.
     /// </summary>
+    [Table("Db_InventoryBin")]
     public class InventoryBin
     {
         [AutoIncrement, PrimaryKey]

@@ -8,6 +8,7 @@ namespace talrerio.im.Db_Entity
     /// Alternate lookup value for a component item, with its own auto-increment id so one item can
     /// hold many aliases.
     /// </summary>
+    [Table("Db_ItemAlias")]
     public class ItemAlias
     {
 

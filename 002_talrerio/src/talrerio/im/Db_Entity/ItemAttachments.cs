@@ -5,6 +5,7 @@ namespace talrerio.im.Db_Entity
     /// <summary>
     /// Attachment reference for an item; it has no primary key attribute.
     /// </summary>
+    [Table("Db_ItemAttachments")]
     public class ItemAttachments
     {
         [MaxLength(256)]

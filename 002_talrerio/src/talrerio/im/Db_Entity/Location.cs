@@ -8,6 +8,7 @@ namespace talrerio.im.Db_Entity
     /// Stock location, keyed by mnemonic; inventories and requisitions cascade with it on writes
     /// made through SQLiteNetExtensions.
     /// </summary>
+    [Table("Db_Location")]
     public class Location
     {
         [NotNull]

@@ -6,6 +6,7 @@ namespace talrerio.im.Db_Entity
     /// <summary>
     /// Company-level reference definition; mandatory says whether a value must be given.
     /// </summary>
+    [Table("Db_Reference")]
     public class Reference
     {
         [PrimaryKey, NotNull, AutoIncrement, Unique]

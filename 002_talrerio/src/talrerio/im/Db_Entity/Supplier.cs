@@ -7,6 +7,7 @@ namespace talrerio.im.Db_Entity
     /// Supplier offer for one item; quantities and price are stored as strings, so callers must
     /// parse them.
     /// </summary>
+    [Table("Db_Supplier")]
     public class Supplier
     {
         [PrimaryKey, AutoIncrement]

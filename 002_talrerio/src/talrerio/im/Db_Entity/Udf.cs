@@ -7,6 +7,7 @@ namespace talrerio.im.Db_Entity
     /// User-defined field definition per company; values may hold the allowed choices for list
     /// types.
     /// </summary>
+    [Table("Db_Udf")]
     public class Udf
     {
         [PrimaryKey, NotNull, AutoIncrement]

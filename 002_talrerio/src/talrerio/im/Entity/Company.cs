@@ -14,6 +14,8 @@ namespace talrerio.im.Entity
 
         public UDFs UDFs { get; set; }
 
+        public BrandingInfo Branding { get; set; }
+
         /// <summary>
         /// Returns _Name unchanged, so it can be null.
         /// </summary>

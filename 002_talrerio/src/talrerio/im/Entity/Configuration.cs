@@ -129,6 +129,28 @@ namespace talrerio.im.Entity
         public String OtherDefaultLocation { get; set; }
 
         /// <summary>
+        /// Category filter of the item list: quoted category ids joined by commas, e.g. "'id1','id2'".
+        /// </summary>
+        public String SelectedCategory { get; set; }
+        /// <summary>
+        /// Names of the categories left out of the category tree.
+        /// </summary>
+        public List<String> HiddenCategoreis { get; set; } = new List<String>();
+        /// <summary>
+        /// When true, category counts leave out items with no stock; unset counts them.
+        /// </summary>
+        public bool? HideOutstockItems { get; set; }
+        /// <summary>
+        /// Locations picked on the transfer requisition page; category counts of a transfer use them.
+        /// </summary>
+        public Loc TransferRequisitionSourceLocation { get; set; }
+        public Loc TransferRequisitionDestinationLocation { get; set; }
+        /// <summary>
+        /// Bins of the default location last read back after a receive.
+        /// </summary>
+        public List<Bin> SelectedInventoryBins { get; set; }
+
+        /// <summary>
         /// Gets or sets the type of the delta sync.
         /// </summary>
         /// <value>The type of the delta sync.</value>

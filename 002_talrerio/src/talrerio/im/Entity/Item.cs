@@ -41,6 +41,15 @@ namespace talrerio.im.Entity
         public Boolean _IsRestricted { get; set; }
 
         public Supplier PreferedSupplier { get; set; }
+
+        // A category row in the item list (NativeListView): its name, level and owner, and which parts show
+        // (an item row shows its check box and quantity with unit).
+        public string CategoryFullName { get; set; }
+        public bool ShowCheckBox { get; set; } = true;
+        public bool ShowUOM { get; set; } = true;
+        public bool IsCategory { get; set; }
+        public int? CategoryLevel { get; set; }
+        public CategoryOwner CategoryOwner { get; set; }
     }
     /// <summary>
     /// A flattened form of Item that uses plain lists instead of the single-or-array wrappers.

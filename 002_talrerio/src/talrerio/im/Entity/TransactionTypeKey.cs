@@ -4,7 +4,18 @@ namespace talrerio.im.Entity
     {
         Parent,
         Child,
-        Current
+        Current,
+        Receipt,
+        Consumption,
+        INCOMING
+    }
+
+    /// <summary>Category levels as Category.Level numbers them (2 is a root category).</summary>
+    public enum ItemCategoryLevel
+    {
+        Level2 = 2,
+        Level3,
+        Level4
     }
 
     /// <summary>

@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using static QuasaLio.DAL.QuasaLiolicationDatabase;
 
 namespace talrerio.im.Listeners
 {

@@ -10,7 +10,6 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using QuasaLio;
 using QuasaLio.BusinessLayer.Helpers;
-using QuasaLio.BusinessLayer.Impl;
 using QuasaLio.Helpers;
 using QuasaLio.Logger;
 using talrerio.im.DM;
@@ -93,7 +92,7 @@ namespace talrerio.im.Utility
             List<T> responseObject = null;
             try
             {
-                App.LoggingService.Debug("RequestUrl Sync: \n" + appUrl, nameof(GetHttpPostResponseSyncApis));
+                App.LoggingService.Debug("RequestUrl Sync: \n" + appUrl, caller: nameof(GetHttpPostResponseSyncApis));
                 string jsonEnvp = JsonConvert.SerializeObject(requestContent);
 
                 if (Device.RuntimePlatform == Device.iOS)
@@ -105,7 +104,7 @@ namespace talrerio.im.Utility
                     if (response != null)
                     {
                         responseObject = JsonConvert.DeserializeObject<List<T>>(response);
-                        App.LoggingService.Debug("ResponseData Sync: \n" + response, nameof(GetHttpPostResponseSyncApis));
+                        App.LoggingService.Debug("ResponseData Sync: \n" + response, caller: nameof(GetHttpPostResponseSyncApis));
                     }
                 }
                 else
@@ -128,7 +127,7 @@ namespace talrerio.im.Utility
                             if (jsonString_raw != null)
                             {
                                 responseObject = JsonConvert.DeserializeObject<List<T>>(jsonString_raw);
-                                App.LoggingService.Debug("ResponseData Sync: \n" + jsonString_raw, nameof(GetHttpPostResponseSyncApis));
+                                App.LoggingService.Debug("ResponseData Sync: \n" + jsonString_raw, caller: nameof(GetHttpPostResponseSyncApis));
                             }
                         }
                     }
@@ -136,7 +135,7 @@ namespace talrerio.im.Utility
             }
             catch (Exception e)
             {
-                App.LoggingService.Info(string.Format("{0} {1}", e.GetType(), e.Message), null, nameof(GetHttpPostResponseSyncApis));
+                App.LoggingService.Info(string.Format("{0} {1}", e.GetType(), e.Message), null, caller: nameof(GetHttpPostResponseSyncApis));
             }
             return responseObject;
         }
@@ -151,7 +150,7 @@ namespace talrerio.im.Utility
             List<T> responseObject = null;
             try
             {
-                App.LoggingService.Debug("RequestUrl Sync: \n" + appUrl, nameof(GetHttpResponseSyncApis));
+                App.LoggingService.Debug("RequestUrl Sync: \n" + appUrl, caller: nameof(GetHttpResponseSyncApis));
                 string jsonEnvp = JsonConvert.SerializeObject(requestContent);
                 if (Device.RuntimePlatform == Device.iOS)
                 {
@@ -161,7 +160,7 @@ namespace talrerio.im.Utility
                     if (response != null)
                     {
                         responseObject = JsonConvert.DeserializeObject<List<T>>(response);
-                        App.LoggingService.Debug("ResponseData Sync: \n" + response, nameof(GetHttpResponseSyncApis));
+                        App.LoggingService.Debug("ResponseData Sync: \n" + response, caller: nameof(GetHttpResponseSyncApis));
                     }
                 }
                 else
@@ -184,7 +183,7 @@ namespace talrerio.im.Utility
                             if (jsonString_raw != null)
                             {
                                 responseObject = JsonConvert.DeserializeObject<List<T>>(jsonString_raw);
-                                App.LoggingService.Debug("ResponseData Sync: \n" + jsonString_raw, nameof(GetHttpResponseSyncApis));
+                                App.LoggingService.Debug("ResponseData Sync: \n" + jsonString_raw, caller: nameof(GetHttpResponseSyncApis));
                             }
                         }
                     }
@@ -194,7 +193,7 @@ namespace talrerio.im.Utility
             }
             catch (Exception ex)
             {
-                App.LoggingService.Info(string.Format("{0} {1}", ex.GetType(), ex.Message), null, nameof(GetHttpResponseSyncApis));
+                App.LoggingService.Info(string.Format("{0} {1}", ex.GetType(), ex.Message), null, caller: nameof(GetHttpResponseSyncApis));
                 return new Tuple<List<T>, bool>(null, true);
 
             }
@@ -217,7 +216,7 @@ namespace talrerio.im.Utility
             {
                 
 
-                App.LoggingService.Debug("RequestData: \n" + (loggingName == "Login" ? "******" : requestContent), nameof(GetHttpContentResponse));
+                App.LoggingService.Debug("RequestData: \n" + (loggingName == "Login" ? "******" : requestContent), caller: nameof(GetHttpContentResponse));
                 string jsonString_raw = null;
 
                 if (Device.RuntimePlatform == Device.iOS)
@@ -243,7 +242,7 @@ namespace talrerio.im.Utility
                         jsonString_raw = await (await httpClient.PostAsync(appUrl, requestBody)).Content.ReadAsStringAsync();
                     }
                 }
-                App.LoggingService.Debug("ResponseData: \n" + jsonString_raw, nameof(GetHttpContentResponse));
+                App.LoggingService.Debug("ResponseData: \n" + jsonString_raw, caller: nameof(GetHttpContentResponse));
                 if (jsonString_raw != null)
                 {
                     jsonString_raw = jsonString_raw.Replace("\"@", "\"_");
@@ -263,30 +262,30 @@ namespace talrerio.im.Utility
            
             catch (TimeoutException t)
                 {
-                    App.LoggingService.Info("Timeout Exception: " + t.Message, null, nameof(GetHttpContentResponse));
+                    App.LoggingService.Info("Timeout Exception: " + t.Message, null, caller: nameof(GetHttpContentResponse));
                     throw new MPExceptionRequestTimeOut(AppResources.TimeOutMessage);
                 }
                 catch (TaskCanceledException tc)
                 {
-                    App.LoggingService.Info("TaskCanceledException Exception: " + tc.Message, null, nameof(GetHttpContentResponse));
+                    App.LoggingService.Info("TaskCanceledException Exception: " + tc.Message, null, caller: nameof(GetHttpContentResponse));
                     throw new MPExceptionTaskCancel(AppResources.TimeOutMessage);
                 }
                 catch (HttpRequestException h)
                 {
                     
-                    App.LoggingService.Info("HttpRequestException Exception: " + h.Message, null, nameof(GetHttpContentResponse));
+                    App.LoggingService.Info("HttpRequestException Exception: " + h.Message, null, caller: nameof(GetHttpContentResponse));
                     throw new MPExceptionRequestTimeOut(AppResources.TimeOutMessage);
                 }
                 catch (JsonException j)
                 {
                     
-                    App.LoggingService.Info("Json reader Exception: " + j.Message, null, nameof(GetHttpContentResponse));
+                    App.LoggingService.Info("Json reader Exception: " + j.Message, null, caller: nameof(GetHttpContentResponse));
                     throw new MPExceptionJsonParsing(AppResources.JsonReaderMsg);
                 }
                 catch (WebException w)
                 {
                 
-                    App.LoggingService.Info("Timeout Exception: " + w.Message, null, nameof(GetHttpContentResponse));
+                    App.LoggingService.Info("Timeout Exception: " + w.Message, null, caller: nameof(GetHttpContentResponse));
                     throw new MPExceptionRequestTimeOut(AppResources.TimeOutMessage);
                 }
                 catch (Exception e)
@@ -383,6 +382,18 @@ namespace talrerio.im.Utility
             return logindetails;
         }
 
+        /// <summary>
+        /// Reads a typed login name as GetAppMode does and gives the bare user name (Item1) and the
+        /// Mobile API address its suffix selects (Item2): "jdoe###" gives "jdoe" and the QA address,
+        /// "jdoe#@#host" gives "jdoe" and the custom address on host.
+        /// </summary>
+        public (string, string) GetUserNameAndURLForForgotPasswordOTP(string loginName)
+        {
+            var loginDetails = GetAppMode(new LoginDetails { UserName = loginName, UserNameIdentifier = loginName });
+            var url = loginDetails.AppMode == "Custom" ? loginDetails.CustomAppUrl : QuasaLio.BusinessLayer.ConfigurationService.Configuration[loginDetails.AppMode].MobileAPI;
+            return (loginDetails.UserName, url);
+        }
+
         #endregion
 
         /// <summary>
@@ -406,7 +417,7 @@ namespace talrerio.im.Utility
 
             }
 
-            App.LoggingService.Debug("Item not available in selected location", nameof(GetLoc));
+            App.LoggingService.Debug("Item not available in selected location", caller: nameof(GetLoc));
 
             return null;
         }
@@ -423,7 +434,7 @@ namespace talrerio.im.Utility
         /// <param name="targetPage">Target page.</param>
         public async Task PopToPage(INavigation navigation, Type targetPage)
         {
-            App.LoggingService.Debug("PopToPage() type: " + targetPage?.ToString(), nameof(PopToPage));
+            App.LoggingService.Debug("PopToPage() type: " + targetPage?.ToString(), caller: nameof(PopToPage));
 
             var length = Convert.ToInt32(navigation?.NavigationStack.Count) -2;
             for (var i = length; i >= 0; i--)
@@ -441,7 +452,7 @@ namespace talrerio.im.Utility
         }
         public void RemovePageFromStack(INavigation navigation, Type targetPage)
         {
-            App.LoggingService.Debug("PopToPage() type: " + targetPage?.ToString(), nameof(RemovePageFromStack));
+            App.LoggingService.Debug("PopToPage() type: " + targetPage?.ToString(), caller: nameof(RemovePageFromStack));
 
             var length = navigation.NavigationStack.Count;
             for (var i = 0; i < length; i++)
@@ -479,7 +490,7 @@ namespace talrerio.im.Utility
             App.LoggingService.Debug("GetSortedFilteredLocationList() " +
                                      "SafetyLocationEnabled: " + Settings.SafetyLocationEnabled +
                                      "SentryLocationEnabled: " + Settings.SentryLocationEnabled,
-                                     nameof(GetSortedFilteredLocationList));
+                                     caller: nameof(GetSortedFilteredLocationList));
             List<Loc> filteredLocationList = null;
 
             if (originalList != null)
@@ -500,7 +511,7 @@ namespace talrerio.im.Utility
                     else
                     {
                         App.LoggingService.Debug("Ignoring location: " + loc._Name + " of type: " + loc._Type,
-                                                     nameof(GetSortedFilteredLocationList));
+                                                     caller: nameof(GetSortedFilteredLocationList));
                     }
                 }
             }
@@ -511,7 +522,7 @@ namespace talrerio.im.Utility
 
 
             App.LoggingService.Debug("All locations invalid after filtering",
-                                     nameof(GetSortedFilteredLocationList));
+                                     caller: nameof(GetSortedFilteredLocationList));
             return null;
         }
 
@@ -541,7 +552,7 @@ namespace talrerio.im.Utility
                 }
             }
 
-            App.LoggingService.Debug("No preferred supplier for item", nameof(GetPreferredSupplier));
+            App.LoggingService.Debug("No preferred supplier for item", caller: nameof(GetPreferredSupplier));
 
             return null;
         }
@@ -673,26 +684,26 @@ namespace talrerio.im.Utility
             if (error == null)
             {
                 App.LoggingService.Debug("location level data updates",
-                                                nameof(UpdateDataOnLocationChange));
+                                                caller: nameof(UpdateDataOnLocationChange));
                 //load Item data
                 bool isSuccessFul = await DataManager.Instance.UpdateLocationLevelData();
 
                 if (isSuccessFul)
                 {
                     App.LoggingService.Debug("location data updated",
-                                                    nameof(UpdateDataOnLocationChange));
+                                                    caller: nameof(UpdateDataOnLocationChange));
 
                 }
                 else
                 {
                     App.LoggingService.Debug("location data update failed",
-                                                    nameof(UpdateDataOnLocationChange));
+                                                    caller: nameof(UpdateDataOnLocationChange));
                 }
             }
             else
             {
                 App.LoggingService.Debug("location data loading failed",
-                                         nameof(UpdateDataOnLocationChange));
+                                         caller: nameof(UpdateDataOnLocationChange));
                 return error;
 
             }
@@ -866,6 +877,36 @@ namespace talrerio.im.Utility
 
        
 
+        /// <summary>
+        /// User/ChangePassword: sets a new password for the user, as in the forgot-password flow.
+        /// </summary>
+        public string GetChangePasswordEnvelope(string userName, string password)
+        {
+            string requestData = EnvelopConst + ",\"Body\":" +
+                "{\"Cmd\":" +
+                "{\"@Type\":\"User\"," +
+                "\"@Command\":\"ChangePassword\"," +
+                "\"@UserName\":\"" + EscapeJsonText(userName) + "\"," +
+                "\"@Password\":\"" + EscapeJsonText(password) + "\"}}}}";
+
+            return requestData;
+        }
+
+        /// <summary>
+        /// Company/GetBranding: the support e-mail and phone of the company with this id, answered
+        /// as Companies.Company[0].Branding.
+        /// </summary>
+        public string GetBrandingInfoEnvelope(string companyId)
+        {
+            string requestData = EnvelopConst + ",\"Body\":" +
+                "{\"Cmd\":" +
+                "{\"@Type\":\"Company\"," +
+                "\"@Command\":\"GetBranding\"," +
+                "\"@CompanyID\":\"" + EscapeJsonText(companyId) + "\"}}}}";
+
+            return requestData;
+        }
+
         public string GetCompanyEnvelope(string CompanyMnemonic)
         {
             string requestData = EnvelopConst + ",\"Body\":" +
@@ -1010,7 +1051,7 @@ namespace talrerio.im.Utility
             string jsonTransferReqs = JsonConvert.SerializeObject(new TransferReqRootRequestObject<List<CreateTransferReq>>(transferReqs));
             jsonTransferReqs = jsonTransferReqs.Replace("\"_", "\"@");
 
-            App.LoggingService.Debug("Json " + jsonTransferReqs, nameof(CreateTransferReqEnvelope));
+            App.LoggingService.Debug("Json " + jsonTransferReqs, caller: nameof(CreateTransferReqEnvelope));
             string createReqEnvelope = EnvelopConst + ",\"Body\":" +
                                        "{\"Cmd\":" +
                                        "{\"@Type\":\"TransferReq\"," +

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
-using talrerio.im.ViewModels;
 using Xamarin.Forms;
 
 namespace talrerio.im.Utility
@@ -65,13 +64,24 @@ namespace talrerio.im.Utility
         {
             /// <summary>
             /// Only the first value is explicit; the rest count up from it: Catalog 2, Inventory 3,
-            /// Requistions 4, All 5. Inserting or reordering a member shifts every value after it.
+            /// Requistions 4, All 5, OnHand 6. Inserting or reordering a member shifts every value after it.
             /// </summary>
             SystemTables = 1,
             Catalog,
             Inventory,
             Requistions,
-            All
+            All,
+            OnHand
+        }
+
+        /// <summary>
+        /// Codes of the error responses built when a web-service call fails: 1000 for a network
+        /// failure, 1100 for the database (the ranges of QuasaLio.Logger.MPErrorCodes).
+        /// </summary>
+        public enum WSExceptions
+        {
+            MPException = 1000,
+            DBException = 1100
         }
 
         /// <summary>
@@ -150,6 +160,8 @@ namespace talrerio.im.Utility
         /// </summary>
         public static readonly string CREATE_TRANSFER_REQ = "TransferRequisitionHeader";
         public static readonly string OUTBOUND_TRANSFER_REQ = "OutboundTransfer";
+        public static readonly string SUPPLEMENTAL_RESTOCK = "SupplementalRestock";
+        public static readonly string ITEM_SEARCH = "ItemSearch";
 
         /// <summary>
         /// Same text as RequistionState.InProgress and Released; changing only one set makes the

@@ -417,7 +417,7 @@ namespace talrerio.im.Utility
                 if (dbItem.is_bundle)
                 {
                     List<SAL.Component> comps = new List<SAL.Component>();
-                    foreach (var comp in dbItem.BundleComponents)
+                    foreach (DB.BundleComponentWithDetails comp in dbItem.BundleComponents)
                     {
                         SAL.Component tempComp = new SAL.Component
                         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using QuasaLio.BusinessLayer.Entity.DeltaDBModels;
 using talrerio.im.DM;
@@ -8,6 +9,7 @@ using talrerio.im.Helpers;
 using Xamarin.Forms;
 using QuasaLio.BusinessLayer.Entity.DeltaEntities;
 using Constants = talrerio.im.Utility.Constants;
+using BusinessLayer = QuasaLio.BusinessLayer;
 
 namespace talrerio.im.Utility
 {
@@ -81,6 +83,21 @@ namespace talrerio.im.Utility
             }
 
             return companies;
+        }
+
+        /// <summary>
+        /// Stored bins as service-layer bins: id, description as map, and quantity as a whole
+        /// number (a fraction is dropped).
+        /// </summary>
+        public Task<List<Entity.Bin>> DAL2SALInventoryBins(List<BusinessLayer.Entity.DeltaEntities.InventoryBin> bins)
+        {
+            return Task.FromResult(bins.Select(bin => new Entity.Bin
+            {
+                BinID = bin.BinID,
+                _ID = Convert.ToString(bin.BinID),
+                _Map = bin.Description,
+                _QOH = Convert.ToInt32(Math.Truncate(bin.Quantity ?? 0))
+            }).ToList());
         }
 
         /// <summary>
