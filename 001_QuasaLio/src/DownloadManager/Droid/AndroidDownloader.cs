@@ -15,6 +15,7 @@ using talrerio.im.Droid;
 using talrerio.im.Android;
 using talrerio.im.Controls;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DownloadManager.Droid.AndroidDownloader))]
 namespace DownloadManager.Droid
 {
     /// <summary>

@@ -2,6 +2,7 @@ using System;
 using Android.Content.PM;
 using QuasaLio.Helpers;
 
+[assembly: Xamarin.Forms.Dependency(typeof(QuasaLio.Droid.AppInformation))]
 namespace QuasaLio.Droid
 {
     ///<Summary>

@@ -1,5 +1,5 @@
 using Android.App;
-using QuasaLio.ViewModels;
+[assembly: Xamarin.Forms.Dependency(typeof(QuasaLio.Droid.CloseApplication))]
 
 namespace QuasaLio.Droid
 {

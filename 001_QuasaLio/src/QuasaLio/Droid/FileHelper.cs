@@ -8,7 +8,6 @@ using AndroidX.Core.Content;
 using Android.Widget;
 using ICSharpCode.SharpZipLib.Zip;
 using talrerio.im.Droid;
-using talrerio.im.Features.FileUpload;
 using QuasaLio.Droid;
 using EvleLio.Utils;
 using Plugin.CurrentActivity;
@@ -197,6 +196,7 @@ namespace QuasaLio.Droid
             }
         }
 
+        void IFileHelper.writeLogs(string log) => WriteLogs(log);
         /// <summary>
         /// Records the latest message in LogText, then appends to the log, or creates it when
         /// absent, subject to the storage permission.

@@ -1,6 +1,7 @@
 using QuasaLio.Helpers;
 using Xamarin.Android.Net;
 
+[assembly: Xamarin.Forms.Dependency(typeof(QuasaLio.Droid.HttpClientService))]
 namespace QuasaLio.Droid
 {
     public class HttpClientService : IHttpClientService

@@ -10,7 +10,7 @@ namespace QuasaLio.Droid {
 	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "1.0.0.0")]
 	public partial class Resource {
 		
-		public class Drawable {
+		public partial class Drawable {
 			
 			public const int abc_ab_share_pack_mtrl_alpha = 2131165190;
 			
@@ -530,7 +530,7 @@ namespace QuasaLio.Droid {
 			}
 		}
 		
-		public class Id {
+		public partial class Id {
 			
 			public const int accessibility_action_clickable_span = 2131230743;
 			

@@ -11,6 +11,7 @@ using Android.OS;
 using Android.App;
 using Uri = Android.Net.Uri;
 using Toast = Android.Widget.Toast;
+[assembly: Xamarin.Forms.Dependency(typeof(QuasaLio.Droid.Controls.AttachmentViewer))]
 namespace QuasaLio.Droid.Controls
 {
     /// <summary>

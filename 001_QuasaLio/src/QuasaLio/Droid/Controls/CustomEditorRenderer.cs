@@ -11,6 +11,7 @@ using Xamarin.Forms.Platform.Android;
 using Colors = Android.Graphics.Color;
 using OrientationType = Android.Content.Res.Orientation;
 
+[assembly: ExportRenderer(typeof(talrerio.im.Controls.CustomEditorControl), typeof(QuasaLio.Droid.Controls.CustomEditorRenderer))]
 namespace QuasaLio.Droid.Controls
 {
     /// <summary>

@@ -3,6 +3,7 @@ using Android.Widget;
 using Xamarin.Forms;
 using Android.Text;
 
+[assembly: ExportRenderer(typeof(talrerio.im.Controls.CustomLabel), typeof(QuasaLio.Droid.Controls.CustomLabelRenderer))]
 namespace QuasaLio.Droid.Controls
 {
     /// <summary>

@@ -9,6 +9,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using OrientationType = Android.Content.Res.Orientation;
 
+[assembly: ExportRenderer(typeof(talrerio.im.Controls.LongDescCustomLabel), typeof(QuasaLio.Droid.Controls.LongDescLabelRenderer))]
 namespace QuasaLio.Droid.Controls
 {
     /// <summary>

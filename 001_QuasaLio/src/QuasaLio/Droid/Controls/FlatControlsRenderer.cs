@@ -12,17 +12,17 @@ using Android.Views;
 using Android.Text;
 using Android.Text.Style;
 using static Android.Widget.Switch;
-using QuasaLio.BusinessLayer.Utilities;
 using Android.Graphics;
 using static Android.Views.View;
 using Android.Text.Method;
-using EvleLio.Constants;
+using ProgressBar = Xamarin.Forms.ProgressBar;
 
 [assembly: ExportRenderer(typeof(ShinkableLabel), typeof(QuasaLio.Droid.Controls.ShinkableLabelRenderer))]
 [assembly: ExportRenderer(typeof(FlatEditor), typeof(QuasaLio.Droid.Controls.FlatEditorRenderer))]
 [assembly: ExportRenderer(typeof(FlatEntry), typeof(QuasaLio.Droid.Controls.FlatEntryRenderer))]
 [assembly: ExportRenderer(typeof(CustomProgressBar), typeof(QuasaLio.Droid.Controls.CustomProgressBarRenderer))]
 [assembly: ExportRenderer(typeof(CustomTruncateLabel), typeof(CustomRendererTruncateLabel))]
+[assembly: Xamarin.Forms.Dependency(typeof(QuasaLio.Droid.Controls.CheckPermission))]
 namespace QuasaLio.Droid.Controls
 {
     /// <summary>

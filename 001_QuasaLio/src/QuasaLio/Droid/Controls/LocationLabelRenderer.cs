@@ -3,6 +3,7 @@ using Android.Widget;
 using Xamarin.Forms;
 using Android.Text;
 
+[assembly: ExportRenderer(typeof(talrerio.im.Controls.LocationLabel), typeof(QuasaLio.Droid.Controls.LocationLabelRenderer))]
 namespace QuasaLio.Droid.Controls
 {
     /// <summary>

@@ -6,6 +6,7 @@ using QuasaLio.Helpers;
 using Java.Lang;
 using Class = Java.Lang.Class;
 
+[assembly: Xamarin.Forms.Dependency(typeof(QuasaLio.Droid.Controls.NativeScanner))]
 namespace QuasaLio.Droid.Controls
 {
     public class NativeScanner : IBarcodeScanner

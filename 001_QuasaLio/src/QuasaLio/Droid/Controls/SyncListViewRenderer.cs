@@ -6,6 +6,7 @@ using talrerio.im;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(talrerio.im.Controls.SyncListView), typeof(QuasaLio.Droid.Controls.SyncListViewRenderer))]
 namespace QuasaLio.Droid.Controls
 {
     [Obsolete]

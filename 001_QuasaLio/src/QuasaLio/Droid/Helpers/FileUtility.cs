@@ -4,6 +4,7 @@ using Android.Graphics;
 using QuasaLio.BusinessLayer.Helpers;
 using EvleLio.Utils;
 
+[assembly: Xamarin.Forms.Dependency(typeof(QuasaLio.Droid.Helpers.FileUtility))]
 namespace QuasaLio.Droid.Helpers
 {
     /// <summary>

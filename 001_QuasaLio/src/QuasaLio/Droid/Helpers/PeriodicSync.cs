@@ -5,6 +5,7 @@ using talrerio.im.Helpers;
 using Matcha.BackgroundService;
 using QuasaLio.BusinessLayer.Helpers;
 
+[assembly: Xamarin.Forms.Dependency(typeof(QuasaLio.Droid.Helpers.PeriodicSync))]
 namespace QuasaLio.Droid.Helpers
 {
     /// <summary>

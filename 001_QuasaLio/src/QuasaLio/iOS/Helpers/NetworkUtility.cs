@@ -9,6 +9,7 @@ using System.Text;
 using System.Net.Http.Headers;
 using Xamarin.Android.Net;
 
+[assembly: Xamarin.Forms.Dependency(typeof(QuasaLio.iOS.Helpers.NetworkUtility))]
 namespace QuasaLio.iOS.Helpers
 {
     public class NetworkUtility : INetworkUtility

@@ -16,7 +16,6 @@ using AndroidX.Core.Content;
 using Android;
 using DownloadManager.Droid;
 using Plugin.CurrentActivity;
-using QuasaLio.Droid.Services;
 using Matcha.BackgroundService.Droid;
 using System.Diagnostics;
 using Matcha.BackgroundService;
@@ -27,6 +26,7 @@ using talrerio.im.Utility;
 using Plugin.Permissions;
 using Xamarin.Essentials;
 using talrerio.im.Controls;
+using QuasaLio.Droid;
 
 namespace talrerio.im.Android
 {

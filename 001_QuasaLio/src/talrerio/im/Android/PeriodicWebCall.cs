@@ -6,9 +6,7 @@ using talrerio.im.DM;
 using talrerio.im.Helpers;
 using System.Threading.Tasks;
 using talrerio.im.Utility;
-using static talrerio.im.Utility.RestConfigurator;
 using Android.App;
-using QuasaLio.Droid.Services;
 
 namespace talrerio.im.Android
 {

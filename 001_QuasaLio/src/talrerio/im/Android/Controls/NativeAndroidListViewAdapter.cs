@@ -13,6 +13,7 @@ using Android.Graphics.Drawables;
 using Android.Graphics;
 using talrerio.im.Utility;
 using talrerio.im.Helpers;
+using QuasaLio.Droid;
 
 namespace talrerio.im.Android.Controls
 {

@@ -11,6 +11,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using ListView = Xamarin.Forms.ListView;
 
+[assembly: ExportRenderer(typeof(talrerio.im.Controls.NativeListView), typeof(talrerio.im.Android.Controls.NativeAndroidListViewRenderer))]
 namespace talrerio.im.Android.Controls
 {
     /// <summary>
