@@ -24,7 +24,26 @@ namespace QuasaLio.Host
             Environment.SetEnvironmentVariable("QUASALIO_DATA", dir);
             ActivityHost.DataDirectory = dir;
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", ActivityHost.FilesDirectory);
+            var server = Environment.GetEnvironmentVariable("QUASALIO_SERVER");
+            if (!string.IsNullOrEmpty(server)) UseServer(server);
             return dir;
+        }
+
+        /// <summary>
+        /// Moves every environment of the app's settings file (ServerURLs.json) to the server stand-in at
+        /// <paramref name="server"/> (e.g. http://127.0.0.1:5300), keeping each address's path, so that several runs on
+        /// one machine each talk to their own server. Set by QUASALIO_SERVER or by the tests.
+        /// </summary>
+        public static void UseServer(string server)
+        {
+            var root = new Uri(server);
+            string Rebase(string url) => url == null ? null : new Uri(root, new Uri(url).PathAndQuery).ToString();
+            foreach (var urls in QuasaLio.BusinessLayer.ConfigurationService.Configuration.Values)
+            {
+                urls.MobileAPI = Rebase(urls.MobileAPI);
+                urls.DeltaAPI = Rebase(urls.DeltaAPI);
+                urls.WebAPI = Rebase(urls.WebAPI);
+            }
         }
 
         /// <summary>Boots the head on the calling thread, which becomes the UI thread; returns the top activity.</summary>
