@@ -1,33 +1,24 @@
 // Starts the program the way the host does (SplashActivity → MainActivity → LoadApplication(new App())) and sees
-// the login page with its user-name and password entries and its login button. Needs no server.
-using System;
-using System.IO;
-using System.Linq;
+// the login page with its user-name and password entries and its login button, as the fixture saw it right after boot.
 using Android.App;
-using Android.OS;
-using QuasaLio.Host;
 using Xunit;
 
 namespace QuasaLio.Tests
 {
-    /// <summary>The Android stand-in has one UI thread and one Forms application per process: these tests run alone.</summary>
-    [CollectionDefinition("Android host", DisableParallelization = true)]
-    public class AndroidHostCollection { }
-
-    [Collection("Android host")]
+    [Collection("App")]
     public class StartTests
     {
+        readonly AppFixture app;
+        public StartTests(AppFixture app) => this.app = app;
+
         [Fact]
         public void StartsOnTheLoginPage()
         {
-            Launcher.PrepareData(Path.Combine(Path.GetTempPath(), "quasalio-start-" + Guid.NewGuid().ToString("N")));
-
-            Launcher.Boot();
-            Assert.True(UiThread.RunUntil(() => Launcher.ShowCurrentPage() is talrerio.im.LoginPage, TimeSpan.FromSeconds(30)), "the login page did not come up");
+            Assert.IsType<talrerio.im.LoginPage>(app.BootPage);
 
             // The splash screen handed over to the main activity and left the back stack.
-            Assert.IsType<talrerio.im.Android.MainActivity>(Assert.Single(ActivityHost.Activities));
-            var screen = Screen.Capture(Launcher.CurrentPage);
+            Assert.IsType<talrerio.im.Android.MainActivity>(Assert.Single(app.BootActivities));
+            var screen = app.BootScreen;
             var userName = screen.Find("userName", "entry");
             var password = screen.Find("password", "entry");
             var login = screen.Find("loginButton", "button");

@@ -18,8 +18,10 @@ namespace QuasaLio.Host
         const string Help = @"commands (a <ref> is an item number, a name or a text shown on the page):
   show                      print the page again
   type <ref> <text>         type into an entry/editor/search bar and press enter
+  focus <ref>               put the finger in an entry/editor/search bar (it gets the focus)
   tap <ref>                 tap a button, a tappable element, a switch or a picker
   row [<list>] <n|text>     tap a row of a list
+  check [<list>] <n|text>   tap the check box of a list row
   pick <ref> <n|text>       choose an item of a picker
   toggle <ref>              flip a switch
   answer <yes|no|ok|cancel|choice|n>   answer the alert or action sheet
@@ -30,8 +32,8 @@ namespace QuasaLio.Host
   until <text> [seconds]    wait until the page shows the text (default 30)
   help | quit";
 
-        static readonly List<AlertArguments> Alerts = new List<AlertArguments>();
-        static readonly List<ActionSheetArguments> Sheets = new List<ActionSheetArguments>();
+        public static readonly List<AlertArguments> Alerts = new List<AlertArguments>();
+        public static readonly List<ActionSheetArguments> Sheets = new List<ActionSheetArguments>();
         static readonly BlockingCollection<string> Lines = new BlockingCollection<string>();
         static readonly bool Interactive = !Console.IsInputRedirected;
         static string lastShown;
@@ -77,7 +79,7 @@ namespace QuasaLio.Host
         }
 
         /// <summary>The alert and action-sheet signals Page.DisplayAlert / DisplayActionSheet send to the platform.</summary>
-        static void SubscribeAlerts(object subscriber)
+        public static void SubscribeAlerts(object subscriber)
         {
             MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (p, a) => Alerts.Add(a));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName, (p, a) => Sheets.Add(a));
@@ -98,9 +100,13 @@ namespace QuasaLio.Host
             lastShown = text;
         }
 
+        /// <summary>The failure of the last command (its "[error]" or "[until]" line), null when it worked; read by the tests.</summary>
+        public static string LastError;
+
         /// <summary>Runs one command line; false to quit.</summary>
-        static bool Execute(string line)
+        public static bool Execute(string line)
         {
+            LastError = null;
             if (line.Length == 0) return true;
             if (!Interactive) Console.WriteLine("> " + line);
             var parts = line.Split(new[] { ' ' }, 2);
@@ -115,8 +121,10 @@ namespace QuasaLio.Host
                     case "help": Console.WriteLine(Help); return true;
                     case "show": Print(true); return true;
                     case "type": TypeInto(screen, rest); break;
+                    case "focus": Focus(Need(screen.Find(rest, "entry", "editor", "search"), rest)); break;
                     case "tap": Tap(Need(screen.Find(rest, "button", "tap", "switch", "picker"), rest)); break;
                     case "row": Row(screen, rest); break;
+                    case "check": Row(screen, rest, true); break;
                     case "pick": Pick(screen, rest); break;
                     case "toggle": Toggle(Need(screen.Find(rest, "switch"), rest)); break;
                     case "answer": Answer(screen, rest); break;
@@ -125,10 +133,10 @@ namespace QuasaLio.Host
                     case "scan": Scan(rest); break;
                     case "wait": Launcher.Settle(int.MaxValue, rest.Length > 0 ? double.Parse(rest) : 2); break;
                     case "until": Until(rest); break;
-                    default: Console.WriteLine("unknown command; type 'help'"); return true;
+                    default: Console.WriteLine(LastError = "unknown command; type 'help'"); return true;
                 }
             }
-            catch (Exception e) { Console.WriteLine("[error] " + (e.InnerException ?? e).Message); }
+            catch (Exception e) { Console.WriteLine(LastError = "[error] " + (e.InnerException ?? e).Message); }
             Launcher.Settle();
             Print(true);
             return true;
@@ -154,6 +162,13 @@ namespace QuasaLio.Host
             }
         }
 
+        /// <summary>As a text field the platform gives the focus to: IsFocused turns true and Focused is raised.</summary>
+        static void Focus(ScreenItem item)
+        {
+            var key = (BindablePropertyKey)typeof(VisualElement).GetField("IsFocusedPropertyKey", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+            ((IVisualElementController)item.Element).SetValueFromRenderer(key, true);
+        }
+
         /// <summary>As a finger would: buttons click, tappable views run their tap recognizers, switches flip.</summary>
         static void Tap(ScreenItem item)
         {
@@ -176,24 +191,41 @@ namespace QuasaLio.Host
             Tap(new ScreenItem { Element = item.Element, Kind = "tap" });
         }
 
-        static void Row(Screen screen, string rest)
+        static void Row(Screen screen, string rest, bool checkBox = false)
         {
             var (first, second) = Split(rest);
             var lists = screen.Items.Where(i => i.Kind == "list").ToList();
             var list = second.Length > 0 ? screen.Find(first, "list") : null;
-            TapRow(list ?? (lists.Count > 0 ? lists.Last() : throw new InvalidOperationException("no list on the page")), list != null ? second : rest);
+            TapRow(list ?? (lists.Count > 0 ? lists.Last() : throw new InvalidOperationException("no list on the page")), list != null ? second : rest, checkBox);
         }
 
-        static void TapRow(ScreenItem list, string row)
+        static void TapRow(ScreenItem list, string row, bool checkBox = false)
         {
             var lv = (ListView)list.Element;
             var items = Screen.ListItems(lv);
             int index = int.TryParse(row, out var n) ? n - 1 : list.Rows.FindIndex(r => r.IndexOf(row, StringComparison.OrdinalIgnoreCase) >= 0);
             if (index < 0 || index >= items.Count) throw new ArgumentException("no row '" + row + "'");
+            if (checkBox)
+            {
+                // as a finger on the row's check box: the native row view the list's adapter makes for that row
+                var control = ((Xamarin.Forms.Platform.Android.ListViewRenderer)Xamarin.Forms.Platform.Android.Platform.GetRenderer(lv)).Control;
+                var box = Views(control.Adapter.GetView(index, null, control)).OfType<Android.Widget.CheckBox>().FirstOrDefault(v => v.Visibility == Android.Views.ViewStates.Visible)
+                    ?? throw new InvalidOperationException("the row has no check box");
+                box.PerformClick();
+                return;
+            }
             var notify = lv.GetType().GetMethod("NotifyItemSelected");
             if (notify != null) notify.Invoke(lv, new[] { items[index].Item });
             else if (lv.IsGroupingEnabled) lv.NotifyRowTapped(items[index].Group, items[index].Index, null);
             else lv.NotifyRowTapped(items[index].Index, null);
+        }
+
+        static IEnumerable<Android.Views.View> Views(Android.Views.View view)
+        {
+            yield return view;
+            if (view is Android.Views.ViewGroup group)
+                for (int i = 0; i < group.ChildCount; i++)
+                    foreach (var v in Views(group.GetChildAt(i))) yield return v;
         }
 
         static void Pick(Screen screen, string rest)
@@ -264,7 +296,7 @@ namespace QuasaLio.Host
                 var shown = Screen.Capture(Launcher.CurrentPage).ToString() + string.Join("\n", Alerts.Select(a => a.Title + " " + a.Message));
                 return shown.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0;
             }, TimeSpan.FromSeconds(seconds));
-            if (!found) Console.WriteLine("[until] '" + text + "' did not show within " + seconds + " s");
+            if (!found) Console.WriteLine(LastError = "[until] '" + text + "' did not show within " + seconds + " s");
         }
     }
 }

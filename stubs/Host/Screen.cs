@@ -84,7 +84,10 @@ namespace QuasaLio.Host
                         + "  [" + string.Join(" | ", p.Items.Take(12)) + (p.Items.Count > 12 ? " | …" : "") + "]", p);
                     return true;
                 case ActivityIndicator ai: if (ai.IsRunning) Add("busy", name, "running", ai); return true;
-                case ListView lv: Add("list", name, "", lv).Rows.AddRange(ListRows(lv)); return true;
+                case ListView lv:
+                    Add("list", name, "", lv).Rows.AddRange(ListRows(lv));
+                    if (lv.Footer is Element footer) Walk(footer, name);   // e.g. a list's "Load more" button
+                    return true;
             }
             if (typeName == "CustomAlert")
             {
@@ -100,7 +103,8 @@ namespace QuasaLio.Host
             }
             if (e is ContentView && typeName.EndsWith("Picker") && e.GetType().GetProperty("ItemsSource") != null)
             {
-                Add("picker", name, string.Join(" ", Texts(e)), e);
+                // the app's own pickers show their choice in an entry (CustomPicker's displayText)
+                Add("picker", name, string.Join(" ", Texts(e).Concat(Descendants(e).OfType<Entry>().Select(en => en.Text).Where(t => !string.IsNullOrWhiteSpace(t)))), e);
                 return true;
             }
             if (e is View v && HasTap(v))
@@ -175,6 +179,7 @@ namespace QuasaLio.Host
         {
             if (view == null || view.Visibility != Android.Views.ViewStates.Visible) yield break;
             if (view is Android.Widget.TextView tv && !string.IsNullOrWhiteSpace(tv.Text)) yield return tv.Text.Trim();
+            if (view is Android.Widget.CheckBox box) yield return box.Checked ? "[x]" : "[ ]";
             if (view is Android.Views.ViewGroup group)
                 for (int i = 0; i < group.ChildCount; i++)
                     foreach (var t in NativeTexts(group.GetChildAt(i))) yield return t;

@@ -37,7 +37,10 @@ public sealed class Delta
             if (fresh.Count > 0) r = r with { Since = DateTime.MinValue };
             var rows = Rows(type, r);
             if (rows == null) return (404, new JArray());
-            var page = rows.Where(x => Mod(x) > r.Since).Skip((int)Math.Min(int.MaxValue, (long)(r.Page - 1) * r.PageSize)).Take(r.PageSize).ToList();
+            // The "lite" reference feeds answer the whole list, whatever the date: the client empties its table and
+            // writes each answer anew (BackgroundSyncService.GetReferences/GetReferenceValues).
+            var since = type.EndsWith("lite") ? DateTime.MinValue : r.Since;
+            var page = rows.Where(x => Mod(x) > since).Skip((int)Math.Min(int.MaxValue, (long)(r.Page - 1) * r.PageSize)).Take(r.PageSize).ToList();
             if (page.Count == 0 && fresh.Count > 0)
             {
                 foreach (var id in fresh) served.Add(id);

@@ -267,7 +267,7 @@ namespace QuasaLio.Database
         /// Empties rows but keeps the schema, views and indexes. ActiveSession and Session are not
         /// cleared here, but CodeType and CodeTypeSystem are.
         /// </summary>
-        public async void ResetTables(SQLiteAsyncConnection db)
+        public async System.Threading.Tasks.Task ResetTables(SQLiteAsyncConnection db)
         {
             try
             {

@@ -147,6 +147,7 @@ namespace talrerio.im
                 else
                 {
                     await DataManager.Instance.DeleteUserLoginSession();
+                    previousSession = null;
                     await LoginUserFlow();
                 }
             }

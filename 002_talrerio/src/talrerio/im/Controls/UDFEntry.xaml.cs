@@ -102,9 +102,8 @@ namespace talrerio.im.Controls
                 {
                     if (DeviceDisplay.MainDisplayInfo.Orientation == DisplayOrientation.Portrait)
                     {
-                        // Convert.ToString turns null Text into an empty string, so Trim cannot
-                        // throw.
-                        if (!string.IsNullOrEmpty(Convert.ToString(displayText.Text).Trim()))
+                        // A null Text counts as empty.
+                        if (!string.IsNullOrEmpty(displayText.Text?.Trim()))
                         {
                             AbsoluteLayout.SetLayoutBounds(touchView, new Rectangle(0, 0, .89, 1));
                         }
@@ -115,7 +114,7 @@ namespace talrerio.im.Controls
                     }
                     else
                     {
-                        if (!string.IsNullOrEmpty(Convert.ToString(displayText.Text).Trim()))
+                        if (!string.IsNullOrEmpty(displayText.Text?.Trim()))
                         {
                             if (Device.RuntimePlatform == Device.Android)
                             {
@@ -136,7 +135,7 @@ namespace talrerio.im.Controls
                 {
                     if (DeviceDisplay.MainDisplayInfo.Orientation == DisplayOrientation.Portrait)
                     {
-                        if (!string.IsNullOrEmpty(Convert.ToString(displayText.Text).Trim()))
+                        if (!string.IsNullOrEmpty(displayText.Text?.Trim()))
                         {
                             AbsoluteLayout.SetLayoutBounds(touchView, new Rectangle(0, 0, .78, 1));
                         }
@@ -147,7 +146,7 @@ namespace talrerio.im.Controls
                     }
                     else
                     {
-                        if (!string.IsNullOrEmpty(Convert.ToString(displayText.Text).Trim()))
+                        if (!string.IsNullOrEmpty(displayText.Text?.Trim()))
                         {
                             AbsoluteLayout.SetLayoutBounds(touchView, new Rectangle(0, 0, .9, 1));
                         }

@@ -50,7 +50,7 @@ namespace talrerio.im.DM
                             if (responseDetails.ResponseMessage?.Body?.User?._UserId != Settings.UserID)
                             {
                                 Settings.IsLoggedIn = false;
-                                TalreRioDatabase.Instance.ResetTables(TalreRioDatabase.Instance.database);
+                                await TalreRioDatabase.Instance.ResetTables(TalreRioDatabase.Instance.database);
                             }
                             var user = responseDetails.ResponseMessage.Body.User;
                             userDetail.first_name = user._Firstname;

@@ -56,8 +56,6 @@ namespace talrerio.im.DM
                                     {
                                         // Runs only after the server answers OK, so failed posts
                                         // leave local quantities untouched.
-                                        // SaveInventoryInLocalDeltaDb changes quantities only for
-                                        // Issue and Return; for the other types it does nothing.
                                         await SaveInventoryInLocalDeltaDb(inv, transactionType);
                                     }
                                 break;
@@ -171,8 +169,7 @@ namespace talrerio.im.DM
                 }
                 else
                 {
-                    // The offline handler adjusts local quantities itself. A local OK response
-                    // then also updates the delta tables for Issue and Return.
+                    // A local OK response from the offline handler then updates the local stock.
                     resDetails = await handleOfflineTransaction(inv, transactionType ,isBundle, isBatch);
                     if (resDetails != null)
                         if (resDetails.ResponseMessage.Status._Text.Equals(HttpStatusCode.OK.ToString()))
@@ -204,7 +201,8 @@ namespace talrerio.im.DM
         }
 
         /// <summary>
-        /// Only Issue and Return change quantities here. Every other transaction type is a no-op.
+        /// Issue and Return change the item's first bin; destock, supplemental restock and cycle
+        /// count change the counted bin (UpdateInventory). Every other transaction type is a no-op.
         /// </summary>
         public async Task SaveInventoryInLocalDeltaDb<T>(List<T> inv, TransactionType transactionType)
         {
@@ -226,7 +224,11 @@ namespace talrerio.im.DM
                             await UpdateReturn(transactionType, req.ItemID, Convert.ToDouble(req._Qty));
                         break;
                     }
-
+                case (TransactionType.Destock):
+                case (TransactionType.SupplementalRestock):
+                case (TransactionType.CycleCount):
+                    await UpdateInventory(inv, transactionType);
+                    break;
             }
         }
         /// <summary>
@@ -333,6 +335,7 @@ namespace talrerio.im.DM
                 // Reverses a return by subtracting the scaled quantity that the return added.
                 invBin.Quantity = invBin.Quantity - Convert.ToDouble(issue._Qty) * (inventory.IssueConversionFactor ?? 1);
                 await invBinService.Update(invBin);
+                await RevertInvQtyAsPerInvBins(inventory);
             }
         }
         async Task UpdateIssueTransaction(IssueInv issue, QuasaLio.BusinessLayer.Entity.DeltaEntities.Inventory inventory)
@@ -344,6 +347,7 @@ namespace talrerio.im.DM
                 // Reverses an issue by adding back the scaled quantity.
                 invBin.Quantity = invBin.Quantity + Convert.ToDouble(issue._Qty) * (inventory.IssueConversionFactor ?? 1);
                 await invBinService.Update(invBin);
+                await RevertInvQtyAsPerInvBins(inventory);
             }
         }
 

@@ -258,31 +258,9 @@ namespace talrerio.im.DM
         public async Task SaveRequistionLines(string reqNum, string reqType, Lines lines, string reqId)
         {
             // Supplemental restock lines are stored under the restock requisition type; every
-            // other type is saved as passed. Each line's open quantity is written back to the
-            // stored line: open receive for restock and transfer-in, open transfer for outbound.
-            reqType = reqType == talrerio.im.Utility.Constants.SUPPLEMENTAL_RESTOCK ? Constants.RESTOCK_REQ : reqType;
-            Guid.TryParse(reqId, out Guid reqGuid);
-            foreach (var line in lines.Line)
-            {
-                Guid.TryParse(line._Id, out Guid lineId);
-                if (reqType == Constants.RESTOCK_REQ)
-                {
-                    var reqLine = await RestockRequisitionLineRepository.Get(x => x.RestockRequisitionID == reqGuid && x.ID == lineId);
-                    if (reqLine == null) continue;
-                    reqLine.OpenReceiveQuantity = Convert.ToDouble(_utility.ConvertInt(line._OpenQty));
-                    await RestockRequisitionLineRepository.Update(reqLine);
-                }
-                else
-                {
-                    var reqLine = await TransferRequistionLineRespository.Get(x => x.TransferRequisitionID == reqGuid && x.ID == lineId);
-                    if (reqLine == null) continue;
-                    if (reqType == Constants.TRANSFER_REQ)
-                        reqLine.OpenReceiveQuantity = Convert.ToDouble(_utility.ConvertInt(line._OpenReceiveQty));
-                    else
-                        reqLine.OpenTransferQuantity = Convert.ToDouble(_utility.ConvertInt(line._OpenTransferQty));
-                    await TransferRequistionLineRespository.Update(reqLine);
-                }
-            }
+            // other type is saved as passed. UpdateLine writes each line's open quantity and
+            // completes the requisition once nothing is left open.
+            await UpdateLine(reqId, reqType == talrerio.im.Utility.Constants.SUPPLEMENTAL_RESTOCK ? Constants.RESTOCK_REQ : reqType, lines);
         }
         /// <summary>
         /// Returns true when the UDF list configured for the given transaction type holds at least
