@@ -28,7 +28,7 @@ namespace QuasaLio.Tests
             app.Do("back", "back");
         }
 
-        [Fact(Skip = "left for the next session: after a user switch the app sometimes stalls on the first-login settings page (see the closing note)")]
+        [Fact]
         public void AnIssuePostedByTheAppLowersTheServerQuantity()
         {
             app.At("Main Store Room");
@@ -37,7 +37,7 @@ namespace QuasaLio.Tests
             Assert.True(app.Until(() => ServerQuantity("W-100") == before - 1, 20), app.Shown());
         }
 
-        [Fact(Skip = "left for the next session: after a user switch the app sometimes stalls on the first-login settings page (see the closing note)")]
+        [Fact]
         public void TilesFollowThePermissionsAndTheLocationType()
         {
             app.At("Main Store Room");   // alice, all rights, at a store room
@@ -59,7 +59,7 @@ namespace QuasaLio.Tests
             Assert.False(Enabled("destockButton") || Enabled("supplimentalRestockButton") || Enabled("transferButton") || Enabled("replenishmentButton"), app.Shown());
         }
 
-        [Fact(Skip = "left for the next session: after a user switch the app sometimes stalls on the first-login settings page (see the closing note)")]
+        [Fact]
         public void LogoutIsRefusedWhileOfflineTransactionsAreQueued()
         {
             app.At("Main Store Room");
@@ -73,7 +73,7 @@ namespace QuasaLio.Tests
             Assert.True(app.Until(() => app.Page is talrerio.im.LoginPage, 10), app.Shown());
         }
 
-        [Fact(Skip = "left for the next session: after a user switch the app sometimes stalls on the first-login settings page (see the closing note)")]
+        [Fact]
         public void ThePeriodicSyncRunsAtTheUsersSyncPeriod()
         {
             app.At("Main Store Room");

@@ -27,7 +27,7 @@ namespace QuasaLio.Tests
             Assert.IsType<talrerio.im.LoginPage>(app.Page);
         }
 
-        [Fact(Skip = "left for the next session: after a user switch the app sometimes stalls on the first-login settings page (see the closing note)")]
+        [Fact]
         public void FirstLoginGoesThroughSettingsAndSyncToHome()
         {
             app.LogOut();
@@ -69,7 +69,7 @@ namespace QuasaLio.Tests
             Assert.True(app.Until("Network Error", 30), app.Shown());   // the custom address on a closed port
             Assert.IsType<talrerio.im.LoginPage>(app.Page);
             app.Do("answer ok", $"type userName alice#@#127.0.0.1:{app.Port}", "tap loginButton");
-            Assert.True(app.Until(() => app.Page is talrerio.im.HomePage, 30), app.Shown());
+            Assert.True(app.Until(() => app.Page is talrerio.im.HomePage || app.Page is talrerio.im.SettingPage, 30), app.Shown());   // settings on a first login
             Assert.Equal("Custom", app.Ui(() => talrerio.im.Helpers.ConfigurationManager.Instance.Configuration.Enviroment));
         }
 
@@ -86,7 +86,7 @@ namespace QuasaLio.Tests
         }
 
         // bob has pending terms: these two run in name order (Terms1 before the acceptance of Terms2)
-        [Fact(Skip = "left for the next session: after a user switch the app sometimes stalls on the first-login settings page (see the closing note)")]
+        [Fact]
         public void Terms1_SkipGoesOnAndSignOutAfterTheResendsReturnsToLogin()
         {
             app.LogOut();
@@ -107,7 +107,7 @@ namespace QuasaLio.Tests
             Assert.True(app.Until(() => app.Page is talrerio.im.LoginPage, 20), app.Shown());
         }
 
-        [Fact(Skip = "left for the next session: after a user switch the app sometimes stalls on the first-login settings page (see the closing note)")]
+        [Fact]
         public void Terms2_AcceptAndTheEmailCodeGoOnToSettings()
         {
             app.LogOut();

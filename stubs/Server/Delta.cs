@@ -30,9 +30,11 @@ public sealed class Delta
                             Flag(body, "hierarchical"), List(Str(body, "typeCodes")), locIds, locIds.Count > 0,
                             List(Str(body, "statuses")), Str(body, "transferType"), Str(body, "itemId"));
             type = type.ToLowerInvariant();
-            // A location this user's device has never been fully sent (for this feed) gets all its rows, whatever the
-            // last-sync date: the client asks with its company-wide date right after a location is added in Settings.
-            var served = (JArray)((JObject)(user["_Served"] ??= new JObject()))[type] ?? new JArray();
+            // A location not yet sent in full in this login session (for this feed) gets all its rows, whatever the
+            // last-sync date: the client asks with its company-wide date right after a location is added in Settings,
+            // and a login of another user in between empties the device's tables.
+            var session = st.Session(authorization);
+            var served = (JArray)((JObject)(session["_Served"] ??= new JObject()))[type] ?? new JArray();
             var fresh = r.LocIds.Where(id => !served.Any(x => Eq(x.ToString(), id))).ToList();
             if (fresh.Count > 0) r = r with { Since = DateTime.MinValue };
             var rows = Rows(type, r);
@@ -44,7 +46,7 @@ public sealed class Delta
             if (page.Count == 0 && fresh.Count > 0)
             {
                 foreach (var id in fresh) served.Add(id);
-                user["_Served"][type] = served;
+                session["_Served"][type] = served;
                 st.Save();
             }
             return (200, new JArray(page.Select(x => Output(x, baseUrl))));

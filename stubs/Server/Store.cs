@@ -139,12 +139,18 @@ public sealed class Store
         string.IsNullOrWhiteSpace(userName) ? null
         : Rows("Users").FirstOrDefault(u => !Flag(u, "IsDeleted") && Eq(Str(u, "UserName"), userName));
 
-    public JObject UserByToken(string token)
+    /// <summary>The login session a token names (its user and what was sent in it), or null.</summary>
+    public JObject Session(string token)
     {
         if (string.IsNullOrWhiteSpace(token)) return null;
         var t = token.Trim();
         if (t.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase)) t = t[7..].Trim();
-        var entry = ((JObject)S["Tokens"]).GetValue(t) as JObject;
+        return ((JObject)S["Tokens"]).GetValue(t) as JObject;
+    }
+
+    public JObject UserByToken(string token)
+    {
+        var entry = Session(token);
         return entry == null ? null : User(Str(entry, "User"));
     }
 

@@ -24,9 +24,7 @@ namespace QuasaLio.Sync.DAL
             }
             else
             {
-                // ForEach does not await async lambdas, so Save can return before these inserts
-                // and updates finish.
-                enity?.ForEach(async item =>
+                foreach (var item in enity ?? new List<Category>())
                 {
                     if (await Get(x => x.ID == item.ID) == null)
                     {
@@ -37,7 +35,7 @@ namespace QuasaLio.Sync.DAL
                         await Update(item);
                     }
 
-                });
+                }
             }
 
 

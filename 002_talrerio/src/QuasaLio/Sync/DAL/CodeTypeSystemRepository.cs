@@ -18,9 +18,7 @@ namespace QuasaLio.Sync.DAL
             }
             else
             {
-                // The async lambdas are not awaited, so Save can complete before children are
-                // written.
-                enity?.ForEach(async item =>
+                foreach (var item in enity ?? new List<CodeTypeSystem>())
                 {
                     var existing = await Get(x => x.ID == item.ID);
                     if (existing == null)
@@ -31,7 +29,7 @@ namespace QuasaLio.Sync.DAL
                     {
                         await UpdateWithChildren(item);
                     }
-                });
+                }
             }
         }
     }

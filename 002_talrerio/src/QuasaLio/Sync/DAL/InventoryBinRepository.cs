@@ -22,7 +22,7 @@ namespace QuasaLio.Sync.DAL
             }
             else
             {
-                enity?.ForEach(async item =>
+                foreach (var item in enity ?? new List<InventoryBin>())
                 {
                     // Matching is by ID alone, so a record whose ID is already stored replaces
                     // that row.
@@ -31,7 +31,7 @@ namespace QuasaLio.Sync.DAL
                         await Update(item);
                     else
                         await Insert(item);
-                });
+                }
             }
         }
     }

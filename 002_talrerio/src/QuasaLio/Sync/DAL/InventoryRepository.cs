@@ -21,7 +21,7 @@ namespace QuasaLio.Sync.DAL
             }
             else
             {
-                enity?.ForEach(async item =>
+                foreach (var item in enity ?? new List<Inventory>())
                 {
                     // Matching is by ID alone, so an existing ID is updated and a new one added.
                     var res = await Get(x => x.ID == item.ID);
@@ -29,7 +29,7 @@ namespace QuasaLio.Sync.DAL
                         await Update(item);
                     else
                         await Insert(item);
-                });
+                }
             }
         }
 

@@ -18,7 +18,7 @@ namespace QuasaLio.Sync.DAL
                 await InsertAll(enity);
                 return;
             }
-            enity?.Where(x => x.IsDeleted == false).ForEach(async item =>
+            foreach (var item in enity?.Where(x => x.IsDeleted == false) ?? new List<ItemAttachments>())
             {
                 var existing = await Get(x => x.ID == item.ID);
                 if (existing == null)
@@ -28,7 +28,7 @@ namespace QuasaLio.Sync.DAL
                     existing.IsImageStored = false;
                     await Update(item);
                 }
-            });
+            }
         }
 
         public async Task UpdateAttachmentImagePath(Guid itemID, string imagePath)

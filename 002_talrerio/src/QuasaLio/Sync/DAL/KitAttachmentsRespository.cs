@@ -19,9 +19,7 @@ namespace QuasaLio.Sync.DAL
             }
             else
             {
-                // Each lambda is async void, so Save returns before these per-item lookups and
-                // writes finish.
-                enity?.ForEach(async item =>
+                foreach (var item in enity ?? new List<KitAttachments>())
                 {
                     var exiting = await Get(x => x.ID == item.ID);
                     if (exiting == null)
@@ -32,7 +30,7 @@ namespace QuasaLio.Sync.DAL
                     {
                         await Update(item);
                     }
-                });
+                }
             }
         }
         public async Task UpdateKitAttachmentImagePath(Guid kitAttachmentID, string imagePath)

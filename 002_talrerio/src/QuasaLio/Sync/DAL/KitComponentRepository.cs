@@ -19,13 +19,13 @@ namespace QuasaLio.Sync.DAL
                 await InsertAll(enity, 1);
             }
             else
-                enity?.ForEach(async (item) =>
+                foreach (var item in enity ?? new List<KitComponent>())
                 {
                     if (await Get(x => x.ID == item.ID, 1) == null)
                         await Insert(item, 1);
                     else
                         await Update(item, 1);
-                });
+                }
         }
     }
 }

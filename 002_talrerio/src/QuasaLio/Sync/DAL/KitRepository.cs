@@ -21,7 +21,7 @@ namespace QuasaLio.Sync.DAL
             }
             else
             {
-                enity?.ForEach(async item =>
+                foreach (var item in enity ?? new List<Kit>())
                 {
                     // The stored image path is read first so the incoming kit, which replaces the
                     // row, keeps the locally saved image.
@@ -36,7 +36,7 @@ namespace QuasaLio.Sync.DAL
                         item.ImagePath = ImagePath;
                         await Update(item, 1);
                     }
-                });
+                }
             }
         }
 

@@ -18,15 +18,15 @@ namespace QuasaLio.Sync.DAL
                 await InsertAll(enity);
                 return;
             }
-            enity?.ForEach(async item =>
+            foreach (var item in enity ?? new List<Location>())
             {
                 if (await Get(x => x.ID == item.ID) == null)
                 {
                     await Insert(item);
-                    return;
+                    continue;
                 }
                 await Update(item);
-            });
+            }
         }
 
         public async Task<List<LocModel>> GetLocations(string CompanyMnemonic)

@@ -17,13 +17,13 @@ namespace QuasaLio.Sync.DAL
                 await InsertAll(enity);
                 return;
             }
-            enity?.ForEach(async item =>
+            foreach (var item in enity ?? new List<Reference>())
             {
                 if (await Get(x => x.Identity == item.Identity) == null)
                     await Insert(item);
                 else
                     await Update(item);
-            });
+            }
         }
 
         public async Task<List<ReferenceModel>> GetAllReferences(string companyId, string userId)

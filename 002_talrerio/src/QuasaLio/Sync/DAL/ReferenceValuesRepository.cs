@@ -21,7 +21,7 @@ namespace QuasaLio.Sync.DAL
             }
             else
             {
-                enity?.ForEach(async item =>
+                foreach (var item in enity ?? new List<ReferenceValues>())
                 {
                     if ((await Get(x => x.Identity == item.Identity, 1)) == null)
                     {
@@ -31,7 +31,7 @@ namespace QuasaLio.Sync.DAL
                     {
                         await Update(item, 1);
                     }
-                });
+                }
             }
         }
     }

@@ -23,14 +23,14 @@ namespace QuasaLio.Sync.DAL
             }
             else
             {
-                enity?.ForEach(async item =>
+                foreach (var item in enity ?? new List<RestockRequisitionLine>())
                 {
                     var existing = await Get(x => x.ID == item.ID);
                     if (existing == null)
                         await Insert(item);
                     else
                         await Update(item);
-                });
+                }
             }
         }
     }

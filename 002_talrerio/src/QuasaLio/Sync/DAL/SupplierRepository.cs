@@ -20,7 +20,7 @@ namespace QuasaLio.Sync.DAL
             }
             else
             {
-                enity?.ForEach(async item =>
+                foreach (var item in enity ?? new List<Supplier>())
                 {
                     // Rows are matched by ID: an unknown ID is inserted and a known one is
                     // overwritten. A null list does nothing.
@@ -33,7 +33,7 @@ namespace QuasaLio.Sync.DAL
                     {
                         var result = await Update(item, 1);
                     }
-                });
+                }
             }
         }
 

@@ -22,13 +22,13 @@ namespace QuasaLio.Sync.DAL
             {
                 // Lines are matched on ID, so a line already stored is updated and a new one is
                 // inserted.
-                enity?.ForEach(async item =>
+                foreach (var item in enity ?? new List<TransferRequisitionLine>())
                   {
                       if (null == await Get(x => x.ID == item.ID, 1))
                           await Insert(item, 1);
                       else
                           await Update(item, 1);
-                  });
+                  }
             }
         }
     }

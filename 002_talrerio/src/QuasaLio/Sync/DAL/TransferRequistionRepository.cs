@@ -26,13 +26,13 @@ namespace QuasaLio.Sync.DAL
             {
                 // Each record is matched on ID, so records already stored are updated in place and
                 // new ones are added.
-                enity?.ForEach(async item =>
+                foreach (var item in enity ?? new List<TransferRequistion>())
                   {
                       if (null == await Get(x => x.ID == item.ID, 1))
                           await Insert(item, 1);
                       else
                           await Update(item, 1);
-                  });
+                  }
             }
         }
 

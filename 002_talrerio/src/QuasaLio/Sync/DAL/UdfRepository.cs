@@ -22,7 +22,7 @@ namespace QuasaLio.Sync.DAL
             }
             else
             {
-                udfs?.ForEach(async item =>
+                foreach (var item in udfs ?? new List<Udf>())
                 {
                     // A null list is skipped; otherwise each ID is inserted if absent, else
                     // updated.
@@ -35,7 +35,7 @@ namespace QuasaLio.Sync.DAL
                     {
                         var result = await Update(item, 1);
                     }
-                });
+                }
             }
         }
 

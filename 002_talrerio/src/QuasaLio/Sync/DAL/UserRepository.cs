@@ -17,13 +17,13 @@ namespace QuasaLio.Sync.DAL
             // inserted or updated by ID, so a record already stored is replaced rather than
             // duplicated.
             if (u == null || u.Count > 0)
-                udfs?.ForEach(async item =>
+                foreach (var item in udfs ?? new List<Users>())
                 {
                     if (await Get(x => x.ID == item.ID, 1) == null)
                         await Insert(item, 1);
                     else
                         await Update(item, 1);
-                });
+                }
             else
                 await InsertAll(udfs, 1);
         }
