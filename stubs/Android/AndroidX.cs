@@ -1,6 +1,5 @@
 // Stands in for the AndroidX libraries the head uses: AndroidX.Core.App, AndroidX.Core.Content and
 // AndroidX.AppCompat.App.
-using System;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
@@ -10,8 +9,6 @@ namespace AndroidX.Core.Content
     public class ContextCompat : Java.Lang.Object
     {
         public static Permission CheckSelfPermission(Context context, string permission) => context.CheckSelfPermission(permission);
-        public static Android.Graphics.Color GetColor(Context context, int id) => context.Resources.GetColor(id);
-        public static Android.Graphics.Drawables.Drawable GetDrawable(Context context, int id) => context.Resources.GetDrawable(id);
     }
 
     /// <summary>Hands out content:// URIs for app files (authority as given; the file path is kept in the URI).</summary>
@@ -32,15 +29,10 @@ namespace AndroidX.Core.App
     {
         /// <summary>Answered at once through the activity's OnRequestPermissionsResult (see ActivityHost.DeniedPermissions).</summary>
         public static void RequestPermissions(Activity activity, string[] permissions, int requestCode) => activity.RequestPermissions(permissions, requestCode);
-        public static bool ShouldShowRequestPermissionRationale(Activity activity, string permission) => false;
-        public static void FinishAffinity(Activity activity) => activity.FinishAffinity();
     }
 
     public class NotificationCompat : Java.Lang.Object
     {
-        public const int PriorityDefault = 0;
-        public const int PriorityHigh = 1;
-
         public abstract class Style : Java.Lang.Object { internal virtual void Apply(Notification n) { } }
 
         public class BigTextStyle : Style
@@ -54,17 +46,14 @@ namespace AndroidX.Core.App
         {
             readonly Notification _n = new Notification();
             Style _style;
-            public Builder(Context context, string channelId) { _n.ChannelId = channelId; }
-            public Builder(Context context) { }
-            public Builder SetAutoCancel(bool autoCancel) { _n.AutoCancel = autoCancel; return this; }
-            public Builder SetContentIntent(PendingIntent intent) { _n.ContentIntent = intent; return this; }
+            public Builder(Context context, string channelId) { }
+            public Builder SetAutoCancel(bool autoCancel) => this;
+            public Builder SetContentIntent(PendingIntent intent) => this;
             public Builder SetContentTitle(string title) { _n.Extras.PutString(Notification.ExtraTitle, title); return this; }
-            public Builder SetContentText(string text) { _n.Extras.PutString(Notification.ExtraText, text); return this; }
-            public Builder SetSmallIcon(int icon) { _n.SmallIcon = icon; return this; }
+            public Builder SetSmallIcon(int icon) => this;
             public Builder SetDefaults(int defaults) => this;
             public Builder SetSound(Android.Net.Uri sound) => this;
             public Builder SetVibrate(long[] pattern) => this;
-            public Builder SetPriority(int priority) => this;
             public Builder SetStyle(Style style) { _style = style; return this; }
             public Notification Build() { _style?.Apply(_n); return _n; }
         }
@@ -78,31 +67,19 @@ namespace AndroidX.Core.App
         public void Notify(int id, Notification notification) => Manager.Notify(id, notification);
         public void Cancel(int id) => Manager.Cancel(id);
         public void CancelAll() => Manager.CancelAll();
-        public bool AreNotificationsEnabled() => true;
     }
 }
 
 namespace AndroidX.AppCompat.App
 {
-    public abstract class ActionBar : Java.Lang.Object
-    {
-        public abstract void Hide();
-        public abstract void Show();
-    }
+    public abstract class ActionBar : Java.Lang.Object { }
 
     public class AppCompatDelegate : Java.Lang.Object
     {
         public const int ModeNightFollowSystem = -1;
         public const int ModeNightNo = 1;
-        public const int ModeNightYes = 2;
         public static int DefaultNightMode { get; set; } = ModeNightFollowSystem;
     }
 
-    public class AppCompatActivity : Activity
-    {
-        sealed class SupportBar : ActionBar { public override void Hide() { } public override void Show() { } }
-        ActionBar _bar;
-        public AppCompatActivity() { }
-        public ActionBar SupportActionBar => _bar ?? (_bar = new SupportBar());
-    }
+    public class AppCompatActivity : Activity { }
 }

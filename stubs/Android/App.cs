@@ -12,15 +12,10 @@ using Android.Views;
 
 namespace Android.App
 {
-    public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
+    public enum Result { Canceled = 0, Ok = -1 }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ApplicationAttribute : Attribute
-    {
-        public string Label { get; set; }
-        public string Icon { get; set; }
-        public string Theme { get; set; }
-    }
+    public sealed class ApplicationAttribute : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ActivityAttribute : Attribute
@@ -29,7 +24,6 @@ namespace Android.App
         public string Icon { get; set; }
         public string RoundIcon { get; set; }
         public string Theme { get; set; }
-        public string Name { get; set; }
         public bool MainLauncher { get; set; }
         public bool NoHistory { get; set; }
         public bool Exported { get; set; }
@@ -39,8 +33,7 @@ namespace Android.App
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class IntentFilterAttribute : Attribute
     {
-        public IntentFilterAttribute(string[] actions) { Actions = actions; }
-        public string[] Actions { get; }
+        public IntentFilterAttribute(string[] actions) { }
         public string[] Categories { get; set; }
         public string DataScheme { get; set; }
         public int Priority { get; set; }
@@ -90,29 +83,22 @@ namespace Android.App
         View _content;
 
         public Activity() : base((Context)null) { }
-        protected Activity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public Intent Intent { get; set; }
         public Application Application => ActivityHost.Application;
         public ActionBar ActionBar => _actionBar ?? (_actionBar = new ActionBar());
         public LayoutInflater LayoutInflater => LayoutInflater.From(this);
         public bool IsFinishing { get; private set; }
-        public bool IsDestroyed => State == LifeState.Destroyed;
 
         public virtual void SetContentView(int layoutResID) => _content = LayoutInflater.Inflate(layoutResID, null);
-        public virtual void SetContentView(View view) => _content = view;
         View Content => _content ?? (_content = new Android.Widget.FrameLayout(this));
         public T FindViewById<T>(int id) where T : View => Content.FindViewById<T>(id);
-        public View FindViewById(int id) => Content.FindViewById<View>(id);
 
-        public void SetResult(Result resultCode) { ResultCode = resultCode; ResultData = null; }
         public void SetResult(Result resultCode, Intent data) { ResultCode = resultCode; ResultData = data; }
         public virtual void Finish() { if (IsFinishing) return; IsFinishing = true; ActivityHost.ScheduleTeardown(this); }
         public void FinishAffinity() { foreach (var a in ActivityHost.Activities.Reverse()) a.Finish(); Finish(); }
         public virtual void StartActivityForResult(Intent intent, int requestCode) => ActivityHost.StartActivity(this, intent, requestCode);
-        public void RunOnUiThread(Action action) { if (UiThread.IsCurrent) action(); else UiThread.Post(action); }
         public void RequestPermissions(string[] permissions, int requestCode) => ActivityHost.RequestPermissions(this, permissions, requestCode);
-        public bool ShouldShowRequestPermissionRationale(string permission) => false;
 
         protected virtual void OnCreate(Bundle savedInstanceState) => Application.Dispatch(c => c.OnActivityCreated(this, savedInstanceState));
         public virtual void OnCreate(Bundle savedInstanceState, PersistableBundle persistentState) => OnCreate(savedInstanceState);
@@ -127,7 +113,6 @@ namespace Android.App
         protected virtual void OnNewIntent(Intent intent) { }
         protected virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data) { }
         protected virtual void OnSaveInstanceState(Bundle outState) => Application.Dispatch(c => c.OnActivitySaveInstanceState(this, outState));
-        protected virtual void OnRestoreInstanceState(Bundle savedInstanceState) { }
         public virtual void OnBackPressed() => Finish();
         public virtual void OnConfigurationChanged(Configuration newConfig) { }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
@@ -141,67 +126,38 @@ namespace Android.App
         internal void CallOnRestart() { ActivityHost.Trace(this, "OnRestart"); OnRestart(); }
         internal void CallOnNewIntent(Intent intent) { ActivityHost.Trace(this, "OnNewIntent"); OnNewIntent(intent); }
         internal void DeliverResult(int requestCode, Result resultCode, Intent data) { ActivityHost.Trace(this, "OnActivityResult(" + requestCode + ", " + resultCode + ")"); OnActivityResult(requestCode, resultCode, data); }
-
-        /// <summary>Sends a configuration change (e.g. a rotation) to this activity.</summary>
-        public void DispatchConfigurationChanged(Orientation orientation)
-        {
-            Resources.Configuration.Orientation = orientation;
-            OnConfigurationChanged(Resources.Configuration);
-        }
     }
 
     public class ActionBar : Java.Lang.Object
     {
-        public bool IsShowing { get; private set; } = true;
-        public string Title { get; set; }
-        public void Hide() => IsShowing = false;
-        public void Show() => IsShowing = true;
+        public void Hide() { }
     }
 
-    public enum DialogButtonType { Positive = -1, Negative = -2, Neutral = -3 }
+    public enum DialogButtonType { Positive = -1, Negative = -2 }
 
     public class Dialog : Java.Lang.Object
     {
-        public Dialog(Context context) { Context = context; }
-        public Context Context { get; }
-        public bool IsShowing { get; private set; }
+        public Dialog(Context context) { }
         public string Title { get; private set; }
-        public bool Cancelable { get; private set; } = true;
         public void SetTitle(string title) => Title = title;
-        public void SetCancelable(bool flag) => Cancelable = flag;
-        public virtual void Show() { IsShowing = true; }
-        public void Dismiss() => IsShowing = false;
-        public void Cancel() => IsShowing = false;
+        public virtual void Show() { }
     }
 
-    /// <summary>Printed as "[alert] title: message [buttons]"; the host can press a button with PerformClick.</summary>
+    /// <summary>Printed as "[alert] title: message [buttons]" (nothing here presses a button).</summary>
     public class AlertDialog : Dialog
     {
-        readonly Dictionary<DialogButtonType, (string Text, EventHandler<DialogClickEventArgs> Handler)> _buttons = new Dictionary<DialogButtonType, (string, EventHandler<DialogClickEventArgs>)>();
+        readonly Dictionary<DialogButtonType, string> _buttons = new Dictionary<DialogButtonType, string>();
 
         public AlertDialog(Context context) : base(context) { }
-        public static AlertDialog Last { get; private set; }
         public string Message { get; private set; }
         public void SetMessage(string message) => Message = message;
         public void SetButton(string text, EventHandler<DialogClickEventArgs> handler) => SetButton(DialogButtonType.Positive, text, handler);
-        public void SetButton2(string text, EventHandler<DialogClickEventArgs> handler) => SetButton(DialogButtonType.Negative, text, handler);
-        public void SetButton3(string text, EventHandler<DialogClickEventArgs> handler) => SetButton(DialogButtonType.Neutral, text, handler);
-        public void SetButton(DialogButtonType which, string text, EventHandler<DialogClickEventArgs> handler) => _buttons[which] = (text, handler);
-        public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler) => SetButton((DialogButtonType)whichButton, text, handler);
+        public void SetButton(DialogButtonType which, string text, EventHandler<DialogClickEventArgs> handler) => _buttons[which] = text;
 
         public override void Show()
         {
             base.Show();
-            Last = this;
-            Console.WriteLine("[alert] " + Title + ": " + Message + " [" + string.Join(" | ", _buttons.Values.Select(b => b.Text)) + "]");
-        }
-
-        /// <summary>Presses a button: runs its handler on the UI thread, then dismisses the dialog.</summary>
-        public void PerformClick(DialogButtonType which)
-        {
-            _buttons.TryGetValue(which, out var b);
-            Dismiss();
-            b.Handler?.Invoke(this, new DialogClickEventArgs((int)which));
+            Console.WriteLine("[alert] " + Title + ": " + Message + " [" + string.Join(" | ", _buttons.Values) + "]");
         }
 
         public class Builder : Java.Lang.Object
@@ -210,10 +166,8 @@ namespace Android.App
             public Builder(Context context) { _dialog = new AlertDialog(context); }
             public Builder SetTitle(string title) { _dialog.SetTitle(title); return this; }
             public Builder SetMessage(string message) { _dialog.SetMessage(message); return this; }
-            public Builder SetCancelable(bool cancelable) { _dialog.SetCancelable(cancelable); return this; }
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { _dialog.SetButton(DialogButtonType.Positive, text, handler); return this; }
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { _dialog.SetButton(DialogButtonType.Negative, text, handler); return this; }
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { _dialog.SetButton(DialogButtonType.Neutral, text, handler); return this; }
             public AlertDialog Create() => _dialog;
             public AlertDialog Show() { _dialog.Show(); return _dialog; }
         }
@@ -223,46 +177,35 @@ namespace Android.App
     public class AlarmManager : Java.Lang.Object { public void Cancel(PendingIntent operation) { } }
 
     [Flags]
-    public enum PendingIntentFlags { OneShot = 0x40000000, NoCreate = 0x20000000, CancelCurrent = 0x10000000, UpdateCurrent = 0x8000000, Immutable = 0x4000000, Mutable = 0x2000000 }
+    public enum PendingIntentFlags { OneShot = 0x40000000, UpdateCurrent = 0x8000000 }
 
     public sealed class PendingIntent : Java.Lang.Object
     {
         enum Kind { Activity, Broadcast }
         readonly Kind _kind;
-        readonly Context _context;
-        PendingIntent(Kind kind, Context context, int requestCode, Intent intent) { _kind = kind; _context = context; RequestCode = requestCode; Intent = intent; }
-        public int RequestCode { get; }
+        PendingIntent(Kind kind, Intent intent) { _kind = kind; Intent = intent; }
         public Intent Intent { get; }
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(Kind.Activity, context, requestCode, intent);
-        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(Kind.Broadcast, context, requestCode, intent);
-        /// <summary>Fires it: starts the activity or delivers the broadcast.</summary>
-        public void Send() { if (_kind == Kind.Activity) _context.StartActivity(Intent); else _context.SendBroadcast(Intent); }
-        public void Cancel() { }
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(Kind.Activity, intent);
+        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(Kind.Broadcast, intent);
         public override string ToString() => "PendingIntent{" + _kind + " " + Intent + "}";
     }
 
-    public enum NotificationImportance { Unspecified = -1000, None = 0, Min = 1, Low = 2, Default = 3, High = 4, Max = 5 }
-    public enum NotificationVisibility { Secret = -1, Private = 0, Public = 1 }
-    [Flags] public enum NotificationDefaults { All = -1, Sound = 1, Vibrate = 2, Lights = 4 }
+    public enum NotificationImportance { Default = 3 }
+    public enum NotificationVisibility { Public = 1 }
+    [Flags] public enum NotificationDefaults { Vibrate = 2 }
 
     public class Notification : Java.Lang.Object
     {
         public const string ExtraTitle = "android.title";
         public const string ExtraText = "android.text";
         public Bundle Extras { get; } = new Bundle();
-        public string ChannelId { get; set; }
-        public PendingIntent ContentIntent { get; set; }
-        public int SmallIcon { get; set; }
-        public bool AutoCancel { get; set; }
         public override string ToString() => Extras.GetString(ExtraTitle) + ": " + Extras.GetString(ExtraText);
     }
 
     public class NotificationChannel : Java.Lang.Object
     {
-        public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; Name = name; Importance = importance; }
+        public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; }
         public string Id { get; }
-        public string Name { get; }
-        public NotificationImportance Importance { get; }
         public string Description { get; set; }
         public NotificationVisibility LockscreenVisibility { get; set; }
         public void SetSound(Android.Net.Uri sound, Android.Media.AudioAttributes audioAttributes) { }

@@ -13,10 +13,8 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
-using AActivity = Android.App.Activity;
 using AActivityHost = Android.App.ActivityHost;
 using AButton = Android.Widget.Button;
 using AColor = Android.Graphics.Color;
@@ -34,13 +32,9 @@ namespace Xamarin.Forms
 {
     public static class Forms
     {
-        static readonly List<string> s_flags = new List<string>();
-
         /// <summary>The activity given to Init.</summary>
         public static AContext Context { get; private set; }
         public static bool IsInitialized { get; private set; }
-        public static IReadOnlyList<string> Flags => s_flags;
-        public static void SetFlags(params string[] flags) => s_flags.AddRange(flags);
 
         public static void Init(AContext activity, Bundle bundle) => Init(activity, bundle, null);
 
@@ -57,7 +51,7 @@ namespace Xamarin.Forms
             Device.PlatformServices = new AndroidPlatformServices(resourceAssembly ?? activity.GetType().Assembly);
             Device.Info = new AndroidDeviceInfo(activity);
             Device.SetIdiom(TargetIdiom.Phone);
-            Device.SetFlags(s_flags);
+            Device.SetFlags(new List<string>());
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
             DependencyService.Register<IDeserializer, PropertyStoreDeserializer>();
             Xamarin.Forms.Platform.Android.Platform.RegisterDefaultRenderers();
@@ -70,24 +64,17 @@ namespace Xamarin.Forms
     public sealed class ExportRendererAttribute : HandlerAttribute
     {
         public ExportRendererAttribute(Type handler, Type target) : base(handler, target) { }
-        public ExportRendererAttribute(Type handler, Type target, Type[] supportedVisuals) : base(handler, target, supportedVisuals) { }
     }
 }
 
 namespace Xamarin.Android.Net
 {
     /// <summary>The Android-native HTTP handler; on a desktop the managed HttpClientHandler does the work.</summary>
-    public class AndroidClientHandler : HttpClientHandler
-    {
-        public TimeSpan ConnectTimeout { get; set; } = TimeSpan.FromSeconds(120);
-        public TimeSpan ReadTimeout { get; set; } = TimeSpan.FromSeconds(100);
-    }
+    public class AndroidClientHandler : HttpClientHandler { }
 }
 
 namespace Xamarin.Forms.Platform.Android
 {
-    public delegate bool BackButtonPressedEventHandler(object sender, EventArgs e);
-
     public class FormsAppCompatActivity : global::AndroidX.AppCompat.App.AppCompatActivity
     {
         Xamarin.Forms.Application _application;
@@ -98,10 +85,6 @@ namespace Xamarin.Forms.Platform.Android
 
         public static int TabLayoutResource { get; set; }
         public static int ToolbarResource { get; set; }
-        public static event BackButtonPressedEventHandler BackPressed;
-
-        /// <summary>The Forms application given to LoadApplication.</summary>
-        public Xamarin.Forms.Application LoadedApplication => _application;
 
         /// <summary>Makes the app current; it is started (SendStart) when the activity starts, as on Android.</summary>
         protected void LoadApplication(Xamarin.Forms.Application application)
@@ -141,10 +124,9 @@ namespace Xamarin.Forms.Platform.Android
         }
 
 
-        /// <summary>Popups first, then the Forms page (e.g. a NavigationPage pops), else the activity finishes.</summary>
+        /// <summary>The Forms page first (e.g. a NavigationPage pops), else the activity finishes.</summary>
         public override void OnBackPressed()
         {
-            if (BackPressed != null && BackPressed(this, EventArgs.Empty)) return;
             if (_application?.MainPage?.SendBackButtonPressed() == true) return;
             base.OnBackPressed();
         }
@@ -187,17 +169,8 @@ namespace Xamarin.Forms.Platform.Android
         public TElement NewElement { get; }
     }
 
-    public class VisualElementChangedEventArgs : ElementChangedEventArgs<VisualElement>
-    {
-        public VisualElementChangedEventArgs(VisualElement oldElement, VisualElement newElement) : base(oldElement, newElement) { }
-    }
-
     public interface IVisualElementRenderer : IRegisterable
     {
-        VisualElement Element { get; }
-        AView View { get; }
-        event EventHandler<VisualElementChangedEventArgs> ElementChanged;
-        event EventHandler<PropertyChangedEventArgs> ElementPropertyChanged;
         void SetElement(VisualElement element);
     }
 
@@ -212,10 +185,6 @@ namespace Xamarin.Forms.Platform.Android
         protected VisualElementRenderer() : this(Forms.Context) { }
 
         public TElement Element { get; private set; }
-        VisualElement IVisualElementRenderer.Element => Element;
-        AView IVisualElementRenderer.View => this;
-        public event EventHandler<VisualElementChangedEventArgs> ElementChanged;
-        public event EventHandler<PropertyChangedEventArgs> ElementPropertyChanged;
 
         /// <summary>Attaches the element: calls OnElementChanged, then follows its PropertyChanged.</summary>
         public void SetElement(TElement element)
@@ -225,14 +194,13 @@ namespace Xamarin.Forms.Platform.Android
             Element = element;
             if (element != null) { element.PropertyChanged += HandlePropertyChanged; Platform.SetRenderer(element, this); }
             OnElementChanged(new ElementChangedEventArgs<TElement>(old, element));
-            ElementChanged?.Invoke(this, new VisualElementChangedEventArgs(old, element));
         }
 
         void IVisualElementRenderer.SetElement(VisualElement element) => SetElement((TElement)element);
         void HandlePropertyChanged(object sender, PropertyChangedEventArgs e) => OnElementPropertyChanged(sender, e);
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e) { }
-        protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e) => ElementPropertyChanged?.Invoke(this, e);
+        protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e) { }
     }
 
     public abstract class ViewRenderer<TView, TNativeView> : VisualElementRenderer<TView> where TView : View where TNativeView : AView
@@ -270,14 +238,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             if (propertyName == null || propertyName == VisualElement.IsVisibleProperty.PropertyName)
                 Control.Visibility = Element.IsVisible ? global::Android.Views.ViewStates.Visible : global::Android.Views.ViewStates.Gone;
-            if (propertyName == null || propertyName == VisualElement.IsEnabledProperty.PropertyName) Control.Enabled = Element.IsEnabled;
         }
-    }
-
-    public class ViewRenderer : ViewRenderer<View, AView>
-    {
-        public ViewRenderer(AContext context) : base(context) { }
-        public ViewRenderer() { }
     }
 
     public class FormsEditText : global::Android.Widget.EditText
@@ -373,20 +334,13 @@ namespace Xamarin.Forms.Platform.Android
     {
         public ProgressBarRenderer(AContext context) : base(context) { }
         public ProgressBarRenderer() { }
-        protected override AProgressBar CreateNativeControl() => new AProgressBar(Context) { Max = 10000 };
-        internal override void UpdateNativeControl(string p)
-        {
-            base.UpdateNativeControl(p);
-            if (p == null || p == ProgressBar.ProgressProperty.PropertyName) Control.Progress = (int)(Element.Progress * 10000);
-        }
+        protected override AProgressBar CreateNativeControl() => new AProgressBar(Context);
     }
 
     public static class ColorExtensions
     {
         static int Channel(double v) => (int)Math.Round(Math.Max(0, Math.Min(1, v)) * 255);
         public static AColor ToAndroid(this Color self) => new AColor(Channel(self.R), Channel(self.G), Channel(self.B), Channel(self.A));
-        public static AColor ToAndroid(this Color self, Color defaultColor) => self.IsDefault ? defaultColor.ToAndroid() : self.ToAndroid();
-        public static Color ToColor(this AColor color) => Color.FromRgba(color.R, color.G, color.B, color.A);
     }
 
     /// <summary>Renderer lookup and creation (what the Android platform does when it shows a page).</summary>

@@ -1,27 +1,19 @@
 // Stands in for Mono.Android's Android.Text (with .Method, .Style, .Util), Android.Graphics and
-// Android.Graphics.Drawables namespaces: text and colour values are kept, nothing is drawn.
+// Android.Graphics.Drawables namespaces: text values are kept, nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text.RegularExpressions;
 
 namespace Android.Text
 {
-    [Flags] public enum SpanTypes { ExclusiveExclusive = 33, InclusiveInclusive = 18 }
-    [Flags] public enum InputTypes { Null = 0, ClassText = 1, ClassNumber = 2, TextFlagMultiLine = 0x20000 }
+    [Flags] public enum SpanTypes { }
+    [Flags] public enum InputTypes { Null = 0, ClassText = 1 }
 
     public interface ISpanned : Java.Lang.ICharSequence { }
     public interface ISpannable : ISpanned { void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags); }
 
-    public class TextChangedEventArgs : EventArgs
-    {
-        public TextChangedEventArgs(IEnumerable<char> text, int start, int before, int after) { Text = text; Start = start; BeforeCount = before; AfterCount = after; }
-        public IEnumerable<char> Text { get; }
-        public int Start { get; }
-        public int BeforeCount { get; }
-        public int AfterCount { get; }
-    }
+    public class TextChangedEventArgs : EventArgs { }
 
     public class SpannableStringBuilder : Java.Lang.Object, ISpannable
     {
@@ -29,8 +21,6 @@ namespace Android.Text
         public SpannableStringBuilder(string text) { _text = new System.Text.StringBuilder(text ?? ""); }
         public List<(Java.Lang.Object What, int Start, int End, SpanTypes Flags)> Spans { get; } = new List<(Java.Lang.Object, int, int, SpanTypes)>();
         public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags) => Spans.Add((what, start, end, flags));
-        public char CharAt(int index) => _text[index];
-        public int Length() => _text.Length;
         public override string ToString() => _text.ToString();
     }
 
@@ -40,8 +30,6 @@ namespace Android.Text
         {
             readonly string _text;
             public Spanned(string text) { _text = text; }
-            public char CharAt(int index) => _text[index];
-            public int Length() => _text.Length;
             public override string ToString() => _text;
         }
         /// <summary>Turns HTML into its plain text (line breaks for br/p, tags dropped, entities decoded).</summary>
@@ -59,13 +47,9 @@ namespace Android.Text
         {
             readonly string _name;
             TruncateAt(string name) { _name = name; }
-            public static TruncateAt Start { get; } = new TruncateAt("START");
-            public static TruncateAt Middle { get; } = new TruncateAt("MIDDLE");
             public static TruncateAt End { get; } = new TruncateAt("END");
-            public static TruncateAt Marquee { get; } = new TruncateAt("MARQUEE");
             public override string ToString() => _name;
         }
-        public static bool IsEmpty(string str) => string.IsNullOrEmpty(str);
     }
 
     /// <summary>Text split into lines: at line breaks and every <c>charsPerLine</c> characters.</summary>
@@ -85,7 +69,6 @@ namespace Android.Text
         }
         public int LineCount => _ends.Count;
         public int GetLineEnd(int line) => _ends[Math.Max(0, Math.Min(line, _ends.Count - 1))];
-        public int GetLineStart(int line) => line <= 0 ? 0 : GetLineEnd(line - 1);
     }
 }
 
@@ -101,12 +84,11 @@ namespace Android.Text.Style
 {
     public abstract class CharacterStyle : Java.Lang.Object { }
     public abstract class ClickableSpan : CharacterStyle { public abstract void OnClick(Android.Views.View widget); }
-    public class UnderlineSpan : CharacterStyle { }
 }
 
 namespace Android.Text.Util
 {
-    [Flags] public enum MatchOptions { WebUrls = 1, EmailAddresses = 2, PhoneNumbers = 4, MapAddresses = 8, All = 15 }
+    [Flags] public enum MatchOptions { All = 15 }
 }
 
 namespace Android.Graphics
@@ -128,7 +110,6 @@ namespace Android.Graphics
         public static Color Transparent => new Color(0, 0, 0, 0);
         public static Color DarkGray => new Color(0x44, 0x44, 0x44);
         public static Color Gray => new Color(0x88, 0x88, 0x88);
-        public static Color LightGray => new Color(0xcc, 0xcc, 0xcc);
         /// <summary>#RRGGBB or #AARRGGBB (or black/white/gray/transparent); anything else throws like Android.</summary>
         public static Color ParseColor(string colorString)
         {
@@ -146,22 +127,18 @@ namespace Android.Graphics
 
     public class Rect : Java.Lang.Object
     {
-        public Rect() { }
-        public Rect(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
-        public int Left, Top, Right, Bottom;
+        public int Left, Right;
         public int Width() => Right - Left;
-        public int Height() => Bottom - Top;
     }
 
     /// <summary>Measures text with a fixed average glyph width of half the text size.</summary>
     public class Paint : Java.Lang.Object
     {
         public float TextSize { get; set; } = 12f;
-        public Color Color { get; set; } = Color.Black;
         public void GetTextBounds(string text, int start, int end, Rect bounds)
         {
-            bounds.Left = 0; bounds.Top = -(int)Math.Ceiling(TextSize * 0.8f);
-            bounds.Right = (int)Math.Ceiling(Math.Max(0, end - start) * TextSize * 0.5f); bounds.Bottom = (int)Math.Ceiling(TextSize * 0.2f);
+            bounds.Left = 0;
+            bounds.Right = (int)Math.Ceiling(Math.Max(0, end - start) * TextSize * 0.5f);
         }
     }
 
@@ -202,31 +179,21 @@ namespace Android.Graphics
 
 namespace Android.Graphics.Drawables
 {
-    public enum ShapeType { Rectangle = 0, Oval = 1, Line = 2, Ring = 3 }
+    public enum ShapeType { Rectangle = 0 }
 
-    public abstract class Drawable : Java.Lang.Object
-    {
-        public int ResourceId { get; set; }
-    }
+    public abstract class Drawable : Java.Lang.Object { }
 
     public class ColorDrawable : Drawable
     {
-        public ColorDrawable(Color color) { Color = color; }
-        public Color Color { get; set; }
+        public ColorDrawable(Color color) { }
     }
 
+    /// <summary>Keeps nothing: no drawable is ever drawn or read back.</summary>
     public class GradientDrawable : Drawable
     {
-        public ShapeType Shape { get; private set; }
-        public Color Color { get; private set; }
-        public int StrokeWidth { get; private set; }
-        public Color StrokeColor { get; private set; }
-        public float CornerRadius { get; private set; }
-        public void SetShape(ShapeType shape) => Shape = shape;
-        public void SetColor(int argb) => Color = new Color(argb);
-        public void SetColor(Color color) => Color = color;
-        public void SetStroke(int width, int color) { StrokeWidth = width; StrokeColor = new Color(color); }
-        public void SetStroke(int width, Color color) { StrokeWidth = width; StrokeColor = color; }
-        public void SetCornerRadius(float radius) => CornerRadius = radius;
+        public void SetShape(ShapeType shape) { }
+        public void SetColor(Color color) { }
+        public void SetStroke(int width, Color color) { }
+        public void SetCornerRadius(float radius) { }
     }
 }

@@ -18,12 +18,11 @@ namespace Android.OS
     /// </summary>
     public static class UiThread
     {
-        sealed class Item { public long Due; public long Seq; public Action Action; }
+        sealed class Item { public long Due; public Action Action; }
         static readonly object Gate = new object();
         static readonly List<Item> Queue = new List<Item>();
         static readonly AutoResetEvent Signal = new AutoResetEvent(false);
         static readonly Stopwatch Clock = Stopwatch.StartNew();
-        static long _seq;
         static volatile bool _quit;
 
         public static Thread Thread { get; private set; }
@@ -51,7 +50,7 @@ namespace Android.OS
             if (action == null) throw new ArgumentNullException(nameof(action));
             lock (Gate)
             {
-                var item = new Item { Due = Clock.ElapsedTicks + (long)(Math.Max(0, delay.TotalSeconds) * Stopwatch.Frequency), Seq = ++_seq, Action = action };
+                var item = new Item { Due = Clock.ElapsedTicks + (long)(Math.Max(0, delay.TotalSeconds) * Stopwatch.Frequency), Action = action };
                 int i = Queue.FindIndex(x => x.Due > item.Due);
                 Queue.Insert(i < 0 ? Queue.Count : i, item);
             }
@@ -159,21 +158,6 @@ namespace Android.OS
             public override SynchronizationContext CreateCopy() => this;
         }
     }
-
-    public sealed class Looper : Java.Lang.Object
-    {
-        public static Looper MainLooper { get; } = new Looper();
-        public static Looper MyLooper() => UiThread.IsCurrent ? MainLooper : null;
-        public Thread Thread => UiThread.Thread;
-    }
-
-    public class Handler : Java.Lang.Object
-    {
-        public Handler() { }
-        public Handler(Looper looper) { }
-        public bool Post(Action action) { UiThread.Post(action); return true; }
-        public bool PostDelayed(Action action, long delayMillis) { UiThread.PostDelayed(action, TimeSpan.FromMilliseconds(delayMillis)); return true; }
-    }
 }
 
 namespace Android.App
@@ -207,7 +191,6 @@ namespace Android.App
         /// <summary>Where AssetManager.Open reads from: QUASALIO_ASSETS, else an "assets" folder next to the host.</summary>
         public static string AssetsDirectory { get; set; }
         public static string FilesDirectory => Dir(Path.Combine(DataDirectory, "files"));
-        public static string CacheDirectory => Dir(Path.Combine(DataDirectory, "cache"));
         public static string ExternalStorageDirectory => Dir(Path.Combine(DataDirectory, "external"));
         public static string ExternalFilesDirectory => Dir(Path.Combine(ExternalStorageDirectory, "Android", "data", PackageName, "files"));
         internal static string Dir(string path) { Directory.CreateDirectory(path); return path; }
@@ -218,7 +201,6 @@ namespace Android.App
         public static List<Intent> ExternalIntents { get; } = new List<Intent>();
         /// <summary>Quit the UI pump when the last activity finishes (as the app leaving the screen).</summary>
         public static bool QuitWhenEmpty { get; set; } = true;
-        public static event EventHandler<Intent> ExternalIntentStarted;
         /// <summary>Print each lifecycle call as "[activity] Name.OnX" (default: QUASALIO_TRACE=1).</summary>
         public static bool TraceLifecycle { get; set; } = System.Environment.GetEnvironmentVariable("QUASALIO_TRACE") == "1";
         internal static void Trace(Activity activity, string step) { if (TraceLifecycle) Console.WriteLine("[activity] " + activity.GetType().Name + "." + step); }
@@ -279,8 +261,6 @@ namespace Android.App
             return Current;
         }
 
-        public static T Start<T>() where T : Activity => Start(typeof(T)) as T;
-
         /// <summary>Presses the back key on the top activity.</summary>
         public static void Back() { Post(() => Current?.OnBackPressed()); UiThread.RunUntilIdle(); }
 
@@ -296,7 +276,6 @@ namespace Android.App
             {
                 lock (ExternalIntents) ExternalIntents.Add(intent);
                 Console.WriteLine("[intent] " + intent);
-                ExternalIntentStarted?.Invoke(from, intent);
                 if (requestCode >= 0 && from is Activity caller) Post(() => caller.DeliverResult(requestCode, Result.Canceled, null));
                 return;
             }
@@ -383,14 +362,6 @@ namespace Android.App
             var results = permissions.Select(Check).ToArray();
             Console.WriteLine("[permission] request " + requestCode + ": " + string.Join(", ", permissions.Zip(results, (p, r) => p + "=" + r)));
             Post(() => activity.OnRequestPermissionsResult(requestCode, permissions, results));
-        }
-
-        // ---- broadcasts ----------------------------------------------------------------------------------------
-        internal static void SendBroadcast(Context context, Intent intent)
-        {
-            var type = intent?.ComponentType;
-            if (type == null || !typeof(BroadcastReceiver).IsAssignableFrom(type)) { Console.WriteLine("[broadcast] " + intent); return; }
-            Post(() => ((BroadcastReceiver)Activator.CreateInstance(type, true)).OnReceive(context, intent));
         }
     }
 }

@@ -3,7 +3,7 @@ using System;
 
 namespace Android.Runtime
 {
-    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+    public enum JniHandleOwnership { DoNotTransfer = 0 }
 
     public interface IJavaObject : IDisposable { IntPtr Handle { get; } }
 
@@ -13,8 +13,7 @@ namespace Android.Runtime
     [AttributeUsage(AttributeTargets.Assembly)]
     public sealed class ResourceDesignerAttribute : Attribute
     {
-        public ResourceDesignerAttribute(string fullName) { FullName = fullName; }
-        public string FullName { get; }
+        public ResourceDesignerAttribute(string fullName) { }
         public bool IsApplication { get; set; }
     }
 
@@ -27,8 +26,6 @@ namespace Java.Lang
 
     public interface ICharSequence : IJavaObject
     {
-        char CharAt(int index);
-        int Length();
         string ToString();
     }
 
@@ -61,14 +58,11 @@ namespace Java.Lang
     public sealed class String : Object, ICharSequence
     {
         public String(string value) : base((object)(value ?? "")) { }
-        public char CharAt(int index) => ((string)Boxed)[index];
-        public int Length() => ((string)Boxed).Length;
     }
 
     public sealed class Integer : Object
     {
         public Integer(int value) : base((object)value) { }
-        public int IntValue() => (int)Boxed;
     }
 
     /// <summary>java.lang.Class: here only a wrapper around a managed type.</summary>
@@ -76,7 +70,6 @@ namespace Java.Lang
     {
         Class(Type type) { Type = type; }
         public Type Type { get; }
-        public string Name => Type.FullName;
         public static Class FromType(Type type) => type == null ? throw new ArgumentNullException(nameof(type)) : new Class(type);
     }
 
@@ -84,13 +77,11 @@ namespace Java.Lang
     {
         public Throwable() { }
         public Throwable(string message) : base(message) { }
-        public Throwable(string message, System.Exception inner) : base(message, inner) { }
     }
     public class Exception : Throwable
     {
         public Exception() { }
         public Exception(string message) : base(message) { }
-        public Exception(string message, System.Exception inner) : base(message, inner) { }
     }
     public class RuntimeException : Exception { public RuntimeException() { } public RuntimeException(string message) : base(message) { } }
     public class IllegalArgumentException : RuntimeException { public IllegalArgumentException(string message) : base(message) { } }
@@ -98,7 +89,6 @@ namespace Java.Lang
 
 namespace Java.IO
 {
-    using System.Linq;
     using IOPath = System.IO.Path;
 
     public class IOException : Java.Lang.Exception { public IOException() { } public IOException(string message) : base(message) { } }
@@ -119,22 +109,11 @@ namespace Java.IO
 
         public string Path { get; }
         public string AbsolutePath => IOPath.GetFullPath(Path).TrimEnd('/') is var p && p.Length > 0 ? p : "/";
-        public string Name => IOPath.GetFileName(Path.TrimEnd('/'));
-        public string Parent => IOPath.GetDirectoryName(AbsolutePath);
-        public File ParentFile => Parent == null ? null : new File(Parent);
         public bool IsDirectory => System.IO.Directory.Exists(Path);
         public bool IsFile => System.IO.File.Exists(Path);
         public bool Exists() => IsDirectory || IsFile;
-        public bool CanRead() => Exists();
         public bool SetReadable(bool readable) => Exists();
-        public long Length() => IsFile ? new System.IO.FileInfo(Path).Length : 0;
         public bool Mkdirs() { if (Exists()) return false; System.IO.Directory.CreateDirectory(Path); return true; }
-        public bool Delete()
-        {
-            try { if (IsFile) System.IO.File.Delete(Path); else if (IsDirectory) System.IO.Directory.Delete(Path); else return false; return true; }
-            catch (System.IO.IOException) { return false; }
-        }
-        public File[] ListFiles() => IsDirectory ? System.IO.Directory.GetFileSystemEntries(Path).Select(p => new File(p)).ToArray() : null;
         public override string ToString() => Path;
     }
 }

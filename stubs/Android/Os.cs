@@ -11,9 +11,6 @@ namespace Android
         public static class Permission
         {
             public const string WriteExternalStorage = "android.permission.WRITE_EXTERNAL_STORAGE";
-            public const string ReadExternalStorage = "android.permission.READ_EXTERNAL_STORAGE";
-            public const string Camera = "android.permission.CAMERA";
-            public const string Internet = "android.permission.INTERNET";
         }
     }
 }
@@ -22,7 +19,7 @@ namespace Android.OS
 {
     using Android.App;
 
-    public enum BuildVersionCodes { Base = 1, Lollipop = 21, M = 23, N = 24, O = 26, P = 28, Q = 29, R = 30, S = 31, Tiramisu = 33 }
+    public enum BuildVersionCodes { Tiramisu = 33 }
 
     public static class Build
     {
@@ -31,43 +28,23 @@ namespace Android.OS
         public static class VERSION
         {
             public static BuildVersionCodes SdkInt { get; set; } = BuildVersionCodes.Tiramisu;
-            public static string Release { get; set; } = "13";
-            public static string Sdk => ((int)SdkInt).ToString();
         }
     }
 
     public interface IParcelable : Runtime.IJavaObject { }
-    public interface IBinder : Runtime.IJavaObject { }
 
     public abstract class BaseBundle : Java.Lang.Object
     {
         internal readonly Dictionary<string, object> Map = new Dictionary<string, object>();
         public bool ContainsKey(string key) => Map.ContainsKey(key);
-        public int Size() => Map.Count;
-        public ICollection<string> KeySet() => Map.Keys.ToList();
-        public void Remove(string key) => Map.Remove(key);
-        public void Clear() => Map.Clear();
-        public Java.Lang.Object Get(string key) => Map.TryGetValue(key, out var v) ? v as Java.Lang.Object ?? (v is string s ? (Java.Lang.Object)s : new Java.Lang.Object(v)) : null;
         T Read<T>(string key, T fallback) => Map.TryGetValue(key, out var v) && v is T t ? t : fallback;
         public string GetString(string key) => Read<string>(key, null);
-        public string GetString(string key, string defaultValue) => Read(key, defaultValue);
-        public int GetInt(string key, int defaultValue = 0) => Read(key, defaultValue);
-        public long GetLong(string key, long defaultValue = 0) => Read(key, defaultValue);
-        public bool GetBoolean(string key, bool defaultValue = false) => Read(key, defaultValue);
         public void PutString(string key, string value) => Map[key] = value;
-        public void PutInt(string key, int value) => Map[key] = value;
-        public void PutLong(string key, long value) => Map[key] = value;
         public void PutBoolean(string key, bool value) => Map[key] = value;
-        internal void Put(string key, object value) => Map[key] = value;
         public override string ToString() => "Bundle[{" + string.Join(", ", Map.Select(kv => kv.Key + "=" + kv.Value)) + "}]";
     }
 
-    public sealed class Bundle : BaseBundle, IParcelable
-    {
-        public Bundle() { }
-        public Bundle(Bundle other) { if (other != null) PutAll(other); }
-        public void PutAll(Bundle other) { foreach (var kv in other.Map) Map[kv.Key] = kv.Value; }
-    }
+    public sealed class Bundle : BaseBundle, IParcelable { }
 
     public sealed class PersistableBundle : BaseBundle, IParcelable { }
 
@@ -81,9 +58,7 @@ namespace Android.OS
 
 namespace Android.Util
 {
-    public enum ComplexUnitType { Px = 0, Dip = 1, Sp = 2, Pt = 3, In = 4, Mm = 5 }
-
-    public interface IAttributeSet { }
+    public enum ComplexUnitType { Dip = 1, Sp = 2 }
 
     public class AndroidException : Java.Lang.Exception { public AndroidException() { } public AndroidException(string message) : base(message) { } }
 
@@ -92,9 +67,6 @@ namespace Android.Util
     {
         public float Density { get; set; } = 3f;
         public float ScaledDensity { get; set; } = 3f;
-        public int DensityDpi => (int)(Density * 160);
-        public float Xdpi { get; set; } = 480f;
-        public float Ydpi { get; set; } = 480f;
         public int WidthPixels { get; set; } = 1080;
         public int HeightPixels { get; set; } = 1920;
     }
@@ -108,9 +80,6 @@ namespace Android.Util
             {
                 case ComplexUnitType.Dip: return value * metrics.Density;
                 case ComplexUnitType.Sp: return value * metrics.ScaledDensity;
-                case ComplexUnitType.Pt: return value * metrics.Xdpi / 72f;
-                case ComplexUnitType.In: return value * metrics.Xdpi;
-                case ComplexUnitType.Mm: return value * metrics.Xdpi / 25.4f;
                 default: return value;
             }
         }
@@ -119,41 +88,29 @@ namespace Android.Util
     /// <summary>android.util.Log, written to the console as "[log X/tag] message".</summary>
     public static class Log
     {
-        static int Write(string level, string tag, string msg) { Console.WriteLine("[log " + level + "/" + tag + "] " + msg); return 0; }
-        public static int Verbose(string tag, string msg) => Write("V", tag, msg);
-        public static int Debug(string tag, string msg) => Write("D", tag, msg);
-        public static int Info(string tag, string msg) => Write("I", tag, msg);
-        public static int Warn(string tag, string msg) => Write("W", tag, msg);
-        public static int Error(string tag, string msg) => Write("E", tag, msg);
-        public static int Error(string tag, string msg, Java.Lang.Throwable tr) => Write("E", tag, msg + " " + tr);
-        public static int Wtf(string tag, string msg) => Write("F", tag, msg);
+        public static int Debug(string tag, string msg) { Console.WriteLine("[log D/" + tag + "] " + msg); return 0; }
     }
 }
 
 namespace Android.Media
 {
-    [Flags] public enum RingtoneType { Ringtone = 1, Notification = 2, Alarm = 4, All = 7 }
+    [Flags] public enum RingtoneType { Notification = 2 }
     public class AudioAttributes : Java.Lang.Object { }
     public static class RingtoneManager
     {
-        public static Android.Net.Uri GetDefaultUri(RingtoneType type) =>
-            Android.Net.Uri.Parse("content://settings/system/" + (type == RingtoneType.Notification ? "notification_sound" : type == RingtoneType.Alarm ? "alarm_alert" : "ringtone"));
+        public static Android.Net.Uri GetDefaultUri(RingtoneType type) => Android.Net.Uri.Parse("content://settings/system/notification_sound");
     }
 }
 
 namespace Android.Net
 {
-    /// <summary>android.net.Uri over System.Uri (also holds relative or opaque strings).</summary>
+    /// <summary>android.net.Uri: the URI string as given.</summary>
     public abstract class Uri : Java.Lang.Object
     {
         sealed class StringUri : Uri { public StringUri(string s) : base(s) { } }
         readonly string _text;
         protected Uri(string text) { _text = text ?? ""; }
         public static Uri Parse(string uriString) => new StringUri(uriString);
-        public static Uri FromFile(Java.IO.File file) => new StringUri("file://" + file.AbsolutePath);
-        System.Uri Sys => System.Uri.TryCreate(_text, UriKind.Absolute, out var u) ? u : null;
-        public string Scheme => Sys?.Scheme;
-        public string Path => Sys?.AbsolutePath ?? _text;
         public override string ToString() => _text;
         public override bool Equals(object obj) => obj is Uri u && u._text == _text;
         public override int GetHashCode() => _text.GetHashCode();
@@ -170,7 +127,7 @@ namespace Android.Provider
 
 namespace Android.Telephony
 {
-    public enum PhoneType { None = 0, Gsm = 1, Cdma = 2, Sip = 3 }
+    public enum PhoneType { None = 0 }
 
     /// <summary>A device without a phone radio.</summary>
     public class TelephonyManager : Java.Lang.Object
@@ -183,9 +140,6 @@ namespace Android.Hardware
 {
     public enum CameraFacing { Back = 0, Front = 1 }
 
-    /// <summary>The old camera API; a desktop has no camera, so NumberOfCameras is 0.</summary>
-    public class Camera : Java.Lang.Object
-    {
-        public static int NumberOfCameras => 0;
-    }
+    /// <summary>The old camera API (a desktop has no camera).</summary>
+    public class Camera : Java.Lang.Object { }
 }

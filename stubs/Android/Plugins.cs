@@ -10,7 +10,6 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Widget;
-using Com.Journeyapps.Barcodescanner;
 
 namespace Com.Google.Zxing.Integration.Android
 {
@@ -27,7 +26,6 @@ namespace Com.Google.Zxing.Integration.Android
         public IntentIntegrator(Activity activity) { _activity = activity; }
         public IntentIntegrator SetOrientationLocked(bool locked) { _extras["SCAN_ORIENTATION_LOCKED"] = locked; return this; }
         public IntentIntegrator SetCaptureActivity(Java.Lang.Class captureActivity) { _captureActivity = captureActivity.Type; return this; }
-        public IntentIntegrator SetPrompt(string prompt) { _extras["PROMPT_MESSAGE"] = prompt; return this; }
 
         public Intent CreateScanIntent()
         {
@@ -39,21 +37,17 @@ namespace Com.Google.Zxing.Integration.Android
 
         public void InitiateScan() => _activity.StartActivityForResult(CreateScanIntent(), RequestCode);
 
-        public static IntentResult ParseActivityResult(int requestCode, int resultCode, Intent intent) =>
-            requestCode == RequestCode ? ParseActivityResult(resultCode, intent) : null;
-
         public static IntentResult ParseActivityResult(int resultCode, Intent intent) =>
             resultCode == (int)Result.Ok && intent != null
-                ? new IntentResult(intent.GetStringExtra("SCAN_RESULT"), intent.GetStringExtra("SCAN_RESULT_FORMAT"), intent)
-                : new IntentResult(null, null, intent);
+                ? new IntentResult(intent.GetStringExtra("SCAN_RESULT"), intent.GetStringExtra("SCAN_RESULT_FORMAT"))
+                : new IntentResult(null, null);
     }
 
     public class IntentResult : Java.Lang.Object
     {
-        public IntentResult(string contents, string formatName, Intent originalIntent) { Contents = contents; FormatName = formatName; OriginalIntent = originalIntent; }
+        public IntentResult(string contents, string formatName) { Contents = contents; FormatName = formatName; }
         public string Contents { get; }
         public string FormatName { get; }
-        public Intent OriginalIntent { get; }
         public override string ToString() => "Format: " + FormatName + "\nContents: " + Contents;
     }
 }
@@ -72,9 +66,7 @@ namespace Com.Journeyapps.Barcodescanner
 
     public class Size : Java.Lang.Object
     {
-        public Size(int width, int height) { Width = width; Height = height; }
-        public int Width { get; }
-        public int Height { get; }
+        public Size(int width, int height) { }
     }
 
     /// <summary>The camera preview; a desktop has no camera, so only the settings and the active flag are kept.</summary>
@@ -101,14 +93,12 @@ namespace Com.Journeyapps.Barcodescanner
         public DecoratedBarcodeView(Context context) : base(context)
         {
             BarcodeView = new BarcodeView(context); AddView(BarcodeView);
-            ViewFinder = new ViewfinderView(context); AddView(ViewFinder);
+            AddView(new ViewfinderView(context));
         }
         public BarcodeView BarcodeView { get; }
-        public ViewfinderView ViewFinder { get; }
-        public bool IsTorchOn { get; private set; }
         public void SetTorchListener(ITorchListener listener) => _torchListener = listener;
-        public void SetTorchOn() { IsTorchOn = true; _torchListener?.OnTorchOn(); }
-        public void SetTorchOff() { IsTorchOn = false; _torchListener?.OnTorchOff(); }
+        public void SetTorchOn() => _torchListener?.OnTorchOn();
+        public void SetTorchOff() => _torchListener?.OnTorchOff();
         public void Resume() => BarcodeView.Resume();
         public void Pause() => BarcodeView.Pause();
     }
@@ -125,8 +115,7 @@ namespace Com.Journeyapps.Barcodescanner
         public CaptureManager(Activity activity, DecoratedBarcodeView barcodeView) { _activity = activity; _view = barcodeView; }
         /// <summary>The capture manager that is decoding now, if any.</summary>
         public static CaptureManager Active { get; private set; }
-        public Intent Intent { get; private set; }
-        public void InitializeFromIntent(Intent intent, Bundle savedInstanceState) => Intent = intent;
+        public void InitializeFromIntent(Intent intent, Bundle savedInstanceState) { }
         public void Decode() => Active = this;
         public void OnResume() => _view?.Resume();
         public void OnPause() => _view?.Pause();
@@ -232,36 +221,22 @@ namespace Matcha.BackgroundService.Droid
 {
     public static class BackgroundAggregator
     {
-        public static Activity Activity { get; private set; }
-        public static void Init(Activity activity) => Activity = activity;
+        public static void Init(Activity activity) { }
     }
 }
 
 namespace Plugin.CurrentActivity
 {
-    public enum ActivityEvent { Created, Resumed, Paused, Destroyed, SaveInstanceState, Started, Stopped }
-
-    public class ActivityEventArgs : EventArgs
-    {
-        public ActivityEventArgs(Activity activity, ActivityEvent ev) { Activity = activity; Event = ev; }
-        public Activity Activity { get; }
-        public ActivityEvent Event { get; }
-    }
-
     public interface ICurrentActivity
     {
         Activity Activity { get; set; }
-        Context AppContext { get; }
-        event EventHandler<ActivityEventArgs> ActivityStateChanged;
         void Init(Application application);
         void Init(Activity activity, Bundle bundle);
-        Task<Activity> WaitForActivityAsync(CancellationToken cancelToken = default);
     }
 
     public static class CrossCurrentActivity
     {
         public static ICurrentActivity Current { get; } = new CurrentActivityImplementation();
-        public static bool IsSupported => true;
     }
 
     /// <summary>Follows the foreground activity through the Application's lifecycle callbacks once Init was called.</summary>
@@ -275,8 +250,6 @@ namespace Plugin.CurrentActivity
             get => _activity != null && _activity.TryGetTarget(out var a) ? a : null;
             set => _activity = value == null ? null : new WeakReference<Activity>(value);
         }
-        public Context AppContext => Application.Context;
-        public event EventHandler<ActivityEventArgs> ActivityStateChanged;
 
         public void Init(Application application)
         {
@@ -287,24 +260,13 @@ namespace Plugin.CurrentActivity
 
         public void Init(Activity activity, Bundle bundle) { Init(activity.Application); Activity = activity; }
 
-        public async Task<Activity> WaitForActivityAsync(CancellationToken cancelToken = default)
-        {
-            while (Activity == null) await Task.Delay(50, cancelToken).ConfigureAwait(false);
-            return Activity;
-        }
-
-        void Raise(Activity a, ActivityEvent ev, bool makeCurrent)
-        {
-            if (makeCurrent) Activity = a;
-            ActivityStateChanged?.Invoke(this, new ActivityEventArgs(a, ev));
-        }
-        public void OnActivityCreated(Activity activity, Bundle savedInstanceState) => Raise(activity, ActivityEvent.Created, true);
-        public void OnActivityStarted(Activity activity) => Raise(activity, ActivityEvent.Started, true);
-        public void OnActivityResumed(Activity activity) => Raise(activity, ActivityEvent.Resumed, true);
-        public void OnActivityPaused(Activity activity) => Raise(activity, ActivityEvent.Paused, true);
-        public void OnActivityStopped(Activity activity) => Raise(activity, ActivityEvent.Stopped, false);
-        public void OnActivitySaveInstanceState(Activity activity, Bundle outState) => Raise(activity, ActivityEvent.SaveInstanceState, false);
-        public void OnActivityDestroyed(Activity activity) { if (Activity == activity) Activity = null; Raise(activity, ActivityEvent.Destroyed, false); }
+        public void OnActivityCreated(Activity activity, Bundle savedInstanceState) => Activity = activity;
+        public void OnActivityStarted(Activity activity) => Activity = activity;
+        public void OnActivityResumed(Activity activity) => Activity = activity;
+        public void OnActivityPaused(Activity activity) => Activity = activity;
+        public void OnActivityStopped(Activity activity) { }
+        public void OnActivitySaveInstanceState(Activity activity, Bundle outState) { }
+        public void OnActivityDestroyed(Activity activity) { if (Activity == activity) Activity = null; }
     }
 }
 
@@ -313,8 +275,7 @@ namespace FFImageLoading.Forms.Droid
     /// <summary>Android init of the cached-image plugin; the image view itself lives in the plugin's Forms assembly.</summary>
     public class CachedImageRenderer
     {
-        public static bool IsInitialized { get; private set; }
-        public static void Init(bool? enableFastRenderer) => IsInitialized = true;
+        public static void Init(bool? enableFastRenderer) { }
     }
 }
 
@@ -323,8 +284,6 @@ namespace HyperLink.FormsPlugin.Droid
     /// <summary>Android side of the hyperlink label plugin: a label renderer with the plugin's Init hook.</summary>
     public class HyperLinkRenderer : Xamarin.Forms.Platform.Android.LabelRenderer
     {
-        public HyperLinkRenderer(Context context) : base(context) { }
-        public HyperLinkRenderer() { }
         public static void Init() { }
     }
 }
@@ -334,11 +293,6 @@ namespace Rg.Plugins.Popup
     /// <summary>Android init of the popup plugin.</summary>
     public static class Popup
     {
-        public static bool IsInitialized { get; private set; }
-        public static Context Context { get; private set; }
-        public static void Init(Context context) { Context = context; IsInitialized = true; }
-        public static void Init(Context context, Bundle bundle) => Init(context);
-        /// <summary>Back key for popups: runs the handler (no popup stack exists here to consume it).</summary>
-        public static bool SendBackPressed(Action backPressedHandler = null) { backPressedHandler?.Invoke(); return false; }
+        public static void Init(Context context) { }
     }
 }

@@ -8,7 +8,7 @@ namespace FFImageLoading.Helpers { internal static class NamespacePlaceholder { 
 
 namespace FFImageLoading.Cache
 {
-    public enum CacheType { Memory, Disk, All, None }
+    public enum CacheType { All }
 }
 
 namespace FFImageLoading.Forms
@@ -18,14 +18,7 @@ namespace FFImageLoading.Forms
     /// <summary>An Image; CacheType is kept but nothing is cached beyond what Xamarin.Forms does.</summary>
     public class CachedImage : Image
     {
-        public static readonly BindableProperty CacheTypeProperty =
-            BindableProperty.Create(nameof(CacheType), typeof(CacheType?), typeof(CachedImage), null);
-
-        public CacheType? CacheType
-        {
-            get => (CacheType?)GetValue(CacheTypeProperty);
-            set => SetValue(CacheTypeProperty, value);
-        }
+        public CacheType? CacheType { get; set; }
     }
 }
 

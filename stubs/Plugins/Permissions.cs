@@ -5,9 +5,9 @@ using System.Threading.Tasks;
 
 namespace Plugin.Permissions.Abstractions
 {
-    public enum Permission { Unknown, Camera, Storage }
+    public enum Permission { Camera }
 
-    public enum PermissionStatus { Denied, Disabled, Granted, Restricted, Unknown }
+    public enum PermissionStatus { Denied, Granted }
 
     public interface IPermissions
     {

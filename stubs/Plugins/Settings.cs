@@ -17,12 +17,8 @@ namespace Plugin.Settings
 
     public static class CrossSettings
     {
-        static readonly SettingsImplementation current = new SettingsImplementation();
-
-        public static ISettings Current => current;
-
-        /// <summary>Stand-in only: the JSON file, by default $QUASALIO_DATA/settings.json or LocalApplicationData (or temp)/QuasaLio/settings.json.</summary>
-        public static string FilePath { get => current.Store.FilePath; set => current.Store.FilePath = value; }
+        /// <summary>The JSON file is $QUASALIO_DATA/settings.json or LocalApplicationData (or temp)/QuasaLio/settings.json.</summary>
+        public static ISettings Current { get; } = new SettingsImplementation();
     }
 
     internal sealed class SettingsImplementation : ISettings

@@ -80,24 +80,13 @@ namespace SQLiteNetExtensions.Extensions
             return keys[0];
         }
 
-        static Type ElementType(Type t)
-        {
-            if (t.IsArray) return t.GetElementType();
-            var e = t.IsGenericType && t.GetGenericTypeDefinition() == typeof(IEnumerable<>) ? t
-                : t.GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEnumerable<>));
-            return e?.GetGenericArguments()[0];
-        }
+        // The relationships of 002 are all List<T> properties.
+        static Type ElementType(Type t) =>
+            t.GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEnumerable<>))?.GetGenericArguments()[0];
 
-        static object MakeCollection(Type propertyType, Type element, List<object> items)
+        static object MakeCollection(Type propertyType, List<object> items)
         {
-            if (propertyType.IsArray)
-            {
-                var array = Array.CreateInstance(element, items.Count);
-                for (int i = 0; i < items.Count; i++) array.SetValue(items[i], i);
-                return array;
-            }
-            var type = propertyType.IsInterface || propertyType.IsAbstract ? typeof(List<>).MakeGenericType(element) : propertyType;
-            var list = (IList)Activator.CreateInstance(type);
+            var list = (IList)Activator.CreateInstance(propertyType);
             foreach (var i in items) list.Add(i);
             return list;
         }
@@ -161,7 +150,7 @@ namespace SQLiteNetExtensions.Extensions
                     found[i] = Track(c, found[i], seen, out var isNew);
                     if (isNew) fresh.Add(found[i]);
                 }
-                r.Property.SetValue(e, r.Kind == RelKind.OneToMany ? MakeCollection(r.Property.PropertyType, r.Other, found) : found.FirstOrDefault());
+                r.Property.SetValue(e, r.Kind == RelKind.OneToMany ? MakeCollection(r.Property.PropertyType, found) : found.FirstOrDefault());
                 if (r.Follows(recursive, CascadeOperation.CascadeRead))
                     foreach (var o in fresh) Load(c, o, true, seen);
             }

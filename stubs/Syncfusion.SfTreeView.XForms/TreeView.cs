@@ -12,21 +12,11 @@ namespace Syncfusion.TreeView.Engine
     public class TreeViewNode
     {
         public object Content { get; set; }
-        public TreeViewNode ParentNode { get; internal set; }
-        public int Level { get; internal set; }
         public bool IsExpanded { get; internal set; }
         public TreeViewNodeCollection ChildNodes { get; } = new TreeViewNodeCollection();
-        public bool HasChildNodes => ChildNodes.Count > 0;
     }
 
-    public class TreeViewNodeCollection : IReadOnlyList<TreeViewNode>
-    {
-        internal readonly List<TreeViewNode> Items = new List<TreeViewNode>();
-        public int Count => Items.Count;
-        public TreeViewNode this[int index] => Items[index];
-        public IEnumerator<TreeViewNode> GetEnumerator() => Items.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => Items.GetEnumerator();
-    }
+    public class TreeViewNodeCollection : List<TreeViewNode> { }
 
     /// <summary>Items of TargetType get their child items from the property ChildPropertyName.</summary>
     public class HierarchyPropertyDescriptor
@@ -42,20 +32,17 @@ namespace Syncfusion.XForms.TreeView
 {
     using Syncfusion.TreeView.Engine;
 
-    public enum ItemTemplateContextType { Item, Node }
-    public enum CheckBoxMode { None, Individual, Recursive }
-    public enum AutoExpandMode { None, RootNodesExpanded, AllNodesExpanded }
-    public enum ExpandActionTarget { Expander, Node }
+    // Only the modes CategoryTreeView sets, and the tree always works in them: items are bound to their node,
+    // root nodes open when the tree is built and a tap anywhere on a row opens or closes it.
+    public enum ItemTemplateContextType { Node }
+    public enum CheckBoxMode { Individual }
+    public enum AutoExpandMode { RootNodesExpanded }
+    public enum ExpandActionTarget { Node }
 
     public class SfTreeView : ContentView
     {
         public static readonly BindableProperty ItemsSourceProperty = Create(nameof(ItemsSource), typeof(IEnumerable), null, (v, o, n) => v.Rebuild());
         public static readonly BindableProperty ItemTemplateProperty = Create(nameof(ItemTemplate), typeof(DataTemplate), null, (v, o, n) => v.Render());
-        public static readonly BindableProperty ItemTemplateContextTypeProperty = Create(nameof(ItemTemplateContextType), typeof(ItemTemplateContextType), ItemTemplateContextType.Item, (v, o, n) => v.Render());
-        public static readonly BindableProperty CheckBoxModeProperty = Create(nameof(CheckBoxMode), typeof(CheckBoxMode), CheckBoxMode.None);
-        public static readonly BindableProperty AutoExpandModeProperty = Create(nameof(AutoExpandMode), typeof(AutoExpandMode), AutoExpandMode.None, (v, o, n) => v.Rebuild());
-        public static readonly BindableProperty ExpandActionTargetProperty = Create(nameof(ExpandActionTarget), typeof(ExpandActionTarget), ExpandActionTarget.Expander, (v, o, n) => v.Render());
-        public static readonly BindableProperty FocusBorderColorProperty = Create(nameof(FocusBorderColor), typeof(Color), Color.Default);
         public static readonly BindableProperty CheckedItemsProperty = Create(nameof(CheckedItems), typeof(ObservableCollection<object>), null);
 
         static BindableProperty Create(string name, Type type, object defaultValue, Action<SfTreeView, object, object> changed = null) =>
@@ -75,17 +62,17 @@ namespace Syncfusion.XForms.TreeView
 
         public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public DataTemplate ItemTemplate { get => (DataTemplate)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
-        public ItemTemplateContextType ItemTemplateContextType { get => (ItemTemplateContextType)GetValue(ItemTemplateContextTypeProperty); set => SetValue(ItemTemplateContextTypeProperty, value); }
-        public CheckBoxMode CheckBoxMode { get => (CheckBoxMode)GetValue(CheckBoxModeProperty); set => SetValue(CheckBoxModeProperty, value); }
-        public AutoExpandMode AutoExpandMode { get => (AutoExpandMode)GetValue(AutoExpandModeProperty); set => SetValue(AutoExpandModeProperty, value); }
-        public ExpandActionTarget ExpandActionTarget { get => (ExpandActionTarget)GetValue(ExpandActionTargetProperty); set => SetValue(ExpandActionTargetProperty, value); }
-        public Color FocusBorderColor { get => (Color)GetValue(FocusBorderColorProperty); set => SetValue(FocusBorderColorProperty, value); }
+        public ItemTemplateContextType ItemTemplateContextType { get; set; }
+        public CheckBoxMode CheckBoxMode { get; set; }
+        public AutoExpandMode AutoExpandMode { get; set; }
+        public ExpandActionTarget ExpandActionTarget { get; set; }
+        /// <summary>Kept only; no row is drawn focused.</summary>
+        public Color FocusBorderColor { get; set; }
         public ObservableCollection<object> CheckedItems { get => (ObservableCollection<object>)GetValue(CheckedItemsProperty); set => SetValue(CheckedItemsProperty, value); }
         public HierarchyPropertyDescriptors HierarchyPropertyDescriptors { get; } = new HierarchyPropertyDescriptors();
         public TreeViewNodeCollection Nodes { get; } = new TreeViewNodeCollection();
 
         public void ExpandNode(TreeViewNode node) { if (node != null && node.Content != null) expanded.Add(node.Content); Render(); }
-        public void CollapseNode(TreeViewNode node) { if (node != null && node.Content != null) expanded.Remove(node.Content); Render(); }
         public void ExpandAll() { foreach (var n in All(Nodes)) if (n.Content != null) expanded.Add(n.Content); Render(); }
         public void CollapseAll() { expanded.Clear(); Render(); }
 
@@ -103,63 +90,58 @@ namespace Syncfusion.XForms.TreeView
         {
             foreach (var w in watched) w.CollectionChanged -= OnSourceChanged;
             watched.Clear();
-            Nodes.Items.Clear();
-            Add(Nodes, ItemsSource, null, 0);
-            var auto = AutoExpandMode == AutoExpandMode.AllNodesExpanded ? All(Nodes)
-                : AutoExpandMode == AutoExpandMode.RootNodesExpanded ? Nodes : Enumerable.Empty<TreeViewNode>();
-            foreach (var n in auto) if (n.Content != null) expanded.Add(n.Content);
+            Nodes.Clear();
+            Add(Nodes, ItemsSource);
+            foreach (var n in Nodes) if (n.Content != null) expanded.Add(n.Content);
             Render();
         }
 
-        void Add(TreeViewNodeCollection into, IEnumerable items, TreeViewNode parent, int level)
+        void Add(TreeViewNodeCollection into, IEnumerable items)
         {
             if (items == null) return;
             if (items is INotifyCollectionChanged observable) { observable.CollectionChanged += OnSourceChanged; watched.Add(observable); }
             foreach (var item in items.Cast<object>().ToList())
             {
-                var node = new TreeViewNode { Content = item, ParentNode = parent, Level = level };
-                into.Items.Add(node);
+                var node = new TreeViewNode { Content = item };
+                into.Add(node);
                 var d = HierarchyPropertyDescriptors.FirstOrDefault(x => x.TargetType != null && x.TargetType.IsInstanceOfType(item));
                 var children = d == null ? null : item.GetType().GetProperty(d.ChildPropertyName ?? "")?.GetValue(item) as IEnumerable;
-                Add(node.ChildNodes, children, node, level + 1);
+                Add(node.ChildNodes, children);
             }
         }
 
         void Render()
         {
             rows.Children.Clear();
-            foreach (var n in Nodes) Render(n);
+            foreach (var n in Nodes) Render(n, 0);
         }
 
-        void Render(TreeViewNode node)
+        void Render(TreeViewNode node, int level)
         {
             node.IsExpanded = node.Content != null && expanded.Contains(node.Content);
-            var expander = new Label { Text = node.HasChildNodes ? (node.IsExpanded ? "▾" : "▸") : "", WidthRequest = 20, VerticalTextAlignment = TextAlignment.Center };
+            var expander = new Label { Text = node.ChildNodes.Count > 0 ? (node.IsExpanded ? "▾" : "▸") : "", WidthRequest = 20, VerticalTextAlignment = TextAlignment.Center };
             expander.GestureRecognizers.Add(Toggle(node));
             var item = ItemView(node);
             item.HorizontalOptions = LayoutOptions.FillAndExpand;
-            var row = new StackLayout { Orientation = StackOrientation.Horizontal, Padding = new Thickness(node.Level * 20, 0, 0, 0), Children = { expander, item } };
-            if (ExpandActionTarget == ExpandActionTarget.Node) row.GestureRecognizers.Add(Toggle(node));
+            var row = new StackLayout { Orientation = StackOrientation.Horizontal, Padding = new Thickness(level * 20, 0, 0, 0), Children = { expander, item } };
+            row.GestureRecognizers.Add(Toggle(node));
             rows.Children.Add(row);
-            if (node.IsExpanded) foreach (var child in node.ChildNodes) Render(child);
+            if (node.IsExpanded) foreach (var child in node.ChildNodes) Render(child, level + 1);
         }
 
         TapGestureRecognizer Toggle(TreeViewNode node)
         {
             var tap = new TapGestureRecognizer();
-            tap.Tapped += (s, e) => { if (node.IsExpanded) CollapseNode(node); else ExpandNode(node); };
+            tap.Tapped += (s, e) => { if (!node.IsExpanded) ExpandNode(node); else { expanded.Remove(node.Content); Render(); } };
             return tap;
         }
 
         View ItemView(TreeViewNode node)
         {
-            var context = ItemTemplateContextType == ItemTemplateContextType.Node ? node : node.Content;
-            var template = ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(context, this) : ItemTemplate;
-            var content = template?.CreateContent();
-            var view = content as View;
-            if (content is ViewCell cell) { view = cell.View; cell.View = null; }
-            view = view ?? new Label { Text = node.Content?.ToString() };
-            view.BindingContext = context;
+            var cell = ItemTemplate?.CreateContent() as ViewCell;
+            var view = cell?.View ?? new Label { Text = node.Content?.ToString() };
+            if (cell != null) cell.View = null;
+            view.BindingContext = node;
             return view;
         }
     }

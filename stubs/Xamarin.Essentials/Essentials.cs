@@ -6,13 +6,9 @@ using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
 {
-    public enum NetworkAccess { Unknown = 0, None = 1, Local = 2, ConstrainedInternet = 3, Internet = 4 }
+    public enum NetworkAccess { None = 1, Internet = 4 }
 
-    public class ConnectivityChangedEventArgs : EventArgs
-    {
-        public ConnectivityChangedEventArgs(NetworkAccess access) { NetworkAccess = access; }
-        public NetworkAccess NetworkAccess { get; }
-    }
+    public class ConnectivityChangedEventArgs : EventArgs { }
 
     /// <summary>Follows the shared switch that Plugin.Connectivity.CrossConnectivity.SetOffline flips.</summary>
     public static class Connectivity
@@ -21,22 +17,17 @@ namespace Xamarin.Essentials
 
         public static event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged;
 
-        internal static void Raise(bool connected) =>
-            ConnectivityChanged?.Invoke(null, new ConnectivityChangedEventArgs(connected ? NetworkAccess.Internet : NetworkAccess.None));
+        internal static void Raise() => ConnectivityChanged?.Invoke(null, new ConnectivityChangedEventArgs());
     }
 
-    /// <summary>Values kept in a JSON file (see <see cref="FilePath"/>) so they last between runs.</summary>
+    /// <summary>Values kept in $QUASALIO_DATA/preferences.json (or LocalApplicationData/QuasaLio/preferences.json) so they last between runs.</summary>
     public static class Preferences
     {
         static readonly JsonStore store = new JsonStore("preferences.json");
 
-        /// <summary>Stand-in only: the file, by default $QUASALIO_DATA/preferences.json or LocalApplicationData/QuasaLio/preferences.json.</summary>
-        public static string FilePath { get => store.FilePath; set => store.FilePath = value; }
-
         public static string Get(string key, string defaultValue) => store.Get(key, defaultValue);
         public static bool Get(string key, bool defaultValue) => store.Get(key, defaultValue);
         public static void Set(string key, string value) => store.Set(key, value);
-        public static void Set(string key, bool value) => store.Set(key, value);
     }
 
     public static class VersionTracking
@@ -72,7 +63,7 @@ namespace Xamarin.Essentials
         public static bool IsTablet => false;
     }
 
-    public enum DisplayOrientation { Unknown = 0, Portrait = 1, Landscape = 2 }
+    public enum DisplayOrientation { Portrait = 1 }
 
     public readonly struct DisplayInfo
     {
@@ -89,7 +80,6 @@ namespace Xamarin.Essentials
     public class EmailMessage
     {
         public string Subject { get; set; }
-        public string Body { get; set; }
         public List<string> To { get; set; } = new List<string>();
     }
 
@@ -121,11 +111,7 @@ namespace Xamarin.Essentials
         }
     }
 
-    public class FeatureNotSupportedException : NotSupportedException
-    {
-        public FeatureNotSupportedException() { }
-        public FeatureNotSupportedException(string message) : base(message) { }
-    }
+    public class FeatureNotSupportedException : NotSupportedException { }
 
     /// <summary>Android start-up hooks that MainActivity calls; the Android types are taken as object.</summary>
     public static class Platform

@@ -19,19 +19,15 @@ namespace Xamarin.Essentials
         static readonly object gate = new object();
         static bool forcedOffline = IsSet(Environment.GetEnvironmentVariable("QUASALIO_OFFLINE"));
 
-        /// <summary>Raised with the new IsConnected when the switch changes it. Handlers run on the caller's thread.</summary>
-        internal static event Action<bool> Changed;
-
+        /// <summary>Raises Connectivity.ConnectivityChanged (on the caller's thread) when the switch changes IsConnected.</summary>
         internal static bool ForcedOffline
         {
-            get { lock (gate) return forcedOffline; }
             set
             {
                 bool before, after;
                 lock (gate) { before = IsConnected; forcedOffline = value; after = IsConnected; }
                 if (before == after) return;
-                Connectivity.Raise(after);
-                Changed?.Invoke(after);
+                Connectivity.Raise();
             }
         }
 
@@ -56,7 +52,7 @@ namespace Xamarin.Essentials
     {
         static readonly JsonSerializer reader = JsonSerializer.Create(new JsonSerializerSettings { DateTimeZoneHandling = DateTimeZoneHandling.RoundtripKind });
         readonly object gate = new object();
-        string path;
+        readonly string path;
         Dictionary<string, JToken> data;
 
         internal JsonStore(string fileName) { path = Path.Combine(DataDirectory, fileName); }
@@ -71,12 +67,6 @@ namespace Xamarin.Essentials
                 var local = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
                 return Path.Combine(string.IsNullOrEmpty(local) ? Path.GetTempPath() : local, "QuasaLio");
             }
-        }
-
-        internal string FilePath
-        {
-            get { lock (gate) return path; }
-            set { lock (gate) { path = value; data = null; } }
         }
 
         Dictionary<string, JToken> Data
