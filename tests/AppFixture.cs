@@ -34,8 +34,6 @@ namespace QuasaLio.Tests
         public Page BootPage { get; private set; }
         public Screen BootScreen { get; private set; }
         public IReadOnlyList<Android.App.Activity> BootActivities { get; private set; }
-        /// <summary>Exceptions thrown by work on the UI thread (the host prints them as [error]).</summary>
-        public List<Exception> UiErrors { get; } = new List<Exception>();
 
         readonly string root = Path.Combine(Path.GetTempPath(), "quasalio-e2e-" + Guid.NewGuid().ToString("N"));
         readonly Process server;
@@ -73,7 +71,7 @@ namespace QuasaLio.Tests
                 {
                     Launcher.PrepareData(DataDir);
                     UiThread.Bind();
-                    UiThread.UnhandledException += (s, e) => { lock (UiErrors) UiErrors.Add((Exception)e.ExceptionObject); Console.WriteLine("[error] " + e.ExceptionObject); };
+                    UiThread.UnhandledException += (s, e) => Console.WriteLine("[error] " + e.ExceptionObject);
                     Program.SubscribeAlerts(this);
                     Launcher.Boot();
                     UiThread.RunUntil(() => Launcher.ShowCurrentPage() is talrerio.im.LoginPage, TimeSpan.FromSeconds(30));

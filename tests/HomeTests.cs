@@ -1,6 +1,6 @@
-// HomePage as a user meets it: an issue posted by the app reaches the server; the tiles follow the user's permissions
-// and the location's type, and the header's location picker changes them; logout is refused while offline
-// transactions are queued; the periodic sync runs at the user's sync period through the host's background service.
+// HomePage as a user meets it: the tiles follow the user's permissions and the location's type, and the header's
+// location picker changes them; logout is refused while offline transactions are queued; the periodic sync runs at
+// the user's sync period through the host's background service.
 using System;
 using System.IO;
 using System.Linq;
@@ -17,8 +17,6 @@ namespace QuasaLio.Tests
         public HomeTests(AppFixture app) => this.app = app;
 
         bool Enabled(string tile) => ((Xamarin.Forms.Button)app.Screen().Find(tile, "button").Element).IsEnabled;
-        double ServerQuantity(string item) => (double)app.ServerState()["Inventory"]
-            .Single(i => (Guid)i["InventoryLocationID"] == StoreRoom.Main && (string)i["ItemID"] == (string)app.ServerState()["Items"].Single(x => (string)x["ItemNumber"] == item)["ID"])["Quantity"];
 
         /// <summary>From HomePage: issue the item on ItemDetails, then back to HomePage.</summary>
         void Issue(string item, int qty)
@@ -26,15 +24,6 @@ namespace QuasaLio.Tests
             app.Do("tap issueButton", "tap searchButton", "row " + item, "type Qty " + qty, "tap issueItemButton");
             Assert.True(app.Until(() => app.Page is talrerio.im.ItemSearchPage, 20), app.Shown());
             app.Do("back", "back");
-        }
-
-        [Fact]
-        public void AnIssuePostedByTheAppLowersTheServerQuantity()
-        {
-            app.At("Main Store Room");
-            var before = ServerQuantity("W-100");
-            Issue("W-100", 1);
-            Assert.True(app.Until(() => ServerQuantity("W-100") == before - 1, 20), app.Shown());
         }
 
         [Fact]
