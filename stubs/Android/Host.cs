@@ -88,13 +88,15 @@ namespace Android.OS
         }
 
         /// <summary>Runs every item that is due now, including items they post for now. Returns how many ran.</summary>
-        public static int RunPending()
+        public static int RunPending() => RunPending(long.MaxValue);
+
+        static int RunPending(long endTicks)
         {
             Bind();
             if (!IsCurrent) throw new InvalidOperationException("Only the UI thread can pump.");
             int count = 0;
             Item item;
-            while (!_quit && (item = TakeDue()) != null)
+            while (!_quit && Clock.ElapsedTicks < endTicks && (item = TakeDue()) != null)
             {
                 count++;
                 try { item.Action(); }
@@ -103,16 +105,18 @@ namespace Android.OS
             return count;
         }
 
-        /// <summary>Pumps until nothing is due, waiting up to <paramref name="settle"/> for work that background tasks post back.</summary>
+        /// <summary>Pumps until nothing is due, waiting up to <paramref name="settle"/> for work that background tasks post back;
+        /// returns after at most 5 s, as a running animation posts a frame every 16 ms and never lets the thread go idle.</summary>
         public static int RunUntilIdle(TimeSpan? settle = null)
         {
             int total = 0;
             var quiet = settle ?? TimeSpan.FromMilliseconds(50);
-            while (!_quit)
+            long end = Clock.ElapsedTicks + 5 * Stopwatch.Frequency;
+            while (!_quit && Clock.ElapsedTicks < end)
             {
-                int n = RunPending();
+                int n = RunPending(end);
                 total += n;
-                if (n == 0 && !Signal.WaitOne(quiet)) { if (RunPending() == 0) break; }
+                if (n == 0 && !Signal.WaitOne(quiet)) { if (RunPending(end) == 0) break; }
             }
             return total;
         }
