@@ -39,6 +39,8 @@ namespace QuasaLio.Tests
         readonly Process server;
         readonly CancellationTokenSource stop = new CancellationTokenSource();
         readonly Thread ui;
+        /// <summary>What the page and the alerts showed while the last command settled (UI thread only).</summary>
+        readonly List<string> seen = new List<string>();
 
         public AppFixture()
         {
@@ -73,6 +75,7 @@ namespace QuasaLio.Tests
                     UiThread.Bind();
                     UiThread.UnhandledException += (s, e) => Console.WriteLine("[error] " + e.ExceptionObject);
                     Program.SubscribeAlerts(this);
+                    Launcher.Settled = page => { var text = Shown(); if (seen.LastOrDefault() != text) seen.Add(text); };
                     Launcher.Boot();
                     UiThread.RunUntil(() => Launcher.ShowCurrentPage() is talrerio.im.LoginPage, TimeSpan.FromSeconds(30));
                     BootPage = Launcher.CurrentPage;
@@ -140,16 +143,33 @@ namespace QuasaLio.Tests
 
         public void Ui(Func<Task> f, double seconds = 60) => Ui(async () => { await f(); return 0; }, seconds);
 
-        /// <summary>Runs host command lines (type/tap/row/pick/toggle/answer/back/offline/online/scan/wait/until) as the host does; throws on a failure.</summary>
+        /// <summary>
+        /// Runs host command lines (type/tap/row/pick/toggle/answer/back/offline/online/scan/wait/until) as the host does;
+        /// throws on a failure. A target that is not on the page yet (a list still loading, an alert still coming) is
+        /// waited for up to 20 s, as a finger waits for it.
+        /// </summary>
         public void Do(params string[] commands)
         {
             foreach (var command in commands)
                 Ui(() =>
                 {
-                    Program.Execute(command);
+                    var end = DateTime.UtcNow.AddSeconds(20);
+                    // the app's loader ("Please wait...") covers the page: a finger waits until it goes
+                    if (Fingers.Any(command.StartsWith)) UiThread.RunUntil(() => !Screen().Items.Any(i => i.Name == "loadingLabel"), TimeSpan.FromSeconds(20));
+                    do { seen.Clear(); Program.Execute(command); }
+                    while (Program.LastError != null && NotThereYet(command, Program.LastError) && DateTime.UtcNow < end);
                     if (Program.LastError != null) throw new InvalidOperationException("'" + command + "': " + Program.LastError + "\n" + Shown());
+                    // the app's own alert fades out before its answer goes on
+                    if (command.StartsWith("answer")) UiThread.RunUntil(() => !Screen().Items.Any(i => i.Kind == "alert"), TimeSpan.FromSeconds(5));
                 });
         }
+
+        static readonly string[] Fingers = { "tap ", "type ", "row ", "check ", "pick ", "toggle ", "focus " };
+
+        /// <summary>The command failed before it acted, for want of its target (a pick may already have opened its list).</summary>
+        static bool NotThereYet(string command, string error) =>
+            error.StartsWith("[error] nothing on the page matches") || error.StartsWith("[error] the button is disabled")
+            || error.StartsWith("[error] no ") && !command.StartsWith("pick");
 
         public Page Page => Ui(() => Launcher.ShowCurrentPage());
         public Screen Screen() => Ui(() => QuasaLio.Host.Screen.Capture(Launcher.ShowCurrentPage()));
@@ -169,8 +189,9 @@ namespace QuasaLio.Tests
         public bool Until(Func<bool> condition, double seconds = 30) =>
             Ui(() => UiThread.RunUntil(() => { Launcher.ShowCurrentPage(); return condition(); }, TimeSpan.FromSeconds(seconds)), seconds + 60);
 
-        /// <summary>Until the page or an alert shows the text (case-insensitive).</summary>
-        public bool Until(string text, double seconds = 30) => Until(() => Shown().IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0, seconds);
+        /// <summary>Until the page or an alert shows the text (case-insensitive), or showed it while the last command settled.</summary>
+        public bool Until(string text, double seconds = 30) =>
+            Until(() => seen.Append(Shown()).Any(shown => shown.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0), seconds);
 
         /// <summary>The rows of a local table (the app's own SQLite connection).</summary>
         public List<T> Rows<T>() where T : new() => Ui(() => QuasaLio.Database.TalreRioDatabase.Instance.database.Table<T>().ToListAsync());
@@ -193,6 +214,7 @@ namespace QuasaLio.Tests
             Plugin.Connectivity.CrossConnectivity.SetOffline(false);
             var answered = new List<string>();
             bool typed = false;
+            int answeredAtLogin = 0;
             var end = DateTime.UtcNow.AddSeconds(180);
             while (true)
             {
@@ -206,11 +228,16 @@ namespace QuasaLio.Tests
                         if (user != null && (typed || string.Equals(talrerio.im.Helpers.Settings.Username, user, StringComparison.OrdinalIgnoreCase))) return;
                         Do("tap Log Out");
                         break;
+                    case talrerio.im.LoginPage _ when Busy(): UiThread.RunUntil(() => !Busy(), TimeSpan.FromSeconds(2)); break;   // still logging in
                     case talrerio.im.LoginPage _:
                         if (user == null) return;
-                        if (typed) throw new InvalidOperationException("LoginAs " + user + " failed: " + string.Join("; ", answered));
+                        // a login still on its way (no alert yet) is waited for: the next page or its alert
+                        if (typed && (answered.Count > answeredAtLogin
+                            || !UiThread.RunUntil(() => !(Launcher.ShowCurrentPage() is talrerio.im.LoginPage) || Alerts.Count > 0, TimeSpan.FromSeconds(60))))
+                            throw new InvalidOperationException("LoginAs " + user + " failed: " + string.Join("; ", answered));
+                        if (typed) break;
                         Do("type userName " + user, "type password " + password, "tap loginButton");
-                        typed = true;
+                        (typed, answeredAtLogin) = (true, answered.Count);
                         break;
                     case talrerio.im.SettingPage _ when Busy(): UiThread.RunUntil(() => !Busy(), TimeSpan.FromSeconds(2)); break;   // still loading companies/locations
                     case talrerio.im.SettingPage _: Do("tap Close"); break;

@@ -34,7 +34,7 @@ namespace QuasaLio.Tests
             app.Do("answer ok", "back");
             Assert.Contains("batchCount: 3", app.Shown());
             app.Do("tap batchButton");
-            Assert.True(app.Until(() => app.Page is talrerio.im.ViewBatchPage, 10), app.Shown());
+            Assert.True(app.Until(() => app.Page is talrerio.im.ViewBatchPage && app.Shown().Contains("editor notes"), 10), app.Shown());   // notes come last, after the references
             app.Do($"type {After("W-100", "editQuantiryEntry")} 3", $"type {After("B-200", "editQuantiryEntry")} 10", $"tap {After("T-400", "removeButton")}");
             Assert.Contains("Remove item T-400?", string.Join("\n", app.Alerts));
             app.Do("answer yes");
@@ -83,6 +83,7 @@ namespace QuasaLio.Tests
                 app.Do("row " + item, "type entryQty " + qty, "tap btnReplenish");
                 Assert.True(app.Until("The item was added to the batch.", 10), app.Shown());
                 app.Do("answer ok");
+                Assert.True(app.Until(() => app.Page is talrerio.im.ItemSearchPage, 10), app.Shown());
             }
             app.Do("back", "tap batchButton", "tap SubmitButton");
             Assert.True(app.Until("Items to be replenished: 2", 10), app.Shown());

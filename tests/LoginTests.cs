@@ -99,7 +99,7 @@ namespace QuasaLio.Tests
             app.LogOut();
             app.Do("type userName bob", "type password bob123", "tap loginButton", "until Skip 20", "tap continueBtn", "until Accept and Continue 10",
                 "tap continueBtn", "until Send Code 10", "tap generateOTP", "tap resendOTP", "tap resendOTP");
-            Assert.Contains("maximum number of resend attempts", app.Shown());
+            Assert.True(app.Until("maximum number of resend attempts", 20), app.Shown());
             app.Do("back");
             Assert.Contains("skipBtn: Log Out", app.Shown());
             Assert.Contains("continueBtn: Accept and Continue (disabled)", app.Shown());

@@ -119,7 +119,7 @@ namespace QuasaLio.Tests
                 Assert.Equal(local, Local(H500));
 
                 OpenFailedTransactions();
-                Assert.Contains("Not enough stock of H-500", app.Shown());
+                Assert.True(app.Until("Not enough stock of H-500", 20), app.Shown());
                 app.Ui(() =>
                 {
                     var list = (Xamarin.Forms.ListView)app.Screen().Find("failedTransactionListview", "list").Element;

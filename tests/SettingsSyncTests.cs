@@ -21,7 +21,7 @@ namespace QuasaLio.Tests
         {
             app.LoginAs("alice", "alice123");
             app.Do("tap 2", "pick companyPicker Acme West Plant");   // the home header's gear
-            Assert.Contains("picker locationPicker: West Service Van", app.Shown());   // that company's locations, from the server
+            Assert.True(app.Until("picker locationPicker: West Service Van", 20), app.Shown());   // that company's locations, from the server
             app.Do("pick companyPicker Acme Industrial", "pick locationPicker Main", "tap OtherLocationEntry", "row UDFListView North", "tap UDFListDoneButton",
                 "toggle batchMode", "toggle quickScan", "toggle BluetoothScanfob", "tap notificationButton", "toggle Return");
             Assert.True(app.Until(() => AliceNotifications().Contains("Mobile Return"), 10));
@@ -44,7 +44,7 @@ namespace QuasaLio.Tests
         {
             app.LoginAs("alice", "alice123");
             app.Do("tap 2", "tap refreshButton", "answer yes");
-            Assert.IsType<talrerio.im.SyncApiView>(app.Page);
+            Assert.True(app.Until(() => app.Page is talrerio.im.SyncApiView, 20), app.Shown());
             var groups = app.Ui(() => ((SyncApiViewModel)app.Page.BindingContext).SyncTemplateSource.ToList());
 
             app.Do("offline", "tap Sync All");

@@ -71,8 +71,7 @@ namespace QuasaLio.Tests
                 ("destockButton", "Destock"), ("supplimentalRestockButton", "Restock"), ("cycleCountButton", "Cycle Count") })
             {
                 app.Do("tap " + tile, "tap searchButton");
-                Assert.True(app.Until(() => app.Page is talrerio.im.ItemSearchPage && app.Shown().Contains("label: Search (" + title + ")"), 10), app.Shown());
-                Assert.Contains("W-100  Nitrile gloves", app.Shown());
+                Assert.True(app.Until(() => app.Page is talrerio.im.ItemSearchPage && app.Shown().Contains("label: Search (" + title + ")") && app.Shown().Contains("W-100  Nitrile gloves"), 10), app.Shown());
                 app.Do("back", "back");
             }
             // the camera scanner hands its code to the page: a known item opens its stock, an unknown one the app's message
@@ -92,6 +91,7 @@ namespace QuasaLio.Tests
         {
             app.At("Main Store Room");
             app.Do("tap checkStockButton", "tap searchButton");
+            Assert.True(app.Until("No More Data", 10), app.Shown());
             var list = app.Screen().Find("nativeListView", "list");
             Assert.Equal(app.Rows<Inventory>().Count(i => i.InventoryLocationID == StoreRoom.Main), list.Rows.Count);
             Assert.Contains("No More Data", app.Screen().Find("loadButton", "button").Text);   // all five on the first page of ten
@@ -101,7 +101,7 @@ namespace QuasaLio.Tests
             app.Do("type searchBar hard hat");
             Assert.StartsWith("1: H-500", app.Screen().Find("nativeListView", "list").Rows.Single());
             app.Do("type searchBar ZZZ-999");
-            Assert.Contains("No items found.", app.Shown());
+            Assert.True(app.Until("No items found.", 10), app.Shown());
 
             // the search field offers the last three searches, newest first; one tap runs it again
             app.Do("tap clearButtonParent", "focus searchBar");

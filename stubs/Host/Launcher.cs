@@ -74,6 +74,10 @@ namespace QuasaLio.Host
             return page;
         }
 
+        /// <summary>Called with the page on screen each time <see cref="Settle"/> ran work: the tests keep what showed on the
+        /// way, as a result view that closes by itself after two seconds may be gone when a long settle ends.</summary>
+        public static Action<Page> Settled;
+
         /// <summary>Pumps the UI thread until nothing has run for <paramref name="quietMs"/> ms, at most <paramref name="maxSeconds"/>.</summary>
         public static void Settle(int quietMs = 300, double maxSeconds = 5)
         {
@@ -81,7 +85,7 @@ namespace QuasaLio.Host
             var quietSince = DateTime.UtcNow;
             while (DateTime.UtcNow < end && !UiThread.IsQuitting)
             {
-                if (UiThread.RunPending() > 0) { quietSince = DateTime.UtcNow; ShowCurrentPage(); }
+                if (UiThread.RunPending() > 0) { quietSince = DateTime.UtcNow; Settled?.Invoke(ShowCurrentPage()); }
                 else if ((DateTime.UtcNow - quietSince).TotalMilliseconds >= quietMs) break;
                 else System.Threading.Thread.Sleep(10);
             }
