@@ -153,9 +153,9 @@ namespace QuasaLio.Tests
             foreach (var command in commands)
                 Ui(() =>
                 {
-                    var end = DateTime.UtcNow.AddSeconds(20);
                     // the app's loader ("Please wait...") covers the page: a finger waits until it goes
                     if (Fingers.Any(command.StartsWith)) UiThread.RunUntil(() => !Screen().Items.Any(i => i.Name == "loadingLabel"), TimeSpan.FromSeconds(20));
+                    var end = DateTime.UtcNow.AddSeconds(20);
                     do { seen.Clear(); Program.Execute(command); }
                     while (Program.LastError != null && NotThereYet(command, Program.LastError) && DateTime.UtcNow < end);
                     if (Program.LastError != null) throw new InvalidOperationException("'" + command + "': " + Program.LastError + "\n" + Shown());
