@@ -66,6 +66,7 @@ namespace QuasaLio.Tests
                 throw new InvalidOperationException("the server stand-in did not start (" + dll + "), see " + Path.Combine(root, "server.log"));
 
             Launcher.UseServer(ServerUrl);
+            System.Environment.SetEnvironmentVariable("QUASALIO_ANIMATIONS", "0");   // the device's animations off, as UI tests on a phone run
             var ready = new TaskCompletionSource<bool>();
             ui = new Thread(() =>
             {

@@ -141,7 +141,7 @@ namespace QuasaLio.Tests
             Assert.True(app.Until("created successfully", 20), app.Shown());
 
             var tr = (JObject)app.ServerState()["TransferRequisitions"].Last();
-            Assert.Contains((string)tr["RequisitionNo"], app.Shown());
+            Assert.True(app.Until((string)tr["RequisitionNo"], 20), app.Shown());
             Assert.Equal(StoreRoom.North, (Guid)tr["SourceInventoryLocationID"]);
             Assert.Equal(StoreRoom.Main, (Guid)tr["DestinationInventoryLocationID"]);
             Assert.Equal("Released", app.State(tr));

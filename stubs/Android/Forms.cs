@@ -506,9 +506,13 @@ namespace Xamarin.Forms.Platform.Android
         public override double ScalingFactor => _metrics.Density;
     }
 
-    /// <summary>Animation ticks every 16 ms on the UI thread while animations run.</summary>
+    /// <summary>
+    /// Animation ticks every 16 ms on the UI thread while animations run. QUASALIO_ANIMATIONS=0 turns the device's
+    /// animations off (animator duration scale 0, as UI tests on a phone run): Forms then finishes each at once.
+    /// </summary>
     sealed class AndroidTicker : Ticker
     {
+        public override bool SystemEnabled => System.Environment.GetEnvironmentVariable("QUASALIO_ANIMATIONS") != "0";
         Timer _timer;
         protected override void EnableTimer()
         {
