@@ -19,7 +19,7 @@ namespace Android.OS
 {
     using Android.App;
 
-    public enum BuildVersionCodes { Tiramisu = 33 }
+    public enum BuildVersionCodes { Q = 29, Tiramisu = 33 }
 
     public static class Build
     {

@@ -135,12 +135,12 @@ namespace QuasaLio.Droid
         }
 
         /// <summary>
-        /// Looks under the public external storage root, while createFile writes under the
-        /// app-specific external directory, so the two paths differ unless they happen to coincide.
+        /// Looks under the app-specific external directory, the same place createFile writes
+        /// the log file.
         /// </summary>
         public static void DeleteFileOnAppStarts()
         {
-            var externalFilePath = Android.OS.Environment.ExternalStorageDirectory;
+            var externalFilePath = Application.Context.GetExternalFilesDir(DirectoryName);
             Java.IO.File myDir = new Java.IO.File(externalFilePath, DirectoryName);
             string dataPath = Path.Combine(myDir + "", LogFileName);
             if (myDir.Exists())
@@ -210,9 +210,9 @@ namespace QuasaLio.Droid
             {
                 if (this.FileExists(GetLoggerFilePath()))
                 {
-                    if ((int)Android.OS.Build.VERSION.SdkInt >= 23)
+                    if ((int)Android.OS.Build.VERSION.SdkInt >= 23 && Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.Q)
                     {
-                        // When the permission is not granted on API 23 or higher the message is
+                        // When the permission is not granted on API 23 to 28 the message is
                         // dropped without a request being made.
                         if ((int)ContextCompat.CheckSelfPermission(Xamarin.Forms.Forms.Context, Manifest.Permission.WriteExternalStorage) == (int)Android.Content.PM.Permission.Granted)
                         {
@@ -226,7 +226,7 @@ namespace QuasaLio.Droid
                 }
                 else
                 {
-                    if ((int)Android.OS.Build.VERSION.SdkInt >= 23)
+                    if ((int)Android.OS.Build.VERSION.SdkInt >= 23 && Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.Q)
                     {
                         // On this path the triggering message is dropped; only the permission is
                         // requested.
@@ -278,6 +278,8 @@ namespace QuasaLio.Droid
             try
             {
                 this.packageName = packageName;
+                package = null;
+                context = null;
                 package = talrerio.im.Android.MainActivity.mainActivity?.PackageManager.GetPackageInfo(this.packageName, PackageInfoFlags.Activities);
                 context = talrerio.im.Android.MainActivity.mainActivity?.CreatePackageContext(this.packageName, PackageContextFlags.IncludeCode);
             }
@@ -351,8 +353,8 @@ namespace QuasaLio.Droid
             {
                 string compressFilePath = folderPath;
                 compressFilePath = System.IO.Path.Combine(compressFilePath, zipFileName);
-                // Removes an old zip first, because it would otherwise be picked up by GetFiles
-                // below and zipped into itself.
+                // Removes an old zip first; the zip itself is left out of the GetFiles list
+                // below so it is never zipped into itself.
                 if (FileExists(compressFilePath))
                 {
                     // DeleteFile may return without deleting when permission is missing;
@@ -361,7 +363,7 @@ namespace QuasaLio.Droid
                 }
 
                 // Top-level files only; subfolders are not included.
-                string[] filenames = Directory.GetFiles(folderPath);
+                string[] filenames = Directory.GetFiles(folderPath).Where(f => Path.GetFileName(f) != Path.GetFileName(compressFilePath)).ToArray();
                 using (var s = new ZipOutputStream(File.Create(compressFilePath)))
                 {
                     s.SetLevel(9); // 0-9, 9 being the highest compression    
