@@ -16,22 +16,24 @@ namespace QuasaLio.iOS.Helpers
     {
         public async Task<string> PostAsync(string token, string appUrl, string requestContent)
         {
-            HttpClient httpClient = CreateHttpClient(token);
-
-            HttpContent contentPost = new StringContent(requestContent, Encoding.UTF8,"application/json");
-
-            contentPost.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-
-            HttpResponseMessage httpResponseMessage = await httpClient.PostAsync(appUrl, contentPost);
-
-            if (httpResponseMessage.StatusCode == HttpStatusCode.OK)
+            using (HttpClient httpClient = CreateHttpClient(token))
             {
-                return await httpResponseMessage.Content.ReadAsStringAsync();
-            }
+                HttpContent contentPost = new StringContent(requestContent, Encoding.UTF8,"application/json");
 
-            // Any status other than 200, including other success codes, ends up here as an
-            // exception carrying only the reason phrase.
-            throw new Exception(httpResponseMessage?.ReasonPhrase);
+                contentPost.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+
+                using (HttpResponseMessage httpResponseMessage = await httpClient.PostAsync(appUrl, contentPost))
+                {
+                    if (httpResponseMessage.StatusCode == HttpStatusCode.OK)
+                    {
+                        return await httpResponseMessage.Content.ReadAsStringAsync();
+                    }
+
+                    // Any status other than 200, including other success codes, ends up here as an
+                    // exception carrying only the reason phrase.
+                    throw new Exception(httpResponseMessage?.ReasonPhrase);
+                }
+            }
         }
 
         /// <summary>
@@ -59,20 +61,22 @@ namespace QuasaLio.iOS.Helpers
         }
         public async Task<string> PostUsingProvisionCodeAsync(string provisionCode, string appUrl, string requestContent)
         {
-            HttpClient httpClient = CreateProvisionCodeHttpClient(provisionCode);
-
-            HttpContent contentPost = new StringContent(requestContent, Encoding.UTF8, "application/json");
-
-            contentPost.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-
-            HttpResponseMessage httpResponseMessage = await httpClient.PostAsync(appUrl, contentPost);
-
-            if (httpResponseMessage.StatusCode == HttpStatusCode.OK)
+            using (HttpClient httpClient = CreateProvisionCodeHttpClient(provisionCode))
             {
-                return await httpResponseMessage.Content.ReadAsStringAsync();
-            }
+                HttpContent contentPost = new StringContent(requestContent, Encoding.UTF8, "application/json");
 
-            throw new Exception(httpResponseMessage?.ReasonPhrase);
+                contentPost.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+
+                using (HttpResponseMessage httpResponseMessage = await httpClient.PostAsync(appUrl, contentPost))
+                {
+                    if (httpResponseMessage.StatusCode == HttpStatusCode.OK)
+                    {
+                        return await httpResponseMessage.Content.ReadAsStringAsync();
+                    }
+
+                    throw new Exception(httpResponseMessage?.ReasonPhrase);
+                }
+            }
         }
         private static HttpClient CreateProvisionCodeHttpClient(string provisionCode)
         {
@@ -99,20 +103,22 @@ namespace QuasaLio.iOS.Helpers
         {
             var requestContent = JsonConvert.SerializeObject(requestparams);
 
-            HttpClient httpClient = CreateHttpClient(token);
-
-            HttpContent contentPost = new StringContent(requestContent, Encoding.UTF8, "application/json");
-
-            contentPost.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-
-            HttpResponseMessage httpResponseMessage = await httpClient.PostAsync(appUrl, contentPost);
-
-            if (httpResponseMessage.StatusCode == HttpStatusCode.OK)
+            using (HttpClient httpClient = CreateHttpClient(token))
             {
-                return await httpResponseMessage.Content.ReadAsStringAsync();
-            }
+                HttpContent contentPost = new StringContent(requestContent, Encoding.UTF8, "application/json");
 
-            throw new Exception(httpResponseMessage?.ReasonPhrase);
+                contentPost.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+
+                using (HttpResponseMessage httpResponseMessage = await httpClient.PostAsync(appUrl, contentPost))
+                {
+                    if (httpResponseMessage.StatusCode == HttpStatusCode.OK)
+                    {
+                        return await httpResponseMessage.Content.ReadAsStringAsync();
+                    }
+
+                    throw new Exception(httpResponseMessage?.ReasonPhrase);
+                }
+            }
         }
     }
 }
