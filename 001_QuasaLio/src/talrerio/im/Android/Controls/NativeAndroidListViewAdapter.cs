@@ -101,17 +101,17 @@ namespace talrerio.im.Android.Controls
                     // quantity.
                     if (utility.CanNonBlindCycleCount())
                     {
-                        // Loc[0] assumes at least one location; a null Locs or Loc list leaves
+                        // The first location's unit is shown; a null Locs or a null or empty Loc list leaves
                         // just the quantity followed by a space.
-                        view.FindViewById<TextView>(Resource.Id.ListItemQty).Text = item.itemDetails?._QOH + " " + item.itemDetails?.Locs?.Loc[0]?._IssueUOM;
+                        view.FindViewById<TextView>(Resource.Id.ListItemQty).Text = item.itemDetails?._QOH + " " + item.itemDetails?.Locs?.Loc?.FirstOrDefault()?._IssueUOM;
                     } else
                     {
-                        view.FindViewById<TextView>(Resource.Id.ListItemQty).Text = item.itemDetails?.Locs?.Loc[0]?._IssueUOM;
+                        view.FindViewById<TextView>(Resource.Id.ListItemQty).Text = item.itemDetails?.Locs?.Loc?.FirstOrDefault()?._IssueUOM;
                     }
                 }
                 else
                 {
-                    view.FindViewById<TextView>(Resource.Id.ListItemQty).Text = item.itemDetails?._QOH + " " + item.itemDetails?.Locs?.Loc[0]?._IssueUOM;
+                    view.FindViewById<TextView>(Resource.Id.ListItemQty).Text = item.itemDetails?._QOH + " " + item.itemDetails?.Locs?.Loc?.FirstOrDefault()?._IssueUOM;
                 }
 
                 var checkbox = view.FindViewById<CheckBox>(Resource.Id.ListItemCheckBox);
