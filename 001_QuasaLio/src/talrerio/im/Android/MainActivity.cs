@@ -72,9 +72,8 @@ namespace talrerio.im.Android
             {
                 lock (this)
                 {
-                    // Removing any handler clears every subscriber, not just the one passed in, so
-                    // a page that detaches also detaches all others.
-                    this._OnScanSuccess = null;
+                    // Removes only the handler passed in; other subscribers stay attached.
+                    this._OnScanSuccess -= value;
                 }
             }
         }
