@@ -114,7 +114,7 @@ namespace Plugin.RestClient
                     // This is reached only when the response was not OK. Error details, when
                     // present, are logged at Info level, and the failed response is still
                     // returned.
-                    if (responseObject.ResponseMessage.Error.ErrorDetails.ErrorDetail.Any())
+                    if (responseObject?.ResponseMessage?.Error?.ErrorDetails?.ErrorDetail?.Any() == true)
                     {
                         string envelopeForgotPwd = utility.GetLoginEncryptPWDEnvelopeResponse(responseObject);
                         talrerio.im.App.LoggingService.Info(envelopeForgotPwd);
