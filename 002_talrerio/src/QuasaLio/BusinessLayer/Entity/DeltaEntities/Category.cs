@@ -36,6 +36,7 @@ namespace QuasaLio.BusinessLayer.Entity.DeltaEntities
 
         public string FullPathBasedOnIds { get; set; }
 
+        [ForeignKey(typeof(Category))]
         public Guid? ParentID { get; set; }
 
         [ManyToOne]
