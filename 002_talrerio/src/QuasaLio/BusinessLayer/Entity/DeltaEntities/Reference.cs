@@ -15,7 +15,7 @@ namespace QuasaLio.BusinessLayer.Entity.DeltaEntities
         /// underscore.
         /// </summary>
         [PrimaryKey, NotNull]
-        public string Identity => $"{ID}_{DepartmentID}";
+        public string Identity { get => $"{ID}_{DepartmentID}"; set { } }
 
         public Guid ID { get; set; }
         public Guid DepartmentID { get; set; }
