@@ -14,7 +14,7 @@ namespace QuasaLio.BusinessLayer.Entity.DeltaEntities
         /// clashing.
         /// </summary>
         [PrimaryKey, NotNull]
-        public string Identity => $"{ID}_{DepartmentID}";
+        public string Identity { get => $"{ID}_{DepartmentID}"; set { } }
         public Guid ID { get; set; }
         public Guid DepartmentID { get; set; }
 
