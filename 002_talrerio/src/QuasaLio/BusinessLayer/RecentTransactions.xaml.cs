@@ -24,6 +24,7 @@ namespace QuasaLio.BusinessLayer
         private ResponseDetails responseRecentTransactions;
         ObservableCollection<RecentTransaction> recentTransactions;
         private int automationIndex = 0;
+        private int fetchGeneration = 0;
         Common utility = new Common();
 
         public float EPSILON { get; private set; }
@@ -105,6 +106,7 @@ namespace QuasaLio.BusinessLayer
                 this.startIndex = 0;
                 this.range = 10;
                 this.automationIndex = 0;
+                this.fetchGeneration++;
                 this.recentTransactions.Clear();
                 await GetRecentTransactions(startIndex, range);
                 MPLoader.HideLoader();
@@ -182,15 +184,21 @@ namespace QuasaLio.BusinessLayer
 
         private async Task GetRecentTransactions(int startIndex, int range)
         {
-            // The button is re-enabled before every fetch because an earlier last page may have
-            // disabled it and dimmed it to 0.8.
+            // The button is restored to full opacity before every fetch because an earlier last
+            // page may have dimmed it to 0.8. It stays disabled until the reply arrives.
             loadButton.Opacity = 1;
-            loadButton.IsEnabled = true;
+            loadButton.IsEnabled = false;
+            int generation = fetchGeneration;
             var status = SetLoadButtonStatus(AppResources.LoadingText, true);
 
             // The same UTC instant is passed as both the start and end date, and only Issue and
             // Return transactions are requested.
             responseRecentTransactions = await DataManager.Instance.GetRecentTransactions(_configuration.CurrentCompany, _configuration.DefaultLocation, "Issue,Return", DateTime.UtcNow, DateTime.UtcNow, startIndex, range, _configuration.Token, _configuration.AppEndPoint);
+            if (generation != fetchGeneration)
+            {
+                return;
+            }
+            loadButton.IsEnabled = true;
 
             if (responseRecentTransactions?.ResponseMessage?.Body?.Transactions != null
                 && responseRecentTransactions?.ResponseMessage?.Body?.Transactions?.Transaction != null)
