@@ -32,7 +32,7 @@ namespace QuasaLio.BusinessLayer
 
             // A confirmation is asked only when scanned items would be lost; with no items the new
             // source is simply recorded as the previous one.
-            if(_batchItemList.Count > 0)
+            if(_batchItemList.Count > 0 && TempSourceLocation != sourcePreviousLocation)
             {
                 var isAccepted = await CustomAlertManager.Instance.DisplayAlert(
                      AppResources.WarningProceedOperation,
@@ -69,7 +69,7 @@ namespace QuasaLio.BusinessLayer
             // The filter tests sourcePreviousLocation for every element, so it yields either all
             // locations or none; an empty ItemsSource also hides nothing and leads to the icon
             // showing.
-            var syncCustPicker = (sourceLocPicker.ItemsSource as List<Loc>)?.Where(x => syncLocIds.Contains(sourcePreviousLocation.ID));
+            var syncCustPicker = (sourceLocPicker.ItemsSource as List<Loc>)?.Where(x => syncLocIds != null && sourcePreviousLocation != null && syncLocIds.Contains(sourcePreviousLocation.ID));
             SourceLocationToolTipIcon.IsVisible = syncCustPicker?.FirstOrDefault() == null;
         }
 
