@@ -63,7 +63,7 @@ namespace QuasaLio.BusinessLayer
                     await SyncService.Instance.GetInventoryBin();
                 }
                 else if (restockResponse.ResponseMessage.Status != null
-                    || restockResponse.ResponseMessage.Error.ErrorDetails != null)
+                    || restockResponse.ResponseMessage.Error?.ErrorDetails != null)
                 {
                     // The flag lets the Android back button dismiss the error view instead of
                     // leaving the page.
