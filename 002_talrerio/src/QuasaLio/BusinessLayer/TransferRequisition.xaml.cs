@@ -239,7 +239,7 @@ namespace QuasaLio.BusinessLayer
                     // check.
                     var updatedUDF = _configuration.CreateTransferUdfDetails.UDF?.Where(x => x._DataType.ToLower() == "string"
                             || x._DataType.ToLower() == "number" || x._DataType.ToLower() == "integer" || x._DataType.ToLower() == "multiselect").ToList();
-                    for (int i = 0; i < updatedUDF.Count(); i++)
+                    for (int i = 0; i < updatedUDF?.Count(); i++)
                     {
                         var items = updatedUDF.ElementAt(i);
                         string itemType = items._DataType.ToLower();
