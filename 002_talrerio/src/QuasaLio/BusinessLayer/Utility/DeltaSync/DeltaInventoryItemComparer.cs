@@ -38,7 +38,7 @@ namespace QuasaLio.BusinessLayer.Utility.DeltaSync
         }
 
         /// <summary>
-        /// Never returns 0, so equal item numbers still get an order. Plain numbers sort after
+        /// Equal plain item numbers return 0. Plain numbers sort after
         /// mixed ones and in descending order, e.g. 20 before 5.
         /// </summary>
         private int compareAlphaNumerically(ItemInventoryModel item1, ItemInventoryModel item2)
@@ -77,9 +77,16 @@ namespace QuasaLio.BusinessLayer.Utility.DeltaSync
                     {
                         return -1;
                     }
-                    else
+                    else if (num1 < num2)
                     {
                         return 1;
+                    }
+                    else
+                    {
+                        // equal number parts, e.g. "A07" and "B7", compare by alpha part
+                        var alpha1Str = Regex.Replace(item1.ItemNumber, "[^A-Za-z]", "");
+                        var alpha2Str = Regex.Replace(item2.ItemNumber, "[^A-Za-z]", "");
+                        return -1 * alpha1Str.CompareTo(alpha2Str);
                     }
 
                 }
@@ -98,6 +105,10 @@ namespace QuasaLio.BusinessLayer.Utility.DeltaSync
             {
                 // items are plain numbers since num1Parsed && num2Parsed
                 return -1;
+            }
+            else if (item1Num == item2Num)
+            {
+                return 0;
             }
             else
             {
