@@ -25,12 +25,22 @@ namespace QuasaLio.BusinessLayer.ViewModels
         public CategoryViewModel()
         {
             // Loading runs on a worker thread so the constructor returns at once; Categories fills
-            // in later, and items are added from that worker thread.
+            // in later, and items are added on the main thread.
             Task.Run(async () =>
             {
                 MPLoader.ShowLoader("Loading...");
-                await GetCategories();
-                MPLoader.HideLoader();
+                try
+                {
+                    await GetCategories();
+                }
+                catch (Exception ex)
+                {
+                    App.LoggingService.Error(ex.Message + " " + ex.StackTrace);
+                }
+                finally
+                {
+                    MPLoader.HideLoader();
+                }
             });
         }
 
@@ -94,7 +104,7 @@ namespace QuasaLio.BusinessLayer.ViewModels
 
                 foreach (var item in ConvetDBEntityTreeToModel(items))
                 {
-                    Categories.Add(item);
+                    Device.BeginInvokeOnMainThread(() => Categories.Add(item));
                 } 
             }
 
