@@ -383,9 +383,13 @@ namespace QuasaLio.DAL
 
                         foreach (var bundleComponent in item.BundleComponents)
                         {
-                            // Assumes every component_name has a ComponentItem row, because
-                            // componentItem is used without a null check.
+                            // A component_name with no ComponentItem row is skipped, so the
+                            // details list can be shorter than BundleComponents.
                             componentItem = await Get(x => x.item_name.Equals(bundleComponent.component_name));
+                            if (componentItem == null)
+                            {
+                                continue;
+                            }
                             componentDetails = new BundleComponentWithDetails
                             {
                                 item_name = bundleComponent.item_name,
