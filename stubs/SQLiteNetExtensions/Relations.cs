@@ -251,6 +251,9 @@ namespace SQLiteNetExtensions.Extensions
     /// <summary>Synchronous calls, for use inside RunInTransactionAsync.</summary>
     public static class WriteOperations
     {
+        public static void InsertWithChildren(this SQLiteConnection conn, object element, bool recursive = false)
+            => Relations.Insert(conn, element, recursive, Relations.NewDone());
+
         public static void InsertAllWithChildren(this SQLiteConnection conn, IEnumerable elements, bool recursive = false)
         {
             var done = Relations.NewDone();

@@ -316,7 +316,11 @@ namespace QuasaLio.DAL
                     // true makes SQLiteNetExtensions insert the related objects recursively, not
                     // just the relation keys.
                     if (db != null)
-                        await db.InsertWithChildrenAsync(entity, true);
+                        await db.RunInTransactionAsync(
+                            conn =>
+                            {
+                                conn.InsertWithChildren(entity, true);
+                            });
                 }
             }
             catch (SQLiteException ex)
