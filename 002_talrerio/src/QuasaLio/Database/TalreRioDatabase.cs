@@ -223,6 +223,8 @@ namespace QuasaLio.Database
                 db.DropTableAsync<OfflineBundleComponent>().Wait();
                 db.DropTableAsync<OfflineTransaction>().Wait();
                 db.DropTableAsync<FailedTransaction>().Wait();
+                db.DropTableAsync<CodeType>().Wait();
+                db.DropTableAsync<CodeTypeSystem>().Wait();
                 db.DropTableAsync<FailTransactionReason>().Wait();
                 db.DropTableAsync<OfflineReferences>().Wait();
                 db.DropTableAsync<OfflineUdf>().Wait();
