@@ -46,7 +46,7 @@ namespace QuasaLio.Logger
             if (response.ResponseMessage.Error != null)
             {
                 //Show Alert message in case of error message
-                if (string.IsNullOrWhiteSpace(response.ResponseMessage.Error._ErrorMsg) && showErrorMessage)
+                if (!string.IsNullOrWhiteSpace(response.ResponseMessage.Error._ErrorMsg) && showErrorMessage)
                 {
                     int responseCode;
 
@@ -67,8 +67,7 @@ namespace QuasaLio.Logger
                                     return e._ErrorMsg;
                                 }));
                             }
-                            // An empty message falls back to the top-level error text, which this
-                            // branch only reaches when it is blank.
+                            // An empty message falls back to the top-level error text.
                             var error = message == "" ? response.ResponseMessage.Error._ErrorMsg : message;
 
                             await CustomAlertManager.Instance.DisplayAlert(AppResources.MPErrorTitle, error, AppResources.OkButtonTitle);
