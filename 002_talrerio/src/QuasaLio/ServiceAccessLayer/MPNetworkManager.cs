@@ -89,7 +89,7 @@ namespace QuasaLio.ServiceAccessLayer
                     talrerio.im.Utility.Common parent = request.Parent;
 
                     App.LoggingService.Debug("Failed call in due to lock screen");
-                    string sentenceDebugs = $"token == {request.Token} , Appurl = {request.AppUrl}, content = {entry.Key}";
+                    string sentenceDebugs = $"Appurl = {request.AppUrl}";
                     App.LoggingService.Debug(sentenceDebugs);
                     RemoveCurrentCall(entry.Key);
                     return await parent.GetHttpContentResponse(request.Token, request.AppUrl, entry.Key);
