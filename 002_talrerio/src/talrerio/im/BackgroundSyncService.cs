@@ -89,6 +89,8 @@ namespace talrerio.im
                 return;
 
             SyncInprogress = true;
+            try
+            {
             // The timestamp is captured before the first request and passed to
             // SyncInformationByType at the end. The recorded sync time is therefore never later
             // than the start of the pull.
@@ -114,8 +116,12 @@ namespace talrerio.im
 
             await DataManager.Instance._SettingService.SyncInformationByType(Constants.SyncType.All, lastSyncDateTime);
 
-            // The flag is cleared only after every step and the sync-time update have completed.
-            SyncInprogress = false;
+            }
+            finally
+            {
+                // The flag is cleared when the run ends, whether every step completed or one failed.
+                SyncInprogress = false;
+            }
 
         }
 
