@@ -168,6 +168,7 @@ namespace talrerio.im
         {
             base.OnDisappearing();
             isPageDisAppeared = true;
+            Xamarin.Essentials.Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
         }
         private void CheckInternetConnection() {
             // The handler is removed before it is added, so repeated OnAppearing calls never
