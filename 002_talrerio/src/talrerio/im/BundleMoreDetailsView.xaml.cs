@@ -72,6 +72,7 @@ namespace talrerio.im
         public void updateComponentsList(ObservableCollection<Component> Components)
         {
             this.Components = Components;
+            OnPropertyChanged(nameof(Components));
             foreach (var component in Components)
             {
                 if (component._ImageUrl == null || component._ImageUrl.Equals(""))
