@@ -136,6 +136,7 @@ namespace talrerio.im.Controls
         public void updateQuantity(string qty)
         {
             editQuantiryEntry.Text = qty;
+            this.qty = qty;
         }
 
         /// <summary>
@@ -156,7 +157,7 @@ namespace talrerio.im.Controls
             // Leaving with the quantity unchanged skips the bundle check and only releases the
             // page lock taken on focus; a blank or unparsable entry is compared as whatever
             // ConvertInt returns for it.
-            if (batchItem?.Qty == _utility.ConvertInt(editQuantiryEntry.Text))
+            if (_utility.ConvertInt(qty) == _utility.ConvertInt(editQuantiryEntry.Text))
             {
                 if (ViewBatchPageRef != null)
                 {
@@ -180,7 +181,7 @@ namespace talrerio.im.Controls
                         // Expected component quantity is the default per-bundle quantity times the
                         // current bundle quantity, e.g. a default of 2 with a bundle quantity of 3
                         // gives "6".
-                        int valueToAdd = _utility.ConvertInt(component._Qty) * this.batchItem.Qty;
+                        int valueToAdd = _utility.ConvertInt(component._Qty) * _utility.ConvertInt(qty);
                         string val = valueToAdd.ToString();
 
                         int counter = batchItem.Item.Components.Component.FindIndex(x => x._Id == component._Id);
@@ -241,7 +242,7 @@ namespace talrerio.im.Controls
                 else
                 {
                     // With no hand edits the components are rescaled without asking.
-                    if (batchItem != null && batchItem.Qty != _utility.ConvertInt(editQuantiryEntry.Text))
+                    if (batchItem != null && _utility.ConvertInt(qty) != _utility.ConvertInt(editQuantiryEntry.Text))
                     {
                         int? bundleIndex = _configuration.BatchItems?.GetBatchItems().FindIndex(x => x.Item._Id == this.batchItem.Item._Id);
                         if (bundleIndex >= 0 && _utility.ConvertInt(editQuantiryEntry.Text) != 0)
@@ -264,6 +265,8 @@ namespace talrerio.im.Controls
                     }
                 }
             }
+
+            qty = editQuantiryEntry.Text;
 
             // Released on every path that reaches here so taps on the page and rows work again
             // after editing.
