@@ -98,8 +98,8 @@ namespace talrerio.im.Controls
 
             get
             {
-                // Any non-negative index is used as is, so an index beyond the list throws here.
-                if (_selectedIndex >= 0)
+                // An index outside the list, or a missing list, gives null.
+                if (_itemSource != null && _selectedIndex >= 0 && _selectedIndex < _itemSource.Count)
                 {
                     return _itemSource[_selectedIndex];
                 }
@@ -157,7 +157,7 @@ namespace talrerio.im.Controls
             if (!utility.IsConnectedToInternet() && _itemSource != null)
             {
                 var selectedIndex = _itemSource.IndexOf(e.SelectedItem);
-                var selectedLocation = _itemSource[selectedIndex];
+                var selectedLocation = selectedIndex >= 0 ? _itemSource[selectedIndex] : null;
 
                 if (selectedLocation is Loc templocation)
                 {
@@ -211,8 +211,8 @@ namespace talrerio.im.Controls
         {
             // The handler is reassigned on every open, so the popup reports back to this picker.
             _CustomPickerPopup.DoneHandler = DoneHandler;
-            _CustomPickerPopup.ShowPopup(_selectedIndex, _itemSource);
             _CustomPickerPopup.IsCreateTransfer = IsCreateTransfer;
+            _CustomPickerPopup.ShowPopup(_selectedIndex, _itemSource);
         }
         private void InitializePicker()
         {
