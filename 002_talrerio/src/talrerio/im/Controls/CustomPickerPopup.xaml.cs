@@ -112,9 +112,9 @@ namespace talrerio.im.Controls
                     PickerListView.SelectedItem = e.SelectedItem;
                     PickerListView.ScrollTo(e.SelectedItem, ScrollToPosition.MakeVisible, false);
 
-                    // In transfer mode a tap reports the choice at once; DoneHandler can then fire
-                    // a second time if isSelectingItem is already set.
-                    if (IsCreateTransfer)
+                    // In transfer mode the first tap reports the choice at once; later taps report
+                    // through OnDoneClicked below.
+                    if (IsCreateTransfer && !isSelectingItem)
                     {
                         HidePopup();
                         if (PickerListView.ItemsSource != null)
