@@ -21,13 +21,14 @@ namespace talrerio.im.Controls
         }
 
         /// <summary>
-        /// These properties are instance fields, not static, so each control registers its own
-        /// BindableProperty.
+        /// These properties are static fields, so all controls share one registered
+        /// BindableProperty each.
         /// </summary>
-        public readonly BindableProperty IsToggledProperty =
-           BindableProperty.Create("IsToggled", typeof(bool), typeof(CustomSwitchView), false, BindingMode.TwoWay);
+        public static readonly BindableProperty IsToggledProperty =
+           BindableProperty.Create("IsToggled", typeof(bool), typeof(CustomSwitchView), false, BindingMode.TwoWay,
+               propertyChanged: (bindable, oldValue, newValue) => ((CustomSwitchView)bindable).UpdateToggleButton());
 
-        public readonly BindableProperty AutomationProperty =
+        public static readonly BindableProperty AutomationProperty =
            BindableProperty.Create("Automation", typeof(string), typeof(CustomSwitchView), string.Empty, BindingMode.TwoWay);
 
         public CustomSwitchView()
