@@ -142,10 +142,9 @@ namespace talrerio.im.Controls
             {
                 if (configuration.BatchItems != null && configuration.BatchItems.Count > 0)
                 {
-                    // location is dereferenced here without a null check, so when edits exist a
-                    // null selection or a failed lookup throws before the null-tolerant code
-                    // further down.
-                    if (location._Mnemonic.Equals(previousLocation))
+                    // When edits exist, a null selection or a failed lookup is ignored here,
+                    // before the null-tolerant code further down.
+                    if (location == null || location._Mnemonic.Equals(previousLocation))
                     {
                         return;
                     }
@@ -163,7 +162,7 @@ namespace talrerio.im.Controls
             {
                 if (configuration.BatchItems != null && configuration.BatchItems.Count > 0)
                 {
-                    if (location._Mnemonic.Equals(previousLocation))
+                    if (location == null || location._Mnemonic.Equals(previousLocation))
                     {
                         return;
                     }
@@ -233,7 +232,7 @@ namespace talrerio.im.Controls
                 var currentSyncedLocation = configuration.SyncedLocationList?.FirstOrDefault(x => x.ID == Settings.CurrentLocationID);
                 App.LoggingService.Debug($"{nameof(LocationPicker_Tapped)}() offline trans count: {failedTransactions.Count}");
                 await CustomAlertManager.Instance.DisplayAlert(AppResources.DialogTitleNotice,
-                    string.Format(AppResources.CannotChangeLocation, currentSyncedLocation.DisplayName),
+                    string.Format(AppResources.CannotChangeLocation, currentSyncedLocation?.DisplayName),
                     AppResources.OkButtonTitle);
                 return;
             }
@@ -243,7 +242,7 @@ namespace talrerio.im.Controls
 
             // Recomputed on each tap because the default location can change elsewhere; an
             // unmatched lookup gives -1.
-            if (!string.IsNullOrEmpty(configuration.DefaultLocation))
+            if (!string.IsNullOrEmpty(configuration.DefaultLocation) && _itemsSource != null)
                 _selectedIndex = _itemsSource.IndexOf(configuration.SyncedLocationList?.FirstOrDefault(x => x._Mnemonic == configuration.DefaultLocation));
 
 
