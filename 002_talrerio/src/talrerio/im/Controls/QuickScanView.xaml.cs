@@ -24,6 +24,7 @@ namespace talrerio.im.Controls
         private talrerio.im.Utility.Common common = new talrerio.im.Utility.Common();
         private Label titleLabel;
         private Button leftButton;
+        private EventHandler leftClickedHandler;
         private int fontSize = 16;
 
 		/// <summary>
@@ -357,10 +358,16 @@ namespace talrerio.im.Controls
             // The left button is shown only when a handler is passed in. The handler is subscribed
             // on every call that supplies one.
             leftButton.IsVisible = leftEvent != null;
+            if (leftClickedHandler != null)
+            {
+                leftButton.Clicked -= leftClickedHandler;
+                leftClickedHandler = null;
+            }
             if (leftEvent != null)
             {
                 leftButton.IsVisible = true;
                 leftButton.Clicked += leftEvent;
+                leftClickedHandler = leftEvent;
             }
             // Titleの設定
             if (configuration.TransactionType == TransactionType.Issue)
@@ -683,20 +690,20 @@ namespace talrerio.im.Controls
                     { 
                         // RestockReqの処理
                         line._OpenQty = string.Format("{0}", Convert.ToInt32(_item.GetOpenQuantity()) - EditQty);
-                        // Supplier and requisition are looked up again only when the requisition
-                        // id changes from the previous line. Later lines of the same requisition
-                        // reuse the supplier found for the first line's item. Guid.Parse throws if
-                        // reqId is not a GUID.
+                        // The requisition is looked up again only when the requisition id changes
+                        // from the previous line. The supplier is looked up for each line's item.
+                        // Guid.Parse throws if reqId is not a GUID.
                         if (reqGuid != Guid.Parse(reqId))
                         {
                             reqGuid = Guid.Parse(reqId);
                             restockReq = await DataManager.Instance.RestockRequisitionRepository.Get(r => r.ID == reqGuid);
-                            if (restockReq != null)
-                            {
-                                var _itemId = Guid.Parse(line._BuyerItemId);
-                                _receiveSupplier = await talrerio.im.DM.DataManager.Instance.SupplierRepository.Get(r => r.SupplierCompanyID == restockReq.SupplierCompanyID
-                                            && r.ItemID == _itemId && r.DeleteDate == null);
-                            }
+                        }
+                        _receiveSupplier = null;
+                        if (restockReq != null)
+                        {
+                            var _itemId = Guid.Parse(line._BuyerItemId);
+                            _receiveSupplier = await talrerio.im.DM.DataManager.Instance.SupplierRepository.Get(r => r.SupplierCompanyID == restockReq.SupplierCompanyID
+                                        && r.ItemID == _itemId && r.DeleteDate == null);
                         }
                         // Supplierを使ってPurChaseFactorの計算をする
                         double? _purChaseFactor = _receiveSupplier != null ? _receiveSupplier.PurchaseConversionFactor : 1;
@@ -705,10 +712,10 @@ namespace talrerio.im.Controls
                         // factor of 12 the stored open quantity becomes 72.
                         line._OpenQty = Convert.ToString(
                            Convert.ToDecimal(line._OpenQty) * (decimal)_purChaseFactor.Value);
-                        // The received quantity is scaled by the factor cast to int, so any
-                        // fraction is dropped: 4 at 2.5 gives 8, not 10. This scaled value is what
+                        // The received quantity is scaled by the factor and the product is
+                        // rounded to a whole number: 4 at 2.5 gives 10. This scaled value is what
                         // reaches the on-hand update below.
-                        EditQty = EditQty * (int)_purChaseFactor.Value;
+                        EditQty = Convert.ToInt32(EditQty * _purChaseFactor.Value);
                         // Restockリクの場合はQOHを変更する
                         await DataManager.Instance.UpdateItemQOHInLocalDB(_item._line._BuyerItemId, EditQty, _item.requistionType);
                     }
