@@ -79,7 +79,7 @@ namespace talrerio.im.Controls
 			// Case-insensitive substring match on _Value. Matches are renumbered from 0, so
 			// "ReferenceList_ViewCell_0" is always the first visible row, and the indices stay
 			// renumbered after the filter is cleared.
-			foreach (Ref reference in _ItemSource)
+			foreach (Ref reference in _ItemSource ?? new List<Ref>())
 			{
 				if (reference._Value.ToUpper().Contains(text.ToUpper()))
 				{
