@@ -261,17 +261,18 @@ namespace talrerio.im.Controls
 		public void ShowUdfs()
 		{
 			selectedUdfValues = "";
-			displayText.Text = "";
+			string displayValue = "";
 			locationMnemonics="";
 			foreach (PopUpContentModel item in _ItemSources)
 			{
 				if (item.isSelected)
 				{
-					displayText.Text += item.DisplayVal + ", ";
+					displayValue += item.DisplayVal + ", ";
 					selectedUdfValues += item.DisplayVal + "|";
 					locationMnemonics += item.LocationMnemonic + "|";
 				}
 			}
+			displayText.Text = displayValue;
             if (displayText.Text.Length > 0)
             {
                 displayText.Text = displayText.Text.Remove(displayText.Text.Length - 2);
