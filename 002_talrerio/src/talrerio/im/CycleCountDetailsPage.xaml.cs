@@ -528,14 +528,14 @@ namespace talrerio.im
             List<DestockUDF> _DestockUdf = new List<DestockUDF>();
             if (_configuration.CycleCountUdfDetails != null)
             {
-                // Only string, number and multiselect fields are submitted. The check on _Type
+                // Only string, number, integer and multiselect fields are submitted. The check on _Type
                 // below repeats this same filter, so it is always true.
-                List<UDF> _UdfContent = _configuration.CycleCountUdfDetails.UDF.Where(x => x._DataType.ToLower() == "string" || x._DataType.ToLower() == "number" || x._DataType.ToLower() == "multiselect").ToList();
+                List<UDF> _UdfContent = _configuration.CycleCountUdfDetails.UDF.Where(x => x._DataType.ToLower() == "string" || x._DataType.ToLower() == "number" || x._DataType.ToLower() == "integer" || x._DataType.ToLower() == "multiselect").ToList();
                 for (int i = 0; i < _UdfContent.Count(); i++)
                 {
                     var _UdfContentStackLayoutView = _UdfContent.ElementAt(i);
                     var _Type = _UdfContentStackLayoutView._DataType.ToLower();
-                    if (new[] { "string", "number", "multiselect" }.Contains(_Type))
+                    if (new[] { "string", "number", "integer", "multiselect" }.Contains(_Type))
                     {
                         var _DestockUDF = new DestockUDF();
                         _DestockUDF._Name = _UdfContentStackLayoutView._Name;
@@ -543,11 +543,10 @@ namespace talrerio.im
                         {
                             case "string":
                             case "number":
+                            case "integer":
                                 // _udfViewList holds one view for every custom field that has a
-                                // supported type, including "integer". _UdfContent keeps only
-                                // string, number and multiselect. If an integer field comes
-                                // earlier in the list, the index i points at a different view, or
-                                // past the end of the list.
+                                // supported type, and _UdfContent keeps the same types in the
+                                // same order, so the index i points at the field's view.
                                 _DestockUDF._Value = ((CustomEntry)((StackLayout)_udfViewList[i]).Children.ToList()[1]).Text;
                                 break;
                             case "multiselect":
@@ -742,8 +741,8 @@ namespace talrerio.im
             if (cycleCountDetails != null)
             {
                 // Saved custom field values come from the first record of the earlier count. This
-                // assumes every record carries the same Udfs, and that Udfs is not null.
-                return cycleCountDetails.Udfs.Udf.Find(u => u._Name.Equals(udfName));
+                // assumes every record carries the same Udfs. A record without Udfs gives no value.
+                return cycleCountDetails.Udfs?.Udf?.Find(u => u._Name.Equals(udfName));
             }
             return null;
         }
