@@ -18,20 +18,19 @@ namespace talrerio.im.DM
             if (inventory != null)
             {
                 double issQty;
-                // If _Qty does not parse, issQty stays 0 and a non-null factor leaves the quantity
-                // unchanged.
+                // If _Qty does not parse, issQty stays 0 and the quantity is left unchanged.
                 double.TryParse(issue._Qty, out issQty);
-                // When IssueConversionFactor is null the product is null, so the quantity grows by
-                // exactly 1 whatever was issued; otherwise, for example, 3 issued at factor 12
+                // When IssueConversionFactor is null the issued amount is added unconverted;
+                // otherwise, for example, 3 issued at factor 12
                 // adds 36.
-                inventory.Quantity = inventory.Quantity + ((issQty * inventory.IssueConversionFactor) ?? 1);
+                inventory.Quantity = inventory.Quantity + (issQty * (inventory.IssueConversionFactor ?? 1));
                 await InventoryRepository.UpdateWithChildren(inventory);
                 // Only an undeleted bin for this item is adjusted, using the same amount as the
                 // item total.
                 var invBin = await InventoryBinRepository.Get(x => x.InventoryID.Equals(inventory.ID) && x.DeleteDate == null);
                 if (invBin != null)
                 {
-                    invBin.Quantity = invBin.Quantity + ((issQty * inventory.IssueConversionFactor) ?? 1);
+                    invBin.Quantity = invBin.Quantity + (issQty * (inventory.IssueConversionFactor ?? 1));
                     await InventoryBinRepository.Update(invBin);
                 }
             }
@@ -43,14 +42,13 @@ namespace talrerio.im.DM
             {
                 double issQty;
                 double.TryParse(issue._Qty, out issQty);
-                // A return subtracts the converted amount, so a null factor lowers the quantity by
-                // 1.
-                inventory.Quantity = inventory.Quantity - ((issQty * inventory.IssueConversionFactor) ?? 1);
+                // A return subtracts the converted amount; a null factor subtracts it unconverted.
+                inventory.Quantity = inventory.Quantity - (issQty * (inventory.IssueConversionFactor ?? 1));
                 await InventoryRepository.UpdateWithChildren(inventory);
                 var invBin = await InventoryBinRepository.Get(x => x.InventoryID.Equals(inventory.ID) && x.DeleteDate == null);
                 if (invBin != null)
                 {
-                    invBin.Quantity = invBin.Quantity - ((issQty * inventory.IssueConversionFactor) ?? 1);
+                    invBin.Quantity = invBin.Quantity - (issQty * (inventory.IssueConversionFactor ?? 1));
                     await InventoryBinRepository.Update(invBin);
                 }
             }
