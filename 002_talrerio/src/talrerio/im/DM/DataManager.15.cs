@@ -28,8 +28,9 @@ namespace talrerio.im.DM
                 if (inventory!=null)
                 {
 
-                    // The release and transfer branches use this converted amount and the restock
-                    // branch uses raw qoh. Example: qoh 3 with factor 12 gives 36.
+                    // The release and transfer branches use this converted amount, also for the
+                    // open transfer amounts, which are stored converted; the restock branch uses
+                    // raw qoh. Example: qoh 3 with factor 12 gives 36.
                     int quantity = qoh * Convert.ToInt32(inventory.IssueConversionFactor);                   
 
                     var inventoryBin = await DataManager.Instance.InventoryBinRepository. Get(x => x.InventoryID == inventory.ID && x.DeleteDate==null, 1);
@@ -51,9 +52,7 @@ namespace talrerio.im.DM
                         else if (reqType == Constants.TRANSFER_REQ)
                         {
                             inventory.Quantity = inventory.Quantity + quantity;
-                            // Stock grows by the converted quantity while the open incoming amount
-                            // drops by raw qoh.
-                            inventory.OpenTransferQuantityIn = inventory.OpenTransferQuantityIn - qoh;
+                            inventory.OpenTransferQuantityIn = inventory.OpenTransferQuantityIn - quantity;
 
                             inventoryBin.Quantity = inventoryBin.Quantity + quantity;
                         }
