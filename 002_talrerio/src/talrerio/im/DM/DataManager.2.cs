@@ -564,12 +564,12 @@ namespace talrerio.im.DM
                             App.LoggingService.Debug("Failed to get Companies");
                         }
                         
-                        var CompanyList = companies.Company.OrderBy(x => x._Name).ToList();
+                        var CompanyList = companies?.Company?.OrderBy(x => x._Name).ToList();
                         _configuration.Companies = CompanyList;
 
                         if (!ConfigurationManager.Instance.Configuration.IsSameUser)
                         {
-                            ConfigurationManager.Instance.Configuration.CurrentCompany = Settings.CurrentCompany = CompanyList.FirstOrDefault(c => c.ID == _configuration.ParentCompanyId)?._Mnemonic;
+                            ConfigurationManager.Instance.Configuration.CurrentCompany = Settings.CurrentCompany = CompanyList?.FirstOrDefault(c => c.ID == _configuration.ParentCompanyId)?._Mnemonic;
                         }
                         Entity.TampConfigration.Instance.Cloan();
 
@@ -589,6 +589,7 @@ namespace talrerio.im.DM
                         else
                         {
                             if (responseDetails == null) return null;
+                            if (responseDetails.ResponseMessage.Error == null) responseDetails.ResponseMessage.Error = new Error();
                             responseDetails.ResponseMessage.Error._ErrorCode = "101";
                             responseDetails.ResponseMessage.Error._ErrorMsg = AppResources.MPSomethingWrongMessage;
                         }
