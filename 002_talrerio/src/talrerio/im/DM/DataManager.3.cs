@@ -440,10 +440,6 @@ namespace talrerio.im.DM
                             (int totalRec, List<ItemInventoryModel> components) = await Task.Run(() => SortSearchedItemsByRank(dbComponentInvList, searchStr, startIndex, limit));
                             totalRecord = totalRec;
                             dbComponentInvList = components;
-                            // The total is overwritten with the size of the returned page, not the
-                            // full match count. With 30 distinct matches and a limit of 10 it
-                            // reports 10.
-                            totalRecord = dbComponentInvList.Count;
                         }
                     }
 
@@ -577,9 +573,6 @@ namespace talrerio.im.DM
                             (int totalRec, List<ItemInventoryModel> components) = await Task.Run(() => SortSearchedItemsByRank(dbComponentInvList, searchStr, startIndex, limit));
                             totalRecord = totalRec;
                             dbComponentInvList = components;
-                            // As in GetIssuedItemDetails, the reported total becomes the size of
-                            // the ranked page.
-                            totalRecord = dbComponentInvList.Count;
                         }
                     }
 
@@ -626,7 +619,7 @@ namespace talrerio.im.DM
         /// Turns each attachment of the item into an ItemAttachments row and appends it to the
         /// caller's list, after first clearing the item's stored attachments.
         /// </summary>
-        private async void setItemAttachmentsList(List<ItemAttachments> dbItemAttachments, Item item)
+        private async Task setItemAttachmentsList(List<ItemAttachments> dbItemAttachments, Item item)
         {
             // Every stored attachment for the item is deleted before the new ones are listed, so
             // an item whose response carries no attachments ends up with none stored.
@@ -672,11 +665,9 @@ namespace talrerio.im.DM
                         foreach (Item item in ListExtensions.DistinctBy(items.Item, i => i._Id))
                         {
                             setDBInventoryList(dbInventoryList, dbInventoryBins, item);
-                            // This method is async void and is not awaited, so its delete of
-                            // existing attachments for the item and the filling of
-                            // dbItemAttachments can run past this loop. Rows added after the save
-                            // below are not saved by it.
-                            setItemAttachmentsList(dbItemAttachments, item);
+                            // The item's stored attachments are deleted and its new rows added to
+                            // dbItemAttachments before the save below.
+                            await setItemAttachmentsList(dbItemAttachments, item);
                         }
                         // The lists are stored on _userDatabase first and then saved from there,
                         // so the in-memory copy and the saved rows are the same lists.
