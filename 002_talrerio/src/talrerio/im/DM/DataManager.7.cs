@@ -39,14 +39,13 @@ namespace talrerio.im.DM
                 offlineTransaction.transaction_type = transactionType.ToString();
                 offlineTransaction.LocationID = Settings.CurrentLocationID;
 
-                // Transfer requests build one shared TransactionDetail, and every request in the
-                // list writes into it, so the stored header, lines and req_type come from the last
-                // request. Exactly one detail is added, even when Invs is empty.
+                // Transfer requests build one TransactionDetail per request in the list, each with
+                // its own header, lines and req_type.
                 if (Invs is List<PostTransferReq>)
                 {
-                    var transaction = new TransactionDetail();
                     foreach (PostTransferReq list in Invs.Cast<PostTransferReq>().ToList())
                     {
+                        var transaction = new TransactionDetail();
                         var offlineLineList = new List<OfflineLine>();
 
                         transaction.req_num = list._ReqNum;
@@ -78,14 +77,13 @@ namespace talrerio.im.DM
                                 };
                                 UdfList.Add(offlineItem);
                             }
-                            // udfs is replaced only when a request has at least one UDF, so a
-                            // later request without UDFs keeps the UDFs set by an earlier one.
+                            // udfs is set only when the request has at least one UDF.
                             transaction.udfs = UdfList;
                         }
                         transaction.offline_Lines = offlineLineList;
                         transaction.req_type = ReqType;
+                        transactionDetails.Add(transaction);
                     }
-                    transactionDetails.Add(transaction);
                 }
                 else
                 {
@@ -95,11 +93,10 @@ namespace talrerio.im.DM
                     var defaultResponse = ((IEnumerable)Invs).Cast<PostRestockReq>().ToList();
                     foreach (var restockReq in defaultResponse)
                     {
-                        // A new detail is created for each restock request, but the inner loop
-                        // walks the whole list and overwrites it each time. So N requests give N
-                        // details, each carrying the last request's values.
+                        // A new detail is created for each restock request and filled from that
+                        // request only. So N requests give N details.
                         var transaction = new TransactionDetail();
-                        foreach (var list in defaultResponse.Cast<PostRestockReq>().ToList())
+                        foreach (var list in new[] { restockReq })
                         {
 
                             var offlineLineList = new List<OfflineLine>();
