@@ -57,15 +57,15 @@ namespace talrerio.im.DM
                                 restockRequisitionLine_ToBeDeleted = await DataManager.Instance.restockrequisitionlineRepository.Find(x => x.DeleteDate == null && x.Version == Constants.CREATED_RECORD_VERSION && x.RestockRequisitionID == restockReqId);
                                 if (restockRequisitionLine_ToBeDeleted?.Count > 0)
                                     {
-                                    // The delegate is async, so List.ForEach does not wait for
-                                    // these updates. Later steps may start before they finish.
-                                    restockRequisitionLine_ToBeDeleted.ForEach(async delegate (RestockRequisitionLine reqline)
+                                    // Each update is awaited in turn, so later steps start only
+                                    // after they finish.
+                                    foreach (RestockRequisitionLine reqline in restockRequisitionLine_ToBeDeleted)
                                     {
                                         reqline.DeleteDate = DateTime.Now;
                                         reqline.UpdateDate = DateTime.Now;
 
                                         await DataManager.Instance.restockrequisitionlineRepository.Update(reqline);
-                                    });
+                                    }
                                     }
                                 }
                             }
@@ -88,13 +88,13 @@ namespace talrerio.im.DM
                     && x.Version != Constants.UPDATED_RECORD_VERSION && x.RestockRequisitionID == restockReqId);
                     if (restockRequisitionLines?.Count > 0)
                         {
-                        // As above, these updates are not awaited by this method.
-                        restockRequisitionLines.ForEach(async delegate (RestockRequisitionLine grp)
+                        // As above, each update is awaited in turn.
+                        foreach (RestockRequisitionLine grp in restockRequisitionLines)
                         {
                             grp.Version = 3;
                             grp.UpdateDate = System.DateTime.Now;
                             await DataManager.Instance.restockrequisitionlineRepository.Update(grp);
-                        });
+                        }
                         }
                     }
                 else if (reqType == talrerio.im.Utility.Constants.TRANSFER_REQ)
@@ -130,7 +130,7 @@ namespace talrerio.im.DM
                                 transferRequisitionLine_ToBeDeleted = await DataManager.Instance.transferrequitionlineRepository.Find(x => x.DeleteDate == null && x.Version == Constants.CREATED_RECORD_VERSION && x.TransferRequisitionID == restockReqId);
                                 if (transferRequisitionLine_ToBeDeleted?.Count > 0)
                                     {
-                                    transferRequisitionLine_ToBeDeleted.ForEach(async delegate (TransferRequisitionLine trfline)
+                                    foreach (TransferRequisitionLine trfline in transferRequisitionLine_ToBeDeleted)
                                     {
                                         trfline.DeleteDate = DateTime.Now;
                                         // Transfer lines removed here are marked version 4,
@@ -139,7 +139,7 @@ namespace talrerio.im.DM
                                         trfline.UpdateDate = DateTime.Now;
 
                                         await DataManager.Instance.transferrequitionlineRepository.Update(trfline);
-                                    });
+                                    }
                                     }
                                 }
                             // In the transfer branch, header posting and line stamping run inside
@@ -159,14 +159,14 @@ namespace talrerio.im.DM
                             && x.Version != Constants.UPDATED_RECORD_VERSION && x.TransferRequisitionID == restockReqId);
                             if (transferRequisitionLines?.Count > 0)
                                 {
-                                // These updates are not awaited either. The next loop iteration
-                                // can query lines that are still being written.
-                                transferRequisitionLines.ForEach(async delegate (TransferRequisitionLine trfline)
+                                // These updates are awaited too, so the next loop iteration
+                                // queries lines only after they are written.
+                                foreach (TransferRequisitionLine trfline in transferRequisitionLines)
                                 {
                                     trfline.Version = 3;
                                     trfline.UpdateDate = System.DateTime.Now;
                                     await DataManager.Instance.transferrequitionlineRepository.Update(trfline);
-                                });
+                                }
                                 }
                             }
                         }
