@@ -534,15 +534,15 @@ namespace talrerio.im
             List<DestockUDF> transUDFList = new List<DestockUDF>();
             if (_configuration.DestockUdfDetails != null )
             {
-                // Only string, number and multiselect UDFs are sent. The index i picks both the
+                // Only string, number, integer and multiselect UDFs are sent. The index i picks both the
                 // UDF and its view in _udfViewList, so this relies on the two lists holding the
                 // same UDFs in the same order.
-                var udfTypes = _configuration.DestockUdfDetails.UDF.Where(x => x._DataType.ToLower() == "string" || x._DataType.ToLower() == "number" || x._DataType.ToLower() == "multiselect").ToList();
+                var udfTypes = _configuration.DestockUdfDetails.UDF.Where(x => x._DataType.ToLower() == "string" || x._DataType.ToLower() == "number" || x._DataType.ToLower() == "integer" || x._DataType.ToLower() == "multiselect").ToList();
                 for (var i = 0; i < udfTypes.Count(); i++)
                 {
                     var udfElement = udfTypes.ElementAt(i);
                     var lowerDataType = udfElement._DataType.ToLower();
-                    if (new[] { "string", "number", "multiselect" }.Contains(lowerDataType))
+                    if (new[] { "string", "number", "integer", "multiselect" }.Contains(lowerDataType))
                     {
 
                         var transUDF = new DestockUDF();
@@ -552,6 +552,7 @@ namespace talrerio.im
                         {
                             case "string":
                             case "number":
+                            case "integer":
                                 // Children[1] is the input control and Children[0] the name label,
                                 // following the layout built in ShowDestockUDFs.
                                 transUDF._Value = ((CustomEntry)_udfViewList[i].Children[1]).Text;
@@ -751,7 +752,7 @@ namespace talrerio.im
             var udfs = cycleCountInvs?.FirstOrDefault();
             // Previous UDF values are taken from the first inventory record only and matched by
             // exact name.
-            var failedUdf = udfs?.Udfs.Udf.Find(u => u._Name.Equals(udfName));
+            var failedUdf = udfs?.Udfs?.Udf?.Find(u => u._Name.Equals(udfName));
             return failedUdf;
         }
         //on scanned udf result
