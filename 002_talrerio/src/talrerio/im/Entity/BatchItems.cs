@@ -77,12 +77,12 @@ namespace talrerio.im.Entity
             if (_batchItemsDict.TryGetValue(batchItem.Item._Id, out existingBatchItem))
             {
                 // Does nothing when the item id is not already in the batch.
-                if(existingBatchItem !=null)
+                if(existingBatchItem !=null && existingBatchItem.Item.Components != null)
                 { 
                     foreach (Component component in existingBatchItem.Item.Components.Component)
                     {
-                        Component previousComponent = previousBatchItem.Item.Components.Component.Where(x => x._Id == component._Id).FirstOrDefault();
-                        Component newComponent = batchItem.Item.Components.Component.Where(x => x._Id == component._Id).FirstOrDefault();
+                        Component previousComponent = previousBatchItem.Item.Components?.Component.Where(x => x._Id == component._Id).FirstOrDefault();
+                        Component newComponent = batchItem.Item.Components?.Component.Where(x => x._Id == component._Id).FirstOrDefault();
 
                         if (previousComponent != null && newComponent != null)
                         {
@@ -94,7 +94,7 @@ namespace talrerio.im.Entity
 
                     //if existing item does not have the component
                     //add new componentsto existing item
-                    if(batchItem.Item.Components != null && batchItem.Item.Components != null)
+                    if(batchItem.Item.Components != null && batchItem.Item.Components.Component != null)
                     { 
                         foreach (Component component in batchItem.Item.Components.Component)
                         {
