@@ -10,10 +10,10 @@ namespace talrerio.im.Entity
     public class TransferUDFs
     {
         /// <summary>
-        /// The converter is declared for UDF while the list holds TransferUDF, so the type argument
-        /// does not match the property's element type.
+        /// The converter is declared for TransferUDF, so the type argument
+        /// matches the property's element type.
         /// </summary>
-        [Newtonsoft.Json.JsonConverterAttribute(typeof(SingleOrArrayConverter<UDF>))]
+        [Newtonsoft.Json.JsonConverterAttribute(typeof(SingleOrArrayConverter<TransferUDF>))]
         public List<TransferUDF> Udf { set; get; }
     }
 
