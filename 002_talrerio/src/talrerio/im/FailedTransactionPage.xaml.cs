@@ -314,6 +314,7 @@ namespace talrerio.im
             else
             {
                 App.LoggingService.Debug("HandleFreeIssueAndNavigate: transactionDetailList is null");
+                AppLoaderViewModel.Instance.LoaderVisibility = false;
             }
         }
 
@@ -521,6 +522,10 @@ namespace talrerio.im
                 App.LoggingService.Debug("Could not retrieve information for" + itemInfo.Id);
                 await CustomAlertManager.Instance.DisplayAlert(AppResources.DialogTitleError, AppResources.NoInfoAlert + itemInfo.Id, AppResources.OkButtonTitle);
             }
+            else
+            {
+                AppLoaderViewModel.Instance.LoaderVisibility = false;
+            }
         }
 
         private async Task HandleReceiveAndNavigate(FailedTransactionWithDetails failedTransactionWithDetails)
@@ -596,6 +601,7 @@ namespace talrerio.im
             else
             {
                 App.LoggingService.Debug("Requisition transaction cant have multiple trans details");
+                AppLoaderViewModel.Instance.LoaderVisibility = false;
             }
         }
     }
