@@ -173,7 +173,7 @@ namespace talrerio.im
 		{
 			Analytics.TrackEvent<EventCategory>(EventCategory.ActionTask, Languages.SupplimentalRestockTitle);
 
-			int tasks = App.Database.GetRestockTasks();
+			int tasks = App.Database.GetSupplementalRestockTasks();
 
 			if (tasks == 0)
 			{
