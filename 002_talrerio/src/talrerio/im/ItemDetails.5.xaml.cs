@@ -23,9 +23,11 @@ namespace talrerio.im
             var inventory = await DataManager.Instance.InventoryRepository
                                     .Get(x => x.ItemID == ItemID
                                         && x.InventoryLocationID == configuration.DefaultLocationID);
+            if (inventory == null)
+                return;
 
-            // Dereferences inventory, so an item with no stock record at the default location
-            // fails here. Soft-deleted bins (DeleteDate set) are excluded.
+            // An item with no stock record at the default location returns above and keeps
+            // the previous text. Soft-deleted bins (DeleteDate set) are excluded.
             var inventory_bins = await DataManager.Instance.InventoryBinRepository
                                     .GetAllWithChildren(x => x.InventoryID == inventory.ID
                                     && x.DeleteDate == null);
