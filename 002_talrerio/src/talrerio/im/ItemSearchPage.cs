@@ -61,7 +61,7 @@ private async void btnSebmit_Clicked(object sender, EventArgs e)
                         // so the two loops must stay in this order.
                         if (configuration.BatchItems.GetBatchItems().Where(x => x.Item._Id == batchItem.Item._Id).FirstOrDefault() == null)
                         {
-                            if (batchItem.Item.Components != null && batchItem.Item.Components != null)
+                            if (batchItem.Item.Components != null && batchItem.Item.Components.Component != null)
                             {
                                 Entity.Components components = new Entity.Components();
                                 List<Component> localComponentList = new List<Component>();
@@ -186,7 +186,7 @@ private async void btnSebmit_Clicked(object sender, EventArgs e)
                     }
                     else
                     {
-                        if (response?.ResponseMessage?.Body?.Items?.Item?[0]?.Suppliers?.Supplier?.Any() == true)
+                        if (response?.ResponseMessage?.Body?.Items?.Item?.FirstOrDefault()?.Suppliers?.Supplier?.Any() == true)
                         {
                             return Tuple.Create(true, response);
                         }
@@ -270,8 +270,8 @@ private async void btnSebmit_Clicked(object sender, EventArgs e)
                     if (response1?.ResponseMessage?.Body?.Items?.Item?[0]?.Suppliers?.Supplier?.Any() == true)
 
                     {
-                        response1.ResponseMessage.Body.Items.Item[0].Locs = response1.ResponseMessage.Body.Items.Item[0].Locs;
-                        var replenishDetails = new ReplenishDetails(response.ResponseMessage.Body.Items.Item[0], titleText)
+                        response1.ResponseMessage.Body.Items.Item[0].Locs = response.ResponseMessage.Body.Items.Item[0].Locs;
+                        var replenishDetails = new ReplenishDetails(response1.ResponseMessage.Body.Items.Item[0], titleText)
                         { _itemSearchPage = this };
 
                         await Navigation.PushAsync(replenishDetails, true);
