@@ -105,10 +105,10 @@ namespace talrerio.im
 										if (Utility.Common.isAttachmentIsLinkToURl (selectedAttachment.URI)) {
 											Device.OpenUri (new Uri (selectedAttachment.URI));
 										} else {
-											// The handler is added on every download tap and
-											// removed only in openAttachment after a saved file. A
-											// failed save leaves it attached, so a later download
-											// can raise it more than once.
+											// The handler is removed before it is added, so at
+											// most one is attached, and it is removed again when
+											// the download completes.
+											downloader.OnFileDownloaded -= Downloader_OnFileDownloaded;
 											downloader.OnFileDownloaded += Downloader_OnFileDownloaded;
 											// The file is saved under the attachment's display
 											// name captured when the list was built, so two
@@ -144,6 +144,7 @@ namespace talrerio.im
 
 		void Downloader_OnFileDownloaded (object sender, DownloadEventArgs e)
 		{
+			downloader.OnFileDownloaded -= Downloader_OnFileDownloaded;
 			// The loader is hidden whether or not the save succeeded.
 			AppLoaderViewModel.Instance.LoaderVisibility = false;
 			if (e.FileSaved)
