@@ -241,7 +241,7 @@ namespace talrerio.im
 						// For example, receive 5 and transfer 5 is skipped, while receive 5 and
 						// transfer 3 opens the receive page. The second Where runs only on lines
 						// that pass the first.
-						if (requisition.Lines.Line.Where (x => x._OpenReceiveQty != null && x._OpenReceiveQty != "0" || x._OpenTransferQty != null && x._OpenTransferQty != "0").Where (x => (Math.Abs ((float.Parse (x._OpenReceiveQty) - float.Parse (x._OpenTransferQty))) > EPSILON)).Any ()) {
+						if (requisition.Lines.Line.Where (x => x._OpenReceiveQty != null && x._OpenReceiveQty != "0" || x._OpenTransferQty != null && x._OpenTransferQty != "0").Where (x => (Math.Abs ((float.Parse (x._OpenReceiveQty ?? "0") - float.Parse (x._OpenTransferQty ?? "0"))) > EPSILON)).Any ()) {
 							IsEnabled = false;
 							await Navigation.PushAsync (new ReceivePage (requisition,null,null), true);
 							quickScanView.IsVisible = false;
@@ -396,13 +396,10 @@ namespace talrerio.im
                 {
                     Supplier preferSupplierDetails = null;
                     
-                    if (String.IsNullOrEmpty(itemDetails._PrefSupplier) )
-                    {
-                        // The supplier lookup runs only when the item has no preferred supplier.
-                        // If preferSupplierDetails is still null afterwards, the alert below stops
-                        // the flow.
-                        preferSupplierDetails = await GetPrefferedSupplier(itemDetails);
-                    }
+                    // The supplier lookup runs whether or not the item already names its
+                    // preferred supplier. If preferSupplierDetails is still null afterwards, the
+                    // alert below stops the flow.
+                    preferSupplierDetails = await GetPrefferedSupplier(itemDetails);
                     
                     if (preferSupplierDetails == null)
                     {
