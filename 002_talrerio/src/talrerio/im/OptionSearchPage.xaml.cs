@@ -469,7 +469,7 @@ namespace talrerio.im
                 var result = await CustomAlertManager.Instance.DisplayAlert(AppResources.LoseEditsWarningTitle, AppResources.LoseEditsSettingsWarningMessage, AppResources.LoseEditsWarningAcceptText, AppResources.LoseEditsWarningCancelText);
                 if (result == true)
                 {
-                    configuration.BatchItems.Clear();
+                    configuration.BatchItems?.Clear();
                     // The page is disabled while settings is pushed, so repeated taps cannot push
                     // it twice. It is enabled again once the push completes.
                     IsEnabled = false;
