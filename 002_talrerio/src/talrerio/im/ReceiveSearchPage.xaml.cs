@@ -492,7 +492,7 @@ namespace talrerio.im
                     // Check EPSILON to avoid closed items in upstream(Visions) to show in Receive page 
 
                     if (req.Lines.Line.Where(x => x._OpenReceiveQty != null && x._OpenReceiveQty != "0" || x._OpenTransferQty != null && x._OpenTransferQty != "0")
-                                          .Where(x => Math.Abs(float.Parse(x._OpenReceiveQty) - float.Parse(x._OpenTransferQty)) > EPSILON).Any())
+                                          .Where(x => Math.Abs(float.Parse(x._OpenReceiveQty ?? "0") - float.Parse(x._OpenTransferQty ?? "0")) > EPSILON).Any())
                     {
                         IsEnabled = false;
                         ReceivePage _receivePage = new ReceivePage(req);
@@ -616,7 +616,7 @@ namespace talrerio.im
                             // Allow receive /transfer when any of the items has -- 
                             // Check EPSILON to avoid closed items in upstream(Visions) to show in Receive page 
                             if (result_req.Lines.Line.Where(x => x._OpenReceiveQty != null && x._OpenReceiveQty != "0" || x._OpenTransferQty != null && x._OpenTransferQty != "0")
-                                          .Where(x => Math.Abs(float.Parse(x._OpenReceiveQty) - float.Parse(x._OpenTransferQty)) > EPSILON).Any())
+                                          .Where(x => Math.Abs(float.Parse(x._OpenReceiveQty ?? "0") - float.Parse(x._OpenTransferQty ?? "0")) > EPSILON).Any())
                             {
                                 IsEnabled = false;
                                 ReceivePage _receivePage = new ReceivePage(result_req);
