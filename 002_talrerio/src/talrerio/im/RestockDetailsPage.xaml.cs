@@ -721,7 +721,7 @@ namespace talrerio.im
             var inv = cycleCountInvs?.FirstOrDefault();
             if(inv != null)
             {
-                return inv.Udfs.Udf.Find(u => u._Name.Equals(udfName));
+                return inv.Udfs?.Udf?.Find(u => u._Name.Equals(udfName));
             }
             return null;
         }
