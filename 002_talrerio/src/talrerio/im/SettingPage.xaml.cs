@@ -261,7 +261,6 @@ namespace talrerio.im
                                 // Location-level data is deleted before the location is removed
                                 // from the synced list.
                                 await DataManager.Instance.DeleteLocationLevelData(otherLocation);
-                                newlocationAdded = false;
                                 configuration.SyncedLocationList?.RemoveAll(x => x._Mnemonic == item.LocationMnemonic);
                             }
                         }
@@ -423,6 +422,10 @@ namespace talrerio.im
             if (locationPicker != null)
             {
                 TempLocation = locationPicker;
+            }
+            if (TempLocation == null)
+            {
+                return;
             }
             if (configuration.SyncedLocationList?.FirstOrDefault(x => x._Mnemonic == TempLocation._Mnemonic) != null)
             {
