@@ -162,7 +162,7 @@ namespace talrerio.im
             }
             else
             {
-                GetInventoryDataDetails();
+                await GetInventoryDataDetails();
                 IsEnabled = true;
             }
         }
@@ -248,7 +248,7 @@ namespace talrerio.im
             isResendRestricted = false;
         }
 
-        public async void GetInventoryDataDetails()
+        public async System.Threading.Tasks.Task GetInventoryDataDetails()
         {
             System.Diagnostics.Stopwatch downloadingStopWatch = new System.Diagnostics.Stopwatch();
             downloadingStopWatch.Reset();
