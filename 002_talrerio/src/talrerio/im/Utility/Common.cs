@@ -994,7 +994,7 @@ namespace talrerio.im.Utility
                "\"@LocMnemonic\":\"" + LocMnemonic + "\"," +
                "\"@Start\": \"" + start.ToString() + "\"," +
                "\"@Limit\": \"" + Limit.ToString() + "\"," +
-               "\"@GetBundles\":\"true\"}}}";
+               "\"@GetBundles\":\"true\"}}}}";
 
             return requestData;
         }
@@ -1446,7 +1446,7 @@ namespace talrerio.im.Utility
                                 "\"@State\":\"" + States + "\"," +
                                 "\"@LocMnemonic\":\"" + LocMnemonic + "\"," +
                                 "\"@Hierarchical\":\"false\"," +
-                                "\"@PatternMatch\":\"false\"}}}";
+                                "\"@PatternMatch\":\"false\"}}}}";
             return requestData;
         }
         #endregion
