@@ -53,7 +53,14 @@ namespace talrerio.im.Utility
                 {
                     return -1;
                 }
-                return 1;
+                if (x1 < x2)
+                {
+                    return 1;
+                }
+                // Equal digit values fall back to the letter comparison.
+                string1 = Regex.Replace(item1.comp_item_name, @"[^A-Za-z]", "");
+                string2 = Regex.Replace(item2.comp_item_name, @"[^A-Za-z]", "");
+                return -1 * string1.CompareTo(string2);
             }
 
             // Reached only when at least one name parses as an int. A name that does not parse
