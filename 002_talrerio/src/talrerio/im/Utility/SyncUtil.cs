@@ -72,6 +72,8 @@ namespace talrerio.im.Utility
             }
             App.LoggingService.Debug("Syncing started", 64, "SyncTransactions");
             isSyncing = true;
+            try
+            {
             var offline_transactions = await DataManager.Instance.GetOfflineTransactions();
             if (offline_transactions != null)
             {
@@ -131,7 +133,11 @@ namespace talrerio.im.Utility
                 // also hide it when they catch an exception.
                 SyncProgressBar.Instance.Run = false;
             }
-            isSyncing = false;
+            }
+            finally
+            {
+                isSyncing = false;
+            }
             App.LoggingService.Debug("Syncing completed", 124, "SyncTransactions");
         }
 
