@@ -189,7 +189,7 @@ namespace talrerio.im
 
                 // To Add Components
                 if (_batchItem.Item != null && _batchItem.Item.Components != null &&
-                    _batchItem.Item.Components != null)
+                    _batchItem.Item.Components.Component != null)
                 {
                     var _componentsInv = new ComponentsInv();
                     List<ComponentInv> componentInvs = new List<ComponentInv>();
