@@ -86,13 +86,27 @@ namespace talrerio.im
             SentrySwitch.EventToggle += SentrySwitchToggled;
 
             // Not awaited: the constructor cannot await, so loading continues after the page is
-            // built and its exceptions are not observed here.
+            // built and its exceptions are observed by RunLoad.
             if (InitUserSetting)
-                DeltaFetchCompaniesAndLocations();
+                RunLoad(DeltaFetchCompaniesAndLocations());
             else
-                LoadCompanyAndLocations();
+                RunLoad(LoadCompanyAndLocations());
         }
 
+
+        private async void RunLoad(Task load)
+        {
+            try
+            {
+                await load;
+            }
+            catch (Exception ex)
+            {
+                App.LoggingService.Debug($"Loading companies and locations failed: {ex}");
+                MPLoader.HideLoader();
+                await CustomAlertManager.Instance.DisplayAlert(AppResources.MPErrorTitle, AppResources.MPCompanyAPIFail, AppResources.OkButtonTitle);
+            }
+        }
 
         async Task LoadCompanyAndLocations()
         {
