@@ -305,8 +305,8 @@ namespace EvleLio.DatabaseService.FS
             // selects every local ticket for deletion.
             var localWorkTickets = await Get();
             var ticketNumbers = workTickets.Select(x => x.TicketNumber).ToArray();
-            localWorkTickets.Where(x => !ticketNumbers.Contains(x.TicketNumber)).ToList()?
-               .ForEach(async ticket => await DeleteWorkTicketWithChildren(ticket.ID));
+            foreach (var ticket in localWorkTickets.Where(x => !ticketNumbers.Contains(x.TicketNumber)).ToList())
+                await DeleteWorkTicketWithChildren(ticket.ID);
         }
 
         /// <summary>
@@ -446,9 +446,8 @@ namespace EvleLio.DatabaseService.FS
         {
             // Required is rounded to a whole number in the view, for example 2.5 becomes 3 and 2.4
             // becomes 2. The parent columns come from the ticket item whose ID equals
-            // ParentPriceBookItemID and stay null when there is none. The LocationStock join
-            // matches on location only, so a location with several stock rows can repeat a
-            // material line. This view depends on V_PriceBookItem, which must be created first.
+            // ParentPriceBookItemID and stay null when there is none. This view depends on
+            // V_PriceBookItem, which must be created first.
             await db.ExecuteAsync(
                     @"
                     CREATE VIEW IF NOT EXISTS V_WorkTicketMaterialItems
@@ -462,7 +461,6 @@ namespace EvleLio.DatabaseService.FS
                     LEFT OUTER jOIN MaterialItem MI ON MI.Itemid = TMI.ItemId
                     LEFT OUTER JOIN V_PriceBookItem PBI ON PBI.ID = MI.PriceBookItemID
                     LEFT OUTER JOIN V_PriceBookItem PPBI ON PPBI.ID = TI.PriceBookItemId
-                    LEFT OUTER JOIN LocationStock LS ON LS.LocationId = TMI.LocationID
                     LEFT OUTER JOIN FS_CodeTypeSystem IUOM ON IUOM.ID = TMI.UOMID");
         }
         /// <summary>
