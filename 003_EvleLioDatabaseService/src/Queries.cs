@@ -186,7 +186,7 @@ namespace EvleLio.DatabaseService
             PricebookItemPrice P 
                 ON P.PriceBookItemID = PBI.ID 
                 AND P.IsDeleted = 0 
-	 LEFT OUTER JOIN 
+	 INNER JOIN 
 	       PriceBucket PB 
 		   ON PB.ID = P.PriceBucketID            
                  AND PB.Name = 'Standard'            
