@@ -135,6 +135,10 @@ namespace QuasaLio.Tests
             Assert.True(app.Until("The item was added to the transfer", 20), app.Shown());
             app.Do("answer ok");
             Assert.True(app.Until(() => app.Page is QuasaLio.BusinessLayer.TransferRequisition, 20), app.Shown());
+            // opening the source list again and keeping the source asks nothing and keeps the item
+            app.Do("pick sourceLocPicker North");
+            Assert.Empty(app.Alerts);
+            Assert.Contains("W-100", app.Shown());
             var due = DateTime.Today.AddDays(7);
             app.Ui(() => QuasaLio.Host.Screen.Descendants(app.Page).OfType<Xamarin.Forms.DatePicker>().Single().Date = due);   // as the date dialog sets it
             app.Do("type transactionEditorNotes please send gloves", "type UDFEntry_StringNumber_0 FastFreight", "tap RecieveButton");

@@ -248,7 +248,11 @@ namespace QuasaLio.Tests
         {
             app.AtFreeIssue();
             var open = (double)app.ServerRow("B-200", "FREE1")["OpenRestockQuantity"];
-            app.Do("tap replenishmentButton", "tap searchButton", "row B-200");
+            // a scanned code opens the same page with the item's preferred supplier
+            app.Do("tap replenishmentButton", "tap quickButton", "scan B-200");
+            Assert.True(app.Until(() => app.Page is talrerio.im.ReplenishDetails, 10), app.Shown());
+            Assert.Contains("PreferredSupplierText/valueField: Fast Parts Ltd", app.Shown());
+            app.Do("back", "back", "tap replenishmentButton", "tap searchButton", "row B-200");
             Assert.True(app.Until(() => app.Page is talrerio.im.ReplenishDetails, 10), app.Shown());
             Assert.Contains("PreferredSupplierText/valueField: Fast Parts Ltd", app.Shown());
             app.Do("type entryQty 100", "tap btnReplenish");
