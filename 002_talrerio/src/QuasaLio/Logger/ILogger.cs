@@ -3,29 +3,22 @@ using System.Runtime.CompilerServices;
 namespace QuasaLio.Logger
 {
     /// <summary>
-    /// Log severity, ordered from least to most severe.
+    /// Logger whose caller member name and line number are filled in by the compiler. Callers
+    /// should not pass them.
     /// </summary>
-    public enum LogLevel
+    public interface ILogger
     {
-        Debug,
-        Info,
-        Warning,
-        Error,
-        Fatal
-    }
-    /// <summary>
-    /// Destination for log output.
-    /// </summary>
-    public enum LogggingMode
-    {
-        file,
-        server,
-        console
-    }
+        /// <summary>
+        /// Info alone accepts an extra dictionary of key-value pairs.
+        /// </summary>
+        void Info(string message, System.Collections.Generic.Dictionary<string, string> EnvelopDict = null,
+        [CallerLineNumber] int lineNumber = 0, [CallerMemberName] string caller = null);
 
-    public enum BuildMode
-    {
-        Release,
-        Debug
+        void Error(string message, [CallerLineNumber] int lineNumber = 0, [CallerMemberName] string caller = null);
+
+        void Debug(string message, [CallerLineNumber] int lineNumber = 0,
+            [CallerMemberName] string caller = null);
+
+        void Warn(string message, [CallerLineNumber] int lineNumber = 0, [CallerMemberName] string caller = null);
     }
 }
