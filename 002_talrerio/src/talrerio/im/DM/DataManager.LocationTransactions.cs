@@ -95,7 +95,7 @@ namespace talrerio.im.DM
             catch (SQLiteException sqlExp)
             {
                 App.LoggingService.Info("Database exception in OfflineCycleCount API : " + sqlExp.Message);
-                return GetCustomError(sqlExp.Message, "1100");
+                return GetCustomError(sqlExp.Message, ((int)Utility.Constants.WSExceptions.DBException).ToString());
             }
             catch (Exception ex)
             {

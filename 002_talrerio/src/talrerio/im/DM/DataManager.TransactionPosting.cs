@@ -183,13 +183,13 @@ namespace talrerio.im.DM
                 await ShowExceptionAlert(ex);
                 // Error code "1000" is returned with the generic network error text, whatever the
                 // exception held.
-                resDetails = GetCustomError(AppResources.NetworkError, "1000");
+                resDetails = GetCustomError(AppResources.NetworkError, ((int)Utility.Constants.WSExceptions.MPException).ToString());
             }
             catch (SQLiteException ex)
             {
                 App.LoggingService.Info("Database exception in Transaction API : " + ex.Message);
                 // Error code "1100" marks a local database failure and carries the SQLite message.
-                resDetails = GetCustomError(ex.Message, "1100");
+                resDetails = GetCustomError(ex.Message, ((int)Utility.Constants.WSExceptions.DBException).ToString());
             }
             catch (Exception ex)
             {
@@ -584,7 +584,7 @@ namespace talrerio.im.DM
             catch (SQLiteException ex)
             {
                 App.LoggingService.Info("Database exception in handleOfflineTransaction API : " + ex.Message);
-                resDetails = GetCustomError(ex.Message, "1100");
+                resDetails = GetCustomError(ex.Message, ((int)Utility.Constants.WSExceptions.DBException).ToString());
             }
             catch (Exception ex)
             {

@@ -337,7 +337,7 @@ namespace talrerio.im.DM
             catch (MPException ex)
             {
                 await ShowExceptionAlert(ex);
-                responseDetails = GetCustomError(AppResources.NetworkError, "1000");
+                responseDetails = GetCustomError(AppResources.NetworkError, ((int)Constants.WSExceptions.MPException).ToString());
             }
             catch (SQLiteException ex)
             {
@@ -619,12 +619,12 @@ namespace talrerio.im.DM
             catch (MPException ex)
             {
                 await ShowExceptionAlert(ex);
-                responseDetails = GetCustomError(AppResources.NetworkError, "1000");
+                responseDetails = GetCustomError(AppResources.NetworkError, ((int)Constants.WSExceptions.MPException).ToString());
             }
             catch (SQLiteException ex)
             {
                 App.LoggingService.Info("Database exception in GetCompanyDetails API : " + ex.Message);
-                responseDetails = GetCustomError(ex.Message, "1100");
+                responseDetails = GetCustomError(ex.Message, ((int)Constants.WSExceptions.DBException).ToString());
             }
             catch (Exception ex)
             {
