@@ -214,7 +214,7 @@ namespace QuasaLio.Droid
                     {
                         // When the permission is not granted on API 23 to 28 the message is
                         // dropped without a request being made.
-                        if ((int)ContextCompat.CheckSelfPermission(Xamarin.Forms.Forms.Context, Manifest.Permission.WriteExternalStorage) == (int)Android.Content.PM.Permission.Granted)
+                        if (ContextCompat.CheckSelfPermission(Xamarin.Forms.Forms.Context, Manifest.Permission.WriteExternalStorage) == Android.Content.PM.Permission.Granted)
                         {
                             writeLogInFile(log);
                         }

@@ -68,8 +68,8 @@ namespace QuasaLio.Droid.Helpers
                             // Each ratio divides a limit by the matching dimension, for example
                             // 800 over a width of 1600 gives 0.5 and 600 over a height of 1200
                             // gives 0.5, so scale 0.5.
-                            var widthRatio = maxWidth / (double)(int)(originalImage.GetBitmapInfo().Width);
-                            var heightRatio = maxHeight / (double)(int)(originalImage.GetBitmapInfo().Height);
+                            var widthRatio = maxWidth / (double)originalImage.GetBitmapInfo().Width;
+                            var heightRatio = maxHeight / (double)originalImage.GetBitmapInfo().Height;
 
                             var scale2 = Math.Min(widthRatio, heightRatio);
                             var destDirectory = System.IO.Path.GetDirectoryName(targetFile);
