@@ -31,7 +31,7 @@ namespace QuasaLio.Sync.DAL
 
         public async Task<List<LocModel>> GetLocations(string CompanyMnemonic)
         {
-            return await db.QueryAsync<LocModel>(string.Format(SqlQueries.GetLocation, CompanyMnemonic));
+            return await db.QueryAsync<LocModel>(SqlQueries.GetLocation.Replace("'{0}'", "?"), CompanyMnemonic);
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace QuasaLio.Sync.DAL
 
         public async Task<List<ReferenceModel>> GetAllReferences(string companyId, string userId)
         {
-            return await db.QueryAsync<ReferenceModel>(string.Format(SqlQueries.GetAllReferenceValues, companyId, userId));
+            return await db.QueryAsync<ReferenceModel>(SqlQueries.GetAllReferenceValues.Replace("'{0}'", "?1").Replace("'{1}'", "?2"), companyId, userId);
         }
     }
 }
