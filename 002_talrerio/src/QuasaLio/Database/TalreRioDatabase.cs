@@ -84,9 +84,11 @@ namespace QuasaLio.Database
             var asyncConnection = new SQLiteAsyncConnection(DatabasePath, true);
 
             // Runs before CreateTables so that, on the first launch of a new app version, the old
-            // tables are dropped and then rebuilt from the current entity classes.
+            // tables are dropped and then rebuilt from the current entity classes. The tables and
+            // views exist before the connection is handed out; the creation runs off this thread
+            // so that its awaits do not need a thread that is blocked here.
             InitiateFirstLaunchForCurrentVersion(asyncConnection);
-            CreateTables(asyncConnection);
+            System.Threading.Tasks.Task.Run(() => CreateTables(asyncConnection)).Wait();
             return asyncConnection;
         }
 
@@ -94,10 +96,9 @@ namespace QuasaLio.Database
 
 
         /// <summary>
-        /// Creates the session tables. Because this is async void, callers cannot await it or catch
-        /// its exceptions.
+        /// Creates the session tables.
         /// </summary>
-        private async void CommonTables(SQLiteAsyncConnection db)
+        private async System.Threading.Tasks.Task CommonTables(SQLiteAsyncConnection db)
         {
             await db.CreateTableAsync<ActiveSession>();
             await db.CreateTableAsync<Session>();
@@ -122,11 +123,9 @@ namespace QuasaLio.Database
         /// <summary>
         /// Creating Tables
         /// </summary>
-        public async void CreateTables(SQLiteAsyncConnection db)
+        public async System.Threading.Tasks.Task CreateTables(SQLiteAsyncConnection db)
         {
-            // CommonTables is an async void call and is not awaited, so ActiveSession and Session
-            // may still be in creation while the tables below are being created.
-            CommonTables(db);
+            await CommonTables(db);
             await db.CreateTableAsync<Setting>();
             await db.CreateTableAsync<Users>();
             await db.CreateTableAsync<UserDetail>();
