@@ -535,7 +535,7 @@ namespace talrerio.im
 
             ResponseDetails _response = await DataManager.Instance.Transaction<IssueInv>(TransactionType.Issue, this.configuration.CurrentCompany, this.configuration.Token, this.configuration.AppEndPoint, inv, isBundle, false);
 
-            if (_response.ResponseMessage.Status != null)
+            if (_response?.ResponseMessage.Status != null)
             {
                 // Success requires the status text to equal the name of HttpStatusCode.OK ("OK").
                 // A null status, or any other text, falls through to the error handling.
@@ -556,9 +556,9 @@ namespace talrerio.im
                 }
             }
 
-            // The first server error message is shown with a back handler. With no error details,
-            // the user is taken straight to the home page.
-            if (_response.ResponseMessage.Error.ErrorDetails != null && _response.ResponseMessage.Error.ErrorDetails.ErrorDetail.Count > 0)
+            // The first server error message is shown with a back handler. With no response or no
+            // error details, the user is taken straight to the home page.
+            if (_response?.ResponseMessage.Error.ErrorDetails != null && _response.ResponseMessage.Error.ErrorDetails.ErrorDetail.Count > 0)
             {
                 quickScanView.ProcessTransactionResult(item._Id, false, AppResources.DialogTitleError, _response.ResponseMessage.Error.ErrorDetails.ErrorDetail.ElementAt(0)._ErrorMsg, OnBackButtonPressedQuickScanView, 0, null, true);
             }
@@ -578,7 +578,7 @@ namespace talrerio.im
 
             ResponseDetails _response = await DataManager.Instance.Transaction<ReturnInv>(TransactionType.Return, this.configuration.CurrentCompany, this.configuration.Token, this.configuration.AppEndPoint, inv, isBundle, false);
 
-            if (_response.ResponseMessage.Status != null)
+            if (_response?.ResponseMessage.Status != null)
             {
                 if (_response.ResponseMessage.Status._Text == HttpStatusCode.OK.ToString())
                 {
@@ -595,7 +595,7 @@ namespace talrerio.im
                 }
             }
 
-            if (_response.ResponseMessage.Error.ErrorDetails != null && _response.ResponseMessage.Error.ErrorDetails.ErrorDetail.Count > 0)
+            if (_response?.ResponseMessage.Error.ErrorDetails != null && _response.ResponseMessage.Error.ErrorDetails.ErrorDetail.Count > 0)
             {
                 quickScanView.ProcessTransactionResult(item._Id, false, AppResources.DialogTitleError,
                                                                           _response.ResponseMessage.Error.ErrorDetails.ErrorDetail.ElementAt(0)._ErrorMsg, OnBackButtonPressedQuickScanView, 0, null, true);

@@ -202,7 +202,11 @@ namespace talrerio.im
 		{
             ResponseDetails responseDetails = await DataManager.Instance.Transaction(TransactionType.Issue, configuration.CurrentCompany, configuration.Token, configuration.AppEndPoint, inv, isBundle,false);
 
-            if (responseDetails.ResponseMessage.Status._Text == HttpStatusCode.OK.ToString())
+            if (responseDetails == null)
+			{
+				this.quickScanView.ProcessTransactionResult(item._Id, false, AppResources.DialogTitleError, AppResources.NetworkError, this.OnBackButtonPressedQuickScanView);
+			}
+			else if (responseDetails.ResponseMessage.Status._Text == HttpStatusCode.OK.ToString())
 			{
 				this.quickScanView.ProcessTransactionResult(item._Id, true, null, null, null, 1);
 
@@ -224,7 +228,11 @@ namespace talrerio.im
 		{
             ResponseDetails responseDetails = await DataManager.Instance.Transaction(TransactionType.Return, configuration.CurrentCompany, configuration.Token, configuration.AppEndPoint, inv, isBundle, false);
 
-            if (responseDetails.ResponseMessage.Status._Text == HttpStatusCode.OK.ToString())
+            if (responseDetails == null)
+			{
+				this.quickScanView.ProcessTransactionResult(item._Id, false, AppResources.DialogTitleError, AppResources.NetworkError, this.OnBackButtonPressedQuickScanView);
+			}
+			else if (responseDetails.ResponseMessage.Status._Text == HttpStatusCode.OK.ToString())
 			{
 				this.quickScanView.ProcessTransactionResult(item._Id, true, null, null, null, 1);
 

@@ -158,9 +158,9 @@ namespace talrerio.im.DM
                                 break;
                             }
                     }
-                    // Error details are logged only when the response is not OK and carries at
-                    // least one error detail.
-                    if (!MPValidation.IsResponseMessageOK(resDetails) &&
+                    // Error details are logged only when there is a response that is not OK and
+                    // carries at least one error detail.
+                    if (resDetails != null && !MPValidation.IsResponseMessageOK(resDetails) &&
                         resDetails.ResponseMessage.Error.ErrorDetails.ErrorDetail.Any())
                     {
                         string msg = _utility.GetTransactionEncryptPWDEnvelopeResponse(resDetails);
