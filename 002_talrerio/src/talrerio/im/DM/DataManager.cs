@@ -294,11 +294,11 @@ namespace talrerio.im.DM
             {
                 if (value)
                 {
-                    _isInternetConnected = false;
+                    _isInternetConnected = CrossConnectivity.Current.IsConnected;
                 }
                 else
                 {
-                    _isInternetConnected = CrossConnectivity.Current.IsConnected;
+                    _isInternetConnected = false;
                 }
             }
         }
@@ -318,7 +318,7 @@ namespace talrerio.im.DM
             if (MPValidation.IsResponseMessageOK(_response) && _response.ResponseMessage.Body.Items != null)
             {
                 App.LoggingService.Debug("Item info recived successfully");
-                return _response.ResponseMessage.Body.Items.Item[0];
+                return _response.ResponseMessage.Body.Items.Item.FirstOrDefault();
             }
             return null;
         }
