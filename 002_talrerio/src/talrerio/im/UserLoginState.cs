@@ -13,7 +13,7 @@ namespace talrerio.im
     {
         firstTime=1000,
         notFirstTime=1001,
-        offlineCompanyChange=1001,        
+        offlineCompanyChange=1005,        
         loggedOut=1002,
         shiftStart=1003,
         signout=1004,
