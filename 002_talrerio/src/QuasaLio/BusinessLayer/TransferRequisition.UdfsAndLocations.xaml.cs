@@ -300,11 +300,10 @@ namespace QuasaLio.BusinessLayer
         {
             AudioManager.Instance.Notify();
 
-            // This path reads the create transfer UDF configuration, while the views were built
-            // from the transfer receive UDFs; if that configuration is null or empty, the scan is
-            // ignored.
+            // This path reads the UDFs that the views were built from; if there are none, the scan
+            // is ignored.
             var udfs = new UDFs();
-            udfs = _configuration.CreateTransferUdfDetails;
+            udfs = this.udfs;
 
             if (udfs != null && udfs.UDF.Count() > 0 && _udfViewList.Any())
             {

@@ -202,7 +202,7 @@ namespace talrerio.im
             List<Entity.Component> _components = new List<Entity.Component>();
             // The copies go into a new list, so defaultComponents never shares its list with
             // item.Components.
-            if (item.Components != null && item.Components != null)
+            if (item.Components != null && item.Components.Component != null)
             {
                 foreach (Entity.Component component in item.Components.Component)
                 {

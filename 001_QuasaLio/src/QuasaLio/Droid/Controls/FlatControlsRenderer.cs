@@ -110,7 +110,7 @@ namespace QuasaLio.Droid.Controls
 
         public CustomRendererTruncateLabel(Context context) : base(context)
         {
-
+            globalLayoutListener = new OnGlobalLayoutListener(this);
         }
 
         protected override void OnElementChanged(ElementChangedEventArgs<Label> e)

@@ -159,7 +159,7 @@ namespace talrerio.im.Utility
             {
                 SAL.Ref salRef = new SAL.Ref();
                 salRef._Name = dbRef.name;
-                salRef._Mandatory =Convert.ToString(dbRef);
+                salRef._Mandatory =Convert.ToString(dbRef.mandatory);
                 salRef._Value = dbRef.value;
                 salReferences.Ref.Add(salRef);
             }
